@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.RecipeManEditor.Properties;
 using PELTELOR.ElreVia.RecipeManObject;
 using PELTELOR.ElreVia.RecipeManEditor.Obsolete.Evaluation;
 

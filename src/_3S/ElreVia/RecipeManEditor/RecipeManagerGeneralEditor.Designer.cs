@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.RecipeManEditor
+namespace PELTELOR.ElreVia.RecipeManEditor
 {
 	partial class RecipeManagerGeneralEditor
 	{

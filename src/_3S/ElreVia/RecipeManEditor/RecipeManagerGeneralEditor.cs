@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.RecipeManObject;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.RecipeManObject;
 using System.Diagnostics;
 
-namespace _3S.ElreVia.RecipeManEditor
+namespace PELTELOR.ElreVia.RecipeManEditor
 {
     public partial class RecipeManagerGeneralEditor : UserControl, IRecipeManagerEditorPage
     {

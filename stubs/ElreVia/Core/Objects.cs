@@ -1,0 +1,193 @@
+// Stand-in of the ElreVia IDE: PELTELOR.ElreVia.Core.Objects.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace PELTELOR.ElreVia.Core.Objects
+{
+	public interface IObjectManager
+	{
+	}
+
+	public interface IObjectManager8
+	{
+	}
+
+	/// <summary>What the object manager knows of an object without loading it.</summary>
+	public interface IMetaObjectStub
+	{
+		int ProjectHandle { get; }
+		Guid ObjectGuid { get; }
+		Guid ParentObjectGuid { get; }
+		Guid[] SubObjectGuids { get; }
+		string Name { get; }
+		Type ObjectType { get; }
+	}
+
+	/// <summary>An object of a project as the object manager hands it out, to read or to modify.</summary>
+	public interface IMetaObject
+	{
+		int ProjectHandle { get; }
+		Guid ObjectGuid { get; }
+		Guid ParentObjectGuid { get; }
+		Guid[] SubObjectGuids { get; }
+		string Name { get; }
+		bool IsToModify { get; }
+		IObject Object { get; }
+	}
+
+	/// <summary>The content of a meta object. The object manager sets MetaObject when it hands the object out.</summary>
+	public interface IObject
+	{
+		IMetaObject MetaObject { get; set; }
+	}
+
+	/// <summary>
+	/// Base of objects whose state is the members marked [DefaultSerialization]. Clone copies those
+	/// members deeply; the binary archive writes and reads them.
+	/// </summary>
+	public class GenericObject2 : IObject, ICloneable
+	{
+		public IMetaObject MetaObject { get; set; }
+
+		public virtual object Clone()
+		{
+			GenericObject2 copy = (GenericObject2)Activator.CreateInstance(GetType(), true);
+			foreach (MemberInfo member in SerializedMembers(GetType()))
+				SetMemberValue(copy, member, CloneValue(GetMemberValue(this, member)));
+			return copy;
+		}
+
+		/// <summary>The members marked [DefaultSerialization] of a type and its bases, by name.</summary>
+		public static IEnumerable<MemberInfo> SerializedMembers(Type type)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+			{
+				foreach (MemberInfo member in t.GetFields(flags))
+					if (member.IsDefined(typeof(DefaultSerializationAttribute), false))
+						yield return member;
+				foreach (MemberInfo member in t.GetProperties(flags))
+					if (member.IsDefined(typeof(DefaultSerializationAttribute), false))
+						yield return member;
+			}
+		}
+
+		public static object GetMemberValue(object obj, MemberInfo member)
+		{
+			FieldInfo field = member as FieldInfo;
+			return field != null ? field.GetValue(obj) : ((PropertyInfo)member).GetValue(obj, null);
+		}
+
+		public static void SetMemberValue(object obj, MemberInfo member, object value)
+		{
+			FieldInfo field = member as FieldInfo;
+			if (field != null)
+				field.SetValue(obj, value);
+			else
+				((PropertyInfo)member).SetValue(obj, value, null);
+		}
+
+		static object CloneValue(object value)
+		{
+			if (value == null || value is string || value.GetType().IsValueType)
+				return value;
+			Array array = value as Array;
+			if (array != null)
+			{
+				Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
+				for (int i = 0; i < array.Length; i++)
+					copy.SetValue(CloneValue(array.GetValue(i)), i);
+				return copy;
+			}
+			IList list = value as IList;
+			if (list != null)
+			{
+				IList copy = (IList)Activator.CreateInstance(value.GetType());
+				foreach (object item in list)
+					copy.Add(CloneValue(item));
+				return copy;
+			}
+			IDictionary dict = value as IDictionary;
+			if (dict != null)
+			{
+				IDictionary copy = (IDictionary)Activator.CreateInstance(value.GetType());
+				foreach (DictionaryEntry entry in dict)
+					copy.Add(entry.Key, CloneValue(entry.Value));
+				return copy;
+			}
+			ICloneable cloneable = value as ICloneable;
+			return cloneable != null ? cloneable.Clone() : value;
+		}
+	}
+
+	/// <summary>Marks a field or property that the archive writes under the given name.</summary>
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+	public class DefaultSerializationAttribute : Attribute
+	{
+		public DefaultSerializationAttribute(string stName)
+		{
+			Name = stName;
+		}
+
+		public string Name { get; private set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+	public class DefaultDuplicationAttribute : Attribute
+	{
+		public DefaultDuplicationAttribute(DuplicationMethod method)
+		{
+			Method = method;
+		}
+
+		public DuplicationMethod Method { get; private set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Field | AttributeTargets.Property)]
+	public class StorageVersionAttribute : Attribute
+	{
+		public StorageVersionAttribute(string stVersion)
+		{
+			Version = stVersion;
+		}
+
+		public string Version { get; private set; }
+	}
+
+	/// <summary>How a member is copied when its object is duplicated.</summary>
+	public enum DuplicationMethod
+	{
+		ReplacingReferences
+	}
+
+	public interface IArchiveWriter
+	{
+	}
+
+	public interface IArchiveReader
+	{
+	}
+
+	public interface IUndoManager
+	{
+	}
+
+	public interface IUndoableAction
+	{
+	}
+
+	public class ObjectModifiedEventArgs : EventArgs
+	{
+	}
+
+	public class ProjectLoadedEventArgs : EventArgs
+	{
+	}
+
+	public interface IProject
+	{
+	}
+
+}
