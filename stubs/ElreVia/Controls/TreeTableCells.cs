@@ -1,0 +1,178 @@
+// Stand-in of the ElreVia IDE: PELTELOR.ElreVia.Controls.Controls, the cell renderers and editors of the tree-table view.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.Controls.Controls
+{
+	public enum CellBoundsPortion
+	{
+		/// <summary>The whole cell, in view client coordinates.</summary>
+		Entire,
+		/// <summary>The cell without the tree indentation of the first column and the grid lines.</summary>
+		ContentArea
+	}
+
+	public interface ITreeTableViewRenderer
+	{
+		/// <summary>Draws a cell's content, background included, into <paramref name="bounds"/>.</summary>
+		void DrawCell(Graphics g, Rectangle bounds, TreeTableViewNode node, int nColumnIndex, object value);
+	}
+
+	/// <summary>
+	/// Edits a cell: <see cref="BeginEdit"/> returns the control the view places over the cell,
+	/// <see cref="AcceptEdit"/> returns the value the view writes back to the model node.
+	/// </summary>
+	public interface ITreeTableViewEditor
+	{
+		/// <param name="cImmediate">The typed character that started the edit, or '\0'.</param>
+		/// <param name="bEditComplete">Set to true when nothing is left to edit; the view then accepts at once.</param>
+		Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete);
+		object AcceptEdit(TreeTableViewNode node, Control control);
+		/// <summary>Whether a click into the focused cell of the selected node starts editing.</summary>
+		bool OneClickEdit(TreeTableViewNode node, int nColumnIndex);
+	}
+
+	/// <summary>
+	/// An editor that keeps a caret position in its control; the view needs nothing more of it.
+	/// </summary>
+	public interface ITreeTableViewEditor2 : ITreeTableViewEditor
+	{
+	}
+
+	/// <summary>
+	/// Packs a caret position and a selection length into one long.
+	/// </summary>
+	public static class ControlPositionHelper
+	{
+		public static long CombinePosition(int nPosition, int nLength)
+		{
+			return ((long)nPosition << 32) | (uint)nLength;
+		}
+
+		public static void SplitPosition(long lPosition, out int nPosition, out int nLength)
+		{
+			nPosition = (int)(lPosition >> 32);
+			nLength = (int)(lPosition & 0xFFFFFFFF);
+		}
+	}
+
+	public class TextBoxTreeTableViewEditor : ITreeTableViewEditor
+	{
+		public static readonly TextBoxTreeTableViewEditor TextBox = new TextBoxTreeTableViewEditor();
+
+		public virtual Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
+		{
+			System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox();
+			box.BorderStyle = BorderStyle.FixedSingle;
+			box.Font = node.View.Font;
+			box.Bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.ContentArea);
+			box.TextAlign = node.View.Columns[nColumnIndex].TextAlign;
+			box.Text = cImmediate != '\0' ? cImmediate.ToString() : Convert.ToString(node.CellValues[nColumnIndex]);
+			if (cImmediate == '\0')
+				box.SelectAll();
+			else
+				box.Select(box.Text.Length, 0);
+			return box;
+		}
+
+		public virtual object AcceptEdit(TreeTableViewNode node, Control control)
+		{
+			return control.Text;
+		}
+
+		public virtual bool OneClickEdit(TreeTableViewNode node, int nColumnIndex)
+		{
+			return false;
+		}
+	}
+
+	/// <summary>
+	/// Draws a cell's value as one line of text.
+	/// </summary>
+	public class LabelTreeTableViewRenderer : ITreeTableViewRenderer
+	{
+		public static readonly LabelTreeTableViewRenderer NormalString = new LabelTreeTableViewRenderer(false);
+
+		readonly bool _bPathEllipsis;
+
+		/// <param name="bPathEllipsis">Shorten text that does not fit in its middle rather than at its end.</param>
+		public LabelTreeTableViewRenderer(bool bPathEllipsis)
+		{
+			_bPathEllipsis = bPathEllipsis;
+		}
+
+		public virtual void DrawCell(Graphics g, Rectangle bounds, TreeTableViewNode node, int nColumnIndex, object value)
+		{
+			g.FillRectangle(GetBackColorBrush(node, nColumnIndex), bounds);
+			Rectangle text = Rectangle.Inflate(bounds, -2, 0);
+			TextFormatFlags flags = TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix
+				| (_bPathEllipsis ? TextFormatFlags.PathEllipsis : TextFormatFlags.EndEllipsis);
+			HorizontalAlignment align = node.View.Columns[nColumnIndex].TextAlign;
+			if (align == HorizontalAlignment.Center)
+				flags |= TextFormatFlags.HorizontalCenter;
+			else if (align == HorizontalAlignment.Right)
+				flags |= TextFormatFlags.Right;
+			TextRenderer.DrawText(g, GetText(value), node.View.Font, text, node.Selected ? SystemColors.HighlightText : node.View.ForeColor, flags);
+		}
+
+		protected virtual string GetText(object value)
+		{
+			return Convert.ToString(value);
+		}
+
+		/// <summary>
+		/// The brush the cell is filled with; the caller does not dispose it.
+		/// </summary>
+		protected virtual Brush GetBackColorBrush(TreeTableViewNode node, int nColumnIndex)
+		{
+			return node.Selected ? SystemBrushes.Highlight : node.View.BackBrush;
+		}
+	}
+
+	/// <summary>
+	/// Draws the live values of variables. The values are objects of the caller's own classes;
+	/// the renderer shows their public Text property and marks those whose public Forced property
+	/// is true.
+	/// </summary>
+	public class ValueDataRenderer : LabelTreeTableViewRenderer
+	{
+		public static readonly ValueDataRenderer WithForceIndicator = new ValueDataRenderer(true);
+
+		readonly bool _bForceIndicator;
+
+		public ValueDataRenderer(bool bForceIndicator)
+			: base(false)
+		{
+			_bForceIndicator = bForceIndicator;
+		}
+
+		public override void DrawCell(Graphics g, Rectangle bounds, TreeTableViewNode node, int nColumnIndex, object value)
+		{
+			if (!_bForceIndicator || !true.Equals(ReadProperty(value, "Forced")))
+			{
+				base.DrawCell(g, bounds, node, nColumnIndex, value);
+				return;
+			}
+			int nSize = Math.Min(bounds.Height, node.View.Font.Height);
+			Rectangle mark = new Rectangle(bounds.Left + 1, bounds.Top + (bounds.Height - nSize) / 2, nSize, nSize);
+			base.DrawCell(g, new Rectangle(mark.Right, bounds.Top, Math.Max(0, bounds.Right - mark.Right), bounds.Height), node, nColumnIndex, value);
+			g.FillRectangle(GetBackColorBrush(node, nColumnIndex), new Rectangle(bounds.Left, bounds.Top, mark.Right - bounds.Left, bounds.Height));
+			g.FillRectangle(Brushes.Red, mark);
+			TextRenderer.DrawText(g, "F", node.View.Font, mark, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
+		}
+
+		protected override string GetText(object value)
+		{
+			if (value == null || value is string)
+				return (string)value;
+			return Convert.ToString(ReadProperty(value, "Text") ?? value);
+		}
+
+		static object ReadProperty(object value, string stName)
+		{
+			System.Reflection.PropertyInfo property = value != null ? value.GetType().GetProperty(stName) : null;
+			return property != null ? property.GetValue(value, null) : null;
+		}
+	}
+}
