@@ -6,12 +6,38 @@ using System.Reflection;
 
 namespace PELTELOR.ElreVia.Core.Objects
 {
+	public delegate void ObjectModifiedEventHandler(object sender, ObjectModifiedEventArgs e);
+	public delegate void ProjectLoadedEventHandler(object sender, ProjectLoadedEventArgs e);
+
 	public interface IObjectManager
 	{
+		IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid);
+		IMetaObject GetObjectToModify(int nProjectHandle, Guid objectGuid);
+		void SetObject(IMetaObject metaObject, bool bCommit, object editor);
+		IMetaObjectStub GetMetaObjectStub(int nProjectHandle, Guid objectGuid);
+		bool ExistsObject(int nProjectHandle, Guid objectGuid);
+		Guid[] GetAllObjects(int nProjectHandle);
+		/// <summary>The objects whose names from the top of the project end with the given path.</summary>
+		Guid[] GetAllObjects(int nProjectHandle, string[] path);
+		string GetFullName(int nProjectHandle, Guid objectGuid);
+		event ProjectLoadedEventHandler ProjectLoaded;
+		event ObjectModifiedEventHandler ObjectModified;
 	}
 
-	public interface IObjectManager8
+	public interface IObjectManager8 : IObjectManager
 	{
+		IProjectStructure GetProjectStructure(int nProjectHandle);
+	}
+
+	public interface IProjectStructure
+	{
+		IPSNode FindNode(Guid objectGuid, bool bRecursive);
+	}
+
+	/// <summary>A node of the project structure, the tree the project view shows.</summary>
+	public interface IPSNode
+	{
+		string GetName(bool bWithDecoration);
 	}
 
 	/// <summary>What the object manager knows of an object without loading it.</summary>
@@ -180,14 +206,32 @@ namespace PELTELOR.ElreVia.Core.Objects
 
 	public class ObjectModifiedEventArgs : EventArgs
 	{
+		public ObjectModifiedEventArgs(int nProjectHandle, Guid objectGuid, object editor)
+		{
+			ProjectHandle = nProjectHandle;
+			ObjectGuid = objectGuid;
+			Editor = editor;
+		}
+
+		public int ProjectHandle { get; private set; }
+		public Guid ObjectGuid { get; private set; }
+		public object Editor { get; private set; }
 	}
 
 	public class ProjectLoadedEventArgs : EventArgs
 	{
+		public ProjectLoadedEventArgs(int nProjectHandle)
+		{
+			ProjectHandle = nProjectHandle;
+		}
+
+		public int ProjectHandle { get; private set; }
 	}
 
 	public interface IProject
 	{
+		int Handle { get; }
+		string Name { get; }
 	}
 
 }

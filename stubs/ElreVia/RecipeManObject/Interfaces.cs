@@ -171,4 +171,17 @@ namespace PELTELOR.ElreVia.RecipeManObject
 	{
 	}
 
+	/// <summary>Placeholder until the recipe object stand-in is written.</summary>
+	public class RecipeManagerObject : PELTELOR.ElreVia.Core.Objects.GenericObject2, IRecipeManObject
+	{
+		public RecipeManagerObject() { }
+		public RecipeManagerObject(PELTELOR.ElreVia.Core.Projects.RecipeManagerXml xml) { }
+	}
+
+	/// <summary>Placeholder until the recipe object stand-in is written.</summary>
+	public class RecipeDefinitionObject : PELTELOR.ElreVia.Core.Objects.GenericObject2, IRecipeDefinitionObject
+	{
+		public RecipeDefinitionObject() { }
+		public RecipeDefinitionObject(PELTELOR.ElreVia.Core.Projects.RecipeDefinitionXml xml) { }
+	}
 }

@@ -1,0 +1,44 @@
+// Stand-in of the ElreVia IDE: the objects of a project file that are not recipe objects.
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DeviceObject;
+
+namespace PELTELOR.ElreVia.Core.Projects
+{
+	public class DeviceObjectStandIn : GenericObject2, IDeviceObject
+	{
+	}
+
+	public class ApplicationObjectStandIn : GenericObject2, IApplicationObject
+	{
+	}
+
+	public enum PouKind
+	{
+		GlobalVariableList,
+		Program,
+		Struct
+	}
+
+	/// <summary>A global variable list, a program or a struct type, holding its declarations.</summary>
+	public class PouObject : GenericObject2
+	{
+		public PouObject()
+		{
+		}
+
+		public PouObject(PouKind kind, PouXml declaration)
+		{
+			Kind = kind;
+			Declaration = declaration;
+		}
+
+		public PouKind Kind { get; private set; }
+		public PouXml Declaration { get; private set; }
+
+		public override object Clone()
+		{
+			return new PouObject(Kind, Declaration);
+		}
+	}
+}
