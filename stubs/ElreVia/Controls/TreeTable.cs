@@ -49,6 +49,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
 	public class LabelTreeTableViewRenderer
 	{
+		protected virtual System.Drawing.Brush GetBackColorBrush(TreeTableViewNode node, int nColumnIndex)
+		{
+			return null;
+		}
 	}
 
 	public class TreeTableViewDragEventArgs : EventArgs

@@ -5,6 +5,12 @@ namespace PELTELOR.ElreVia.Core.Messages
 {
 	public interface IMessage
 	{
+		int ProjectHandle { get; }
+		Guid ObjectGuid { get; }
+		long Position { get; }
+		short PositionOffset { get; }
+		short Length { get; }
+		string Text { get; }
 	}
 
 	public interface IMessageCategory
