@@ -101,7 +101,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             Debug.Assert(expr is ILiteralExpression, "No ILiteralExpression passed");
 
-            IScope scope = SystemInstances.LanguageModelMgr.GlobalSignatures(false);
+            IScope scope = APEnvironment.LanguageModelMgr.GlobalSignatures(false);
             ILiteralValue value = ((ILiteralExpression)expr).Literal(scope);
             bool bRetValue=false;
             // The success flag returned by GetInt is not checked.
@@ -116,7 +116,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             Debug.Assert(expr is IVariableExpression, "No IVariableExpression passed");
 
             IVariableExpression varExpr = expr as IVariableExpression;
-            IPreCompileContext context = SystemInstances.LanguageModelMgr.GetPrecompileContext(System.Guid.Empty);
+            IPreCompileContext context = APEnvironment.LanguageModelMgr.GetPrecompileContext(System.Guid.Empty);
             // Only the first identifier info is used; an empty result makes the index below throw.
             IIdentifierInfo[] infos = context.GetIdentifierInfo(guidOwningObject, varExpr.Name);
 

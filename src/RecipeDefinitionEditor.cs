@@ -518,7 +518,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     PositionHelper.SplitPosition(nPosition, out lngLine, out sngColumn);
                     ISourcePosition srcPos =
                         new SourcePosition(projectHandle, objectGuid, lngLine, sngColumn, (short)length);
-                    IExprement info =
+                    IExpression info =
                         APEnvironment.LanguageModelMgr.FindExpressionAtSourcePosition(srcPos, WhatToFind.DeclarationOnly,
                                                                                       out pcc);
                     if (info != null)
@@ -2302,7 +2302,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             {
                                 object oTempInfo;
                                 dictVarMatch.TryGetValue(uavTemp.VariableName, out oTempInfo);
-                                if (uavTemp.UpdateFlag == UpdateStructuredVariablesFlag.UpdateNone)
+                                if (uavTemp.UpdateFlag == UpdateStructuredVariablesFlag.None)
                                 {
                                     TempRecipeVarInsertionInfo insertionInfo = oTempInfo as TempRecipeVarInsertionInfo;
                                     if (insertionInfo != null)

@@ -844,7 +844,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                 // The confirmation prompt runs only after _currentEditor is set,
                                 // because the base class reads Editor while deciding how to
                                 // execute. Choosing to skip leaves the definition unchanged.
-                                if (CheckInteractiveExecutionMode() == ConditionalExecutionMode.Skip)
+                                if (CheckInteractiveExecutionMode() == ExecutionMode.Cancel)
                                     return;
 
                                 var recipestub = APEnvironment.ObjectMgr.GetMetaObjectStub(nProject, guidEditedObject);

@@ -13,5 +13,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         None,
         ArrayMainNode,
         ArrayChildNode,
+        NotSet,
+        Structure,
+        Array,
+        structNode,
+        recipeNode,
     }
 }

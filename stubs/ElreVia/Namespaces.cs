@@ -1,9 +1,6 @@
 // Stand-in of the ElreVia IDE: namespaces the plug-in imports that hold none of the types it uses.
 namespace PELTELOR.ElreVia { internal class NamespaceMarker { } }
-namespace PELTELOR.ElreVia.Compression.Checksums { internal class NamespaceMarker { } }
-namespace PELTELOR.ElreVia.Controls { internal class NamespaceMarker { } }
 namespace PELTELOR.ElreVia.Controls.Collections { internal class NamespaceMarker { } }
-namespace PELTELOR.ElreVia.Controls.Common { internal class NamespaceMarker { } }
 namespace PELTELOR.ElreVia.Controls.Elements.PropertyGrid { internal class NamespaceMarker { } }
 namespace PELTELOR.ElreVia.Core.Engine { internal class NamespaceMarker { } }
 namespace PELTELOR.ElreVia.Core.FileSystem { internal class NamespaceMarker { } }
@@ -18,3 +15,4 @@ namespace PELTELOR.ElreVia.OptionStorageWin { internal class NamespaceMarker { }
 namespace PELTELOR.ElreVia.RecipeMan { internal class NamespaceMarker { } }
 namespace PELTELOR.ElreVia.Utilities.FileSystem { internal class NamespaceMarker { } }
 namespace PELTELOR.ElreVia.Views { internal class NamespaceMarker { } }
+namespace PELTELOR.ElreVia.Commands { internal class NamespaceMarker { } }

@@ -7,4 +7,9 @@ namespace PELTELOR.ElreVia.ApplicationObject
 	{
 	}
 
+
+	/// <summary>An application that is a device of its own; the sample has none.</summary>
+	public interface IDeviceApplication
+	{
+	}
 }

@@ -32,7 +32,29 @@ namespace PELTELOR.ElreVia.Core.Components
 		void OnAllSystemInstancesAvailable();
 	}
 
+	/// <summary>The guid of a plug-in, on its assembly.</summary>
+	[AttributeUsage(AttributeTargets.Assembly)]
 	public class PlugInGuidAttribute : Attribute
 	{
+		public PlugInGuidAttribute(string stGuid)
+		{
+			Guid = new Guid(stGuid);
+		}
+
+		public Guid Guid { get; private set; }
+
+		public static PlugInGuidAttribute FromAssembly(System.Reflection.Assembly assembly)
+		{
+			object[] attrs = assembly.GetCustomAttributes(typeof(PlugInGuidAttribute), false);
+			return attrs.Length == 0 ? null : (PlugInGuidAttribute)attrs[0];
+		}
+	}
+
+	public class TypeNotFoundException : Exception
+	{
+		public TypeNotFoundException(string stMessage)
+			: base(stMessage)
+		{
+		}
 	}
 }

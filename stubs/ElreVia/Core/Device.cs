@@ -1,10 +1,10 @@
 // Stand-in of the ElreVia IDE: PELTELOR.ElreVia.Core.Device.
-using System;
-
 namespace PELTELOR.ElreVia.Core.Device
 {
 	public interface IDeviceIdentification
 	{
+		int Type { get; }
+		string Id { get; }
+		string Version { get; }
 	}
-
 }

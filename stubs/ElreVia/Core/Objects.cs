@@ -14,6 +14,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 		IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid);
 		IMetaObject GetObjectToModify(int nProjectHandle, Guid objectGuid);
 		void SetObject(IMetaObject metaObject, bool bCommit, object editor);
+		void SetObject(IMetaObject metaObject, bool bCommit);
 		IMetaObjectStub GetMetaObjectStub(int nProjectHandle, Guid objectGuid);
 		bool ExistsObject(int nProjectHandle, Guid objectGuid);
 		Guid[] GetAllObjects(int nProjectHandle);
@@ -67,6 +68,8 @@ namespace PELTELOR.ElreVia.Core.Objects
 	public interface IObject
 	{
 		IMetaObject MetaObject { get; set; }
+		/// <summary>The text at a position of the object's content, or null if it has no text there.</summary>
+		string GetContentString(ref long nPosition, ref int nLength, bool bWord);
 	}
 
 	/// <summary>
@@ -76,6 +79,11 @@ namespace PELTELOR.ElreVia.Core.Objects
 	public class GenericObject2 : IObject, ICloneable
 	{
 		public IMetaObject MetaObject { get; set; }
+
+		public virtual string GetContentString(ref long nPosition, ref int nLength, bool bWord)
+		{
+			return null;
+		}
 
 		public virtual object Clone()
 		{
@@ -188,20 +196,40 @@ namespace PELTELOR.ElreVia.Core.Objects
 		ReplacingReferences
 	}
 
+	/// <summary>Writes an object with its [DefaultSerialization] members to a stream.</summary>
 	public interface IArchiveWriter
 	{
+		void Initialize(System.IO.Stream stream, System.Text.Encoding encoding);
+		void Save(object obj);
 	}
 
+	/// <summary>Reads back an object that an IArchiveWriter wrote.</summary>
 	public interface IArchiveReader
 	{
+		void Initialize(System.IO.Stream stream);
+		object Load();
 	}
 
 	public interface IUndoManager
 	{
+		bool CanUndo { get; }
+		bool CanRedo { get; }
+		/// <summary>Records an action that was already done; inside a compound action it joins that.</summary>
+		void AddAction(IUndoableAction action);
+		void BeginCompoundAction(string stDescription);
+		void EndCompoundAction();
+		void Undo();
+		void Redo();
+		void Clear();
 	}
 
 	public interface IUndoableAction
 	{
+		string Description { get; }
+		object Undo();
+		object Redo();
+		/// <summary>Takes the given later action into this one; returns false if it can't.</summary>
+		bool Merge(IUndoableAction action);
 	}
 
 	public class ObjectModifiedEventArgs : EventArgs
@@ -226,12 +254,6 @@ namespace PELTELOR.ElreVia.Core.Objects
 		}
 
 		public int ProjectHandle { get; private set; }
-	}
-
-	public interface IProject
-	{
-		int Handle { get; }
-		string Name { get; }
 	}
 
 }

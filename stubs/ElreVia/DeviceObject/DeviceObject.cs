@@ -1,14 +1,10 @@
 // Stand-in of the ElreVia IDE: PELTELOR.ElreVia.DeviceObject.
-using System;
+using PELTELOR.ElreVia.Core.Device;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
 	public interface IDeviceObject
 	{
+		IDeviceIdentification DeviceIdentification { get; }
 	}
-
-	public interface IDeviceApplication
-	{
-	}
-
 }

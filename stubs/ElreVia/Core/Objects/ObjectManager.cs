@@ -54,6 +54,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 		{
 			public int Handle { get; set; }
 			public string Name { get; set; }
+			public string Id { get { return string.Empty; } }
 			public ProjectFile File;
 			public Dictionary<Guid, Entry> Objects = new Dictionary<Guid, Entry>();
 			public List<Guid> Roots = new List<Guid>();
@@ -204,6 +205,11 @@ namespace PELTELOR.ElreVia.Core.Objects
 			if (entry.Modifying == null)
 				entry.Modifying = new MetaObject(entry, (IObject)((ICloneable)entry.Object).Clone(), true);
 			return entry.Modifying;
+		}
+
+		public void SetObject(IMetaObject metaObject, bool bCommit)
+		{
+			SetObject(metaObject, bCommit, null);
 		}
 
 		public void SetObject(IMetaObject metaObject, bool bCommit, object editor)

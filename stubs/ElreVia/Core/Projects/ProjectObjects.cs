@@ -1,5 +1,6 @@
 // Stand-in of the ElreVia IDE: the objects of a project file that are not recipe objects.
 using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 
@@ -7,6 +8,17 @@ namespace PELTELOR.ElreVia.Core.Projects
 {
 	public class DeviceObjectStandIn : GenericObject2, IDeviceObject
 	{
+		class Identification : IDeviceIdentification
+		{
+			public int Type { get { return 4096; } }
+			public string Id { get { return "SimulatedController"; } }
+			public string Version { get { return "3.5.8.0"; } }
+		}
+
+		public IDeviceIdentification DeviceIdentification
+		{
+			get { return new Identification(); }
+		}
 	}
 
 	public class ApplicationObjectStandIn : GenericObject2, IApplicationObject
