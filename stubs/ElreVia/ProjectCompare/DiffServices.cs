@@ -9,8 +9,9 @@ using PELTELOR.ElreVia.Core.Objects;
 namespace PELTELOR.ElreVia.ProjectCompare
 {
 	/// <summary>
-	/// AssignModifications first lets each list node (in the order of its first accept) insert and delete its members, then assigns
-	/// the accepted values, except to nodes inside deleted members, and empties the table.
+	/// AssignModifications first lets each list node insert and delete its members, inner lists before the lists that hold them
+	/// (so an outer list that rebuilds its members carries their result), otherwise in the order of the first accept; then it
+	/// assigns the accepted values, except to nodes inside deleted members, and empties the table.
 	/// </summary>
 	public class DiffGenericModificationsTable : IDiffGenericModificationsTable
 	{
@@ -77,8 +78,9 @@ namespace PELTELOR.ElreVia.ProjectCompare
 
 		public void AssignModifications(IObject modifiableObject)
 		{
+			HashSet<IDiffGenericNode> lists = new HashSet<IDiffGenericNode>(_lists.Select(c => (IDiffGenericNode)c.List));
 			HashSet<IDiffGenericNode> deleted = new HashSet<IDiffGenericNode>();
-			foreach (ListChanges changes in _lists)
+			foreach (ListChanges changes in _lists.OrderBy(c => c.List.ChildNodes.Sum(child => ListsIn(child, lists))).ToList())
 			{
 				foreach (IDiffGenericListMemberNode member in changes.Deletions)
 					AddSubtree(member, deleted);
@@ -92,6 +94,11 @@ namespace PELTELOR.ElreVia.ProjectCompare
 			_lists.Clear();
 			_valueNodes.Clear();
 			_values.Clear();
+		}
+
+		static int ListsIn(IDiffGenericNode node, HashSet<IDiffGenericNode> lists)
+		{
+			return (lists.Contains(node) ? 1 : 0) + node.ChildNodes.Sum(child => ListsIn(child, lists));
 		}
 
 		static void AddSubtree(IDiffGenericNode node, HashSet<IDiffGenericNode> nodes)

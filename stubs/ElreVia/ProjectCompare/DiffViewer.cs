@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
 		{
 			foreach (DiffNodePair child in pair.Children)
 			{
-				if (child.State != DiffState.Equal && child.Children.Count > 0)
+				if ((child.State == DiffState.Modified || child.State == DiffState.ContainsDifferences) && child.Children.Count > 0)
 				{
 					_expanded.Add(child);
 					ExpandDifferences(child);
@@ -145,16 +145,24 @@ namespace PELTELOR.ElreVia.ProjectCompare
 				foreach (KeyValuePair<IDiffGenericNodePair, bool> accepted in block.AcceptBlock(pair))
 				{
 					if (accepted.Value)
-						((DiffNodePair)accepted.Key).Accepted = true;
+						MarkAccepted((DiffNodePair)accepted.Key);
 				}
 			}
 			else if (((IDiffGenericContentProviderSingleAccept)_provider).AcceptSingle(pair))
-				((DiffNodePair)pair).Accepted = true;
+				MarkAccepted((DiffNodePair)pair);
 			else
 				return false;
 			_tree.UpdateStates();
 			Fill();
 			return true;
+		}
+
+		/// <summary>A one-sided pair is taken over with its whole subtree.</summary>
+		static void MarkAccepted(DiffNodePair pair)
+		{
+			pair.Accepted = true;
+			if (pair.Left == null || pair.Right == null)
+				pair.Children.ForEach(MarkAccepted);
 		}
 
 		/// <summary>Finishes the provider's accepting: with bCommit it writes the accepted changes into the left object.</summary>
