@@ -67,7 +67,11 @@ namespace PELTELOR.ElreVia.ProjectCompare
 			set
 			{
 				foreach (ListViewItem item in _list.Items)
+				{
 					item.Selected = item.Tag == value;
+					if (item.Selected)
+						item.EnsureVisible();
+				}
 			}
 		}
 
