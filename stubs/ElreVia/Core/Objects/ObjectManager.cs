@@ -95,9 +95,10 @@ namespace PELTELOR.ElreVia.Core.Objects
 			foreach (DeviceXml device in file.Devices)
 			{
 				Entry deviceEntry = Add(project, null, device.Name, new DeviceObjectStandIn());
+				Entry logicEntry = Add(project, deviceEntry, "Plc Logic", new PlcLogicObject());
 				foreach (ApplicationXml app in device.Applications)
 				{
-					Entry appEntry = Add(project, deviceEntry, app.Name, new ApplicationObjectStandIn());
+					Entry appEntry = Add(project, logicEntry, app.Name, new ApplicationObjectStandIn());
 					foreach (PouXml pou in app.GlobalVariableLists)
 						Add(project, appEntry, pou.Name, new PouObject(PouKind.GlobalVariableList, pou));
 					foreach (PouXml pou in app.Programs)

@@ -1,4 +1,5 @@
-// Stand-in of the ElreVia IDE: the objects of a project file that are not recipe objects.
+// Stand-in of the ElreVia IDE: the objects of a project file that are not recipe objects: the device, its
+// logic node, the applications and the declarations (global variable lists, programs, struct types).
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
@@ -19,6 +20,11 @@ namespace PELTELOR.ElreVia.Core.Projects
 		{
 			get { return new Identification(); }
 		}
+	}
+
+	/// <summary>The node between a device and its applications.</summary>
+	public class PlcLogicObject : GenericObject2
+	{
 	}
 
 	public class ApplicationObjectStandIn : GenericObject2, IApplicationObject
