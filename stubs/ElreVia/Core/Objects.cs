@@ -6,12 +6,39 @@ using System.Reflection;
 
 namespace PELTELOR.ElreVia.Core.Objects
 {
+	public delegate void ObjectModifiedEventHandler(object sender, ObjectModifiedEventArgs e);
+	public delegate void ProjectLoadedEventHandler(object sender, ProjectLoadedEventArgs e);
+
 	public interface IObjectManager
 	{
+		IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid);
+		IMetaObject GetObjectToModify(int nProjectHandle, Guid objectGuid);
+		void SetObject(IMetaObject metaObject, bool bCommit, object editor);
+		void SetObject(IMetaObject metaObject, bool bCommit);
+		IMetaObjectStub GetMetaObjectStub(int nProjectHandle, Guid objectGuid);
+		bool ExistsObject(int nProjectHandle, Guid objectGuid);
+		Guid[] GetAllObjects(int nProjectHandle);
+		/// <summary>The objects whose names from the top of the project end with the given path.</summary>
+		Guid[] GetAllObjects(int nProjectHandle, string[] path);
+		string GetFullName(int nProjectHandle, Guid objectGuid);
+		event ProjectLoadedEventHandler ProjectLoaded;
+		event ObjectModifiedEventHandler ObjectModified;
 	}
 
-	public interface IObjectManager8
+	public interface IObjectManager8 : IObjectManager
 	{
+		IProjectStructure GetProjectStructure(int nProjectHandle);
+	}
+
+	public interface IProjectStructure
+	{
+		IPSNode FindNode(Guid objectGuid, bool bRecursive);
+	}
+
+	/// <summary>A node of the project structure, the tree the project view shows.</summary>
+	public interface IPSNode
+	{
+		string GetName(bool bWithDecoration);
 	}
 
 	/// <summary>What the object manager knows of an object without loading it.</summary>
@@ -41,6 +68,8 @@ namespace PELTELOR.ElreVia.Core.Objects
 	public interface IObject
 	{
 		IMetaObject MetaObject { get; set; }
+		/// <summary>The text at a position of the object's content, or null if it has no text there.</summary>
+		string GetContentString(ref long nPosition, ref int nLength, bool bWord);
 	}
 
 	/// <summary>
@@ -50,6 +79,11 @@ namespace PELTELOR.ElreVia.Core.Objects
 	public class GenericObject2 : IObject, ICloneable
 	{
 		public IMetaObject MetaObject { get; set; }
+
+		public virtual string GetContentString(ref long nPosition, ref int nLength, bool bWord)
+		{
+			return null;
+		}
 
 		public virtual object Clone()
 		{
@@ -162,32 +196,64 @@ namespace PELTELOR.ElreVia.Core.Objects
 		ReplacingReferences
 	}
 
+	/// <summary>Writes an object with its [DefaultSerialization] members to a stream.</summary>
 	public interface IArchiveWriter
 	{
+		void Initialize(System.IO.Stream stream, System.Text.Encoding encoding);
+		void Save(object obj);
 	}
 
+	/// <summary>Reads back an object that an IArchiveWriter wrote.</summary>
 	public interface IArchiveReader
 	{
+		void Initialize(System.IO.Stream stream);
+		object Load();
 	}
 
 	public interface IUndoManager
 	{
+		bool CanUndo { get; }
+		bool CanRedo { get; }
+		/// <summary>Records an action that was already done; inside a compound action it joins that.</summary>
+		void AddAction(IUndoableAction action);
+		void BeginCompoundAction(string stDescription);
+		void EndCompoundAction();
+		void Undo();
+		void Redo();
+		void Clear();
 	}
 
 	public interface IUndoableAction
 	{
+		string Description { get; }
+		object Undo();
+		object Redo();
+		/// <summary>Takes the given later action into this one; returns false if it can't.</summary>
+		bool Merge(IUndoableAction action);
 	}
 
 	public class ObjectModifiedEventArgs : EventArgs
 	{
+		public ObjectModifiedEventArgs(int nProjectHandle, Guid objectGuid, object editor)
+		{
+			ProjectHandle = nProjectHandle;
+			ObjectGuid = objectGuid;
+			Editor = editor;
+		}
+
+		public int ProjectHandle { get; private set; }
+		public Guid ObjectGuid { get; private set; }
+		public object Editor { get; private set; }
 	}
 
 	public class ProjectLoadedEventArgs : EventArgs
 	{
-	}
+		public ProjectLoadedEventArgs(int nProjectHandle)
+		{
+			ProjectHandle = nProjectHandle;
+		}
 
-	public interface IProject
-	{
+		public int ProjectHandle { get; private set; }
 	}
 
 }
