@@ -7,6 +7,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 {
 	public interface ITreeTableNode
 	{
+		ITreeTableNode Parent { get; }
 		int ChildCount { get; }
 		ITreeTableNode GetChild(int nIndex);
 		int GetIndex(ITreeTableNode node);
@@ -69,6 +70,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		{
 			public readonly List<ITreeTableNode> Children = new List<ITreeTableNode>();
 
+			public ITreeTableNode Parent { get { return null; } }
 			public int ChildCount { get { return Children.Count; } }
 			public ITreeTableNode GetChild(int nIndex) { return Children[nIndex]; }
 			public int GetIndex(ITreeTableNode node) { return Children.IndexOf(node); }

@@ -40,23 +40,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 	{
 	}
 
-	/// <summary>
-	/// Packs a caret position and a selection length into one long.
-	/// </summary>
-	public static class ControlPositionHelper
-	{
-		public static long CombinePosition(int nPosition, int nLength)
-		{
-			return ((long)nPosition << 32) | (uint)nLength;
-		}
-
-		public static void SplitPosition(long lPosition, out int nPosition, out int nLength)
-		{
-			nPosition = (int)(lPosition >> 32);
-			nLength = (int)(lPosition & 0xFFFFFFFF);
-		}
-	}
-
 	public class TextBoxTreeTableViewEditor : ITreeTableViewEditor
 	{
 		public static readonly TextBoxTreeTableViewEditor TextBox = new TextBoxTreeTableViewEditor();
