@@ -54,6 +54,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 		{
 			public int Handle { get; set; }
 			public string Name { get; set; }
+			public string Id { get { return string.Empty; } }
 			public ProjectFile File;
 			public Dictionary<Guid, Entry> Objects = new Dictionary<Guid, Entry>();
 			public List<Guid> Roots = new List<Guid>();
@@ -94,9 +95,10 @@ namespace PELTELOR.ElreVia.Core.Objects
 			foreach (DeviceXml device in file.Devices)
 			{
 				Entry deviceEntry = Add(project, null, device.Name, new DeviceObjectStandIn());
+				Entry logicEntry = Add(project, deviceEntry, "Plc Logic", new PlcLogicObject());
 				foreach (ApplicationXml app in device.Applications)
 				{
-					Entry appEntry = Add(project, deviceEntry, app.Name, new ApplicationObjectStandIn());
+					Entry appEntry = Add(project, logicEntry, app.Name, new ApplicationObjectStandIn());
 					foreach (PouXml pou in app.GlobalVariableLists)
 						Add(project, appEntry, pou.Name, new PouObject(PouKind.GlobalVariableList, pou));
 					foreach (PouXml pou in app.Programs)
@@ -204,6 +206,11 @@ namespace PELTELOR.ElreVia.Core.Objects
 			if (entry.Modifying == null)
 				entry.Modifying = new MetaObject(entry, (IObject)((ICloneable)entry.Object).Clone(), true);
 			return entry.Modifying;
+		}
+
+		public void SetObject(IMetaObject metaObject, bool bCommit)
+		{
+			SetObject(metaObject, bCommit, null);
 		}
 
 		public void SetObject(IMetaObject metaObject, bool bCommit, object editor)
