@@ -241,11 +241,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 	}
 
-	/// <summary>An expression found in a source text.</summary>
-	public interface IExprement
-	{
-	}
-
 	public interface IExpressionInfo
 	{
 		IType Type { get; }
@@ -338,21 +333,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		public short Length { get; private set; }
 	}
 
-	/// <summary>A text position packs a line and a column into one number.</summary>
-	public static class PositionHelper
-	{
-		public static void SplitPosition(long nPosition, out long lLine, out short sColumn)
-		{
-			lLine = nPosition >> 16;
-			sColumn = (short)(nPosition & 0xFFFF);
-		}
-
-		public static long CombinePosition(long lLine, short sColumn)
-		{
-			return (lLine << 16) | (ushort)sColumn;
-		}
-	}
-
 	/// <summary>A position in a recipe definition: a part of a variable, or a value of a recipe.</summary>
 	public interface ISourcePositionInfo
 	{
@@ -369,7 +349,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		ICompileContext GetCompileContext(Guid gdApplication);
 		IScope GlobalSignatures(bool bReferenceContext);
 		ISignature FindSignature(Guid objectGuid, out IPreCompileContext context);
-		IExprement FindExpressionAtSourcePosition(ISourcePosition position, WhatToFind what, out IPreCompileContext context);
+		IExpression FindExpressionAtSourcePosition(ISourcePosition position, WhatToFind what, out IPreCompileContext context);
 		IConverterToIEC GetConverterToIEC(bool bPrefixes, bool bQuoteStrings, DisplayMode mode);
 		IScanner CreateScanner(string stText, bool b1, bool b2, bool b3, bool b4);
 		IParser3 CreateParser(IScanner scanner);
@@ -385,16 +365,5 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 	public interface ICompilerVersionManager6
 	{
 		bool CompilerVersionGreaterEq(int nMajor, int nMinor, int nServicePack, int nPatch);
-	}
-
-	/// <summary>Static access to the language model, for callers outside the component model.</summary>
-	public static class SystemInstances
-	{
-		static readonly ILanguageModelManager s_languageModelMgr = new LanguageModelManager();
-
-		public static ILanguageModelManager LanguageModelMgr
-		{
-			get { return s_languageModelMgr; }
-		}
 	}
 }

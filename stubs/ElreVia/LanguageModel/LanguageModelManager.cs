@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 		}
 
 		/// <summary>The stand-in keeps declarations, not source texts, so no expression is found at a text position.</summary>
-		public IExprement FindExpressionAtSourcePosition(ISourcePosition position, WhatToFind what, out IPreCompileContext context)
+		public IExpression FindExpressionAtSourcePosition(ISourcePosition position, WhatToFind what, out IPreCompileContext context)
 		{
 			AppModel model = AppModel.ForObject(position.ObjectGuid);
 			context = new PrecompileContext(model != null ? model.ApplicationGuid : Guid.Empty);
