@@ -215,7 +215,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 				T result = parse(parser);
 				return parser.AtEnd ? result : null;
 			}
-			catch (FormatException)
+			catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException)
 			{
 				return null;
 			}
