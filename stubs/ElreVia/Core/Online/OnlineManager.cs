@@ -67,14 +67,20 @@ namespace PELTELOR.ElreVia.Core.Online
 		public IExpression Expression { get; private set; }
 		public bool Forced { get { return false; } }
 
+		/// <summary>The value as an object of the expression's type, or null when it can't be read.</summary>
 		public object Value
 		{
-			get { return SimulatedController.Instance.Read(_applicationGuid, Expression.ToString()); }
+			get
+			{
+				string stLiteral = SimulatedController.Instance.Read(_applicationGuid, Expression.ToString());
+				IType type = Expression.Type.BaseType ?? Expression.Type;
+				return stLiteral == null ? null : ConverterToIEC.ToValue(stLiteral, type.Class);
+			}
 		}
 
 		public VarRefState State
 		{
-			get { return Value == null ? VarRefState.NotAccessible : VarRefState.Valid; }
+			get { return SimulatedController.Instance.Read(_applicationGuid, Expression.ToString()) == null ? VarRefState.NotAccessible : VarRefState.Valid; }
 		}
 
 		public string GetStateMessage()

@@ -29,8 +29,11 @@ namespace PELTELOR.ElreVia.Core.Online
 		/// <summary>Logs in, starting the values from the given initial values (expression to IEC literal).</summary>
 		public void Login(Guid applicationGuid, IDictionary<string, string> initialValues)
 		{
+			Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+			foreach (KeyValuePair<string, string> value in initialValues)
+				values[Normalize(value.Key)] = value.Value;
 			lock (_values)
-				_values[applicationGuid] = new Dictionary<string, string>(initialValues, StringComparer.OrdinalIgnoreCase);
+				_values[applicationGuid] = values;
 		}
 
 		public void Logout(Guid applicationGuid)
