@@ -20,6 +20,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.ProjectCompare;
 
 namespace PELTELOR.ElreVia.Host
 {
@@ -102,9 +103,12 @@ namespace PELTELOR.ElreVia.Host
 			{
 				Type objectType = ObjectManager.Instance.GetMetaObjectStub(ProjectHandle, objectGuid).ObjectType;
 				IEditorViewFactory factory = Factories.FirstOrDefault(f => f.AcceptsObjectType(objectType, new Type[0]));
-				if (factory == null)
+				if (factory != null)
+					view = factory.Create();
+				else if (typeof(PouObject).IsAssignableFrom(objectType))
+					view = new WatchListView(this, objectGuid);
+				else
 					return null;
-				view = factory.Create();
 				view.Editor.SetObject(ProjectHandle, objectGuid);
 				INotifyOnVisibilityChanged notified = view as INotifyOnVisibilityChanged;
 				if (notified != null)
@@ -211,6 +215,43 @@ namespace PELTELOR.ElreVia.Host
 			OnlineState state;
 			if (online != null && online.SelectOnlineState(null, out state))
 				online.OnlineState = state;
+		}
+
+		/// <summary>Loads a second project file for project compare and returns its handle.</summary>
+		public int LoadOtherProject(string stProjectPath)
+		{
+			return ObjectManager.Instance.LoadProject(ProjectFile.Load(stProjectPath));
+		}
+
+		/// <summary>
+		/// The objects of the open project that the other project holds too and that differ from
+		/// it: the plug-in's comparer for the object's type decides, else the generic comparer.
+		/// </summary>
+		public List<Guid> CompareWith(int nOtherProjectHandle)
+		{
+			List<Guid> differing = new List<Guid>();
+			foreach (Guid guid in ObjectManager.Instance.GetAllObjects(ProjectHandle))
+			{
+				if (!ObjectManager.Instance.ExistsObject(nOtherProjectHandle, guid))
+					continue;
+				IObject left = ObjectManager.Instance.GetObjectToRead(ProjectHandle, guid).Object;
+				IObject right = ObjectManager.Instance.GetObjectToRead(nOtherProjectHandle, guid).Object;
+				IObjectComparer comparer = Create<IObjectComparer>().FirstOrDefault(c => c.AcceptsObjectType(left.GetType(), new Type[0]));
+				bool bEqual = comparer != null
+					? comparer.CheckEquality(left, right, false, false, true)
+					: new GenericObjectComparer().CheckEqualityGeneric(left, right, false, false, true);
+				if (!bEqual)
+					differing.Add(guid);
+			}
+			return differing;
+		}
+
+		/// <summary>The diff view of an object in the open project (left) and the other project (right), or null if no factory takes it.</summary>
+		public IEmbeddedDiffViewer CreateDiffViewer(Guid objectGuid, int nOtherProjectHandle)
+		{
+			Type objectType = ObjectManager.Instance.GetMetaObjectStub(ProjectHandle, objectGuid).ObjectType;
+			IEmbeddedDiffViewerFactory factory = Create<IEmbeddedDiffViewerFactory>().FirstOrDefault(f => f.AcceptsObjectType(objectType, new Type[0]));
+			return factory == null ? null : factory.Create(ProjectHandle, objectGuid, nOtherProjectHandle, objectGuid, false, false, true, "Open project", "Other project");
 		}
 
 		/// <summary>Splits a script line into words; double quotes group words, "" is an empty word.</summary>

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
@@ -150,8 +151,9 @@ namespace PELTELOR.ElreVia.Host
 
 			foreach (IGrouping<Guid, ICommand> category in Session.Commands.GroupBy(c => c.Category))
 			{
-				ICommandCategory categoryObject = Session.Components.Where(t => typeof(ICommandCategory).IsAssignableFrom(t))
-					.Select(t => (ICommandCategory)Activator.CreateInstance(t)).FirstOrDefault(c => c.GetType().GUID != Guid.Empty);
+				Type categoryType = Session.Components.FirstOrDefault(t => typeof(ICommandCategory).IsAssignableFrom(t)
+					&& ((TypeGuidAttribute)t.GetCustomAttributes(typeof(TypeGuidAttribute), false)[0]).Guid == category.Key);
+				ICommandCategory categoryObject = categoryType == null ? null : (ICommandCategory)Activator.CreateInstance(categoryType);
 				ToolStripMenuItem menu = new ToolStripMenuItem(categoryObject != null ? categoryObject.Text : "Commands");
 				menu.DropDownItems.Add(new ToolStripSeparator());
 				menu.DropDownOpening += (s, e) => FillCommands(menu.DropDownItems, category, false);
@@ -217,8 +219,37 @@ namespace PELTELOR.ElreVia.Host
 				_tabs.TabPages.Remove(page);
 		}
 
+		/// <summary>Compares the open project with another project file: a list of the objects that differ, and the diff view of the one picked.</summary>
 		void Compare()
 		{
+			string stPath;
+			using (OpenFileDialog dialog = new OpenFileDialog { Title = "Compare with project", Filter = "Project files (*.xml)|*.xml|All files|*.*" })
+			{
+				if (dialog.ShowDialog(this) != DialogResult.OK)
+					return;
+				stPath = dialog.FileName;
+			}
+			int nOther = Session.LoadOtherProject(stPath);
+			Form form = new Form { Text = "Compare with " + stPath, Size = new Size(1100, 650) };
+			ListBox objects = new ListBox { Dock = DockStyle.Left, Width = 220 };
+			Panel viewerPanel = new Panel { Dock = DockStyle.Fill };
+			foreach (Guid guid in Session.CompareWith(nOther))
+				objects.Items.Add(new KeyValuePair<string, Guid>(ObjectManager.Instance.GetFullName(Session.ProjectHandle, guid), guid));
+			objects.DisplayMember = "Key";
+			objects.SelectedIndexChanged += (s, e) => Guard(() =>
+			{
+				viewerPanel.Controls.Clear();
+				ProjectCompare.IEmbeddedDiffViewer viewer = Session.CreateDiffViewer(((KeyValuePair<string, Guid>)objects.SelectedItem).Value, nOther);
+				if (viewer != null)
+				{
+					viewer.Control.Dock = DockStyle.Fill;
+					viewerPanel.Controls.Add(viewer.Control);
+				}
+			});
+			form.Controls.Add(viewerPanel);
+			form.Controls.Add(objects);
+			form.FormClosed += (s, e) => ObjectManager.Instance.CloseProject(nOther);
+			form.Show(this);
 		}
 	}
 }
