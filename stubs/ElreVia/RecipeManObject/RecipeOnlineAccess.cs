@@ -1,0 +1,203 @@
+// Stand-in of the ElreVia IDE: reading and writing recipes on the simulated controller.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using PELTELOR.ElreVia.Core.Online;
+
+namespace PELTELOR.ElreVia.RecipeManObject
+{
+	/// <summary>
+	/// Reads and writes the variables of a definition on the simulated controller, for the application the
+	/// definition belongs to. A read or write touches no value unless every variable can be read or written.
+	/// </summary>
+	class RecipeOnlineAccess : IRecipeDefinitionOnlineAccess
+	{
+		readonly RecipeObjectAccess _access;
+		readonly Guid _applicationGuid;
+		readonly List<RecipeOnlineVariable> _onlineVariables = new List<RecipeOnlineVariable>();
+
+		public RecipeOnlineAccess(RecipeDefinitionObject definition)
+		{
+			_access = new RecipeObjectAccess(definition);
+			_applicationGuid = _access.ApplicationGuid;
+		}
+
+		public IRecipeOnlineVariable GetOnlineVariable(int nVariableId)
+		{
+			IRecipeVariable3 variable = _access.Read(null).VariableList.GetVariableById(nVariableId);
+			if (variable == null)
+				return null;
+			RecipeOnlineVariable onlineVariable = new RecipeOnlineVariable(_applicationGuid, variable.VariableName);
+			_onlineVariables.Add(onlineVariable);
+			return onlineVariable;
+		}
+
+		public void ReadToRecipe(string stRecipe, int nTimeoutMs, IRecipeDefinitionEditor optEditor)
+		{
+			RecipeDefinitionObject definition = _access.Read(optEditor);
+			Recipe recipe = _access.FindRecipe(definition, stRecipe);
+			CheckLoggedIn();
+			Dictionary<int, string> values = new Dictionary<int, string>();
+			List<string> unreadable = new List<string>();
+			foreach (RecipeVariable variable in definition.VariableList)
+			{
+				string stValue = SimulatedController.Instance.Read(_applicationGuid, variable.VariableName);
+				if (stValue == null)
+					unreadable.Add(variable.VariableName);
+				else
+					values[variable.Id] = stValue;
+			}
+			if (unreadable.Count > 0)
+				throw new InvalidOperationException(string.Format("The controller does not know these variables of the recipe definition: {0}.", string.Join(", ", unreadable)));
+			if (optEditor != null)
+			{
+				optEditor.AssignRecipeValues(recipe.Id, values);
+				return;
+			}
+			_access.Modify(modified =>
+			{
+				Recipe target = _access.FindRecipe(modified, stRecipe);
+				foreach (KeyValuePair<int, string> pair in values)
+					target.Values[modified.VariableList.GetIndexById(pair.Key)].Value = pair.Value;
+			});
+		}
+
+		/// <summary>
+		/// Writes every non-empty value of the recipe, limited to the variable's min and max when the write
+		/// type says so. With auto-save, the controller then keeps the recipe as a file of its file system.
+		/// </summary>
+		public void WriteRecipe(string stRecipe, int nTimeoutMs, bool bShowError)
+		{
+			RecipeDefinitionObject definition = _access.Read(null);
+			Recipe recipe = _access.FindRecipe(definition, stRecipe);
+			IRecipeManagerStorageSettings settings = _access.StorageSettings;
+			IRecipeManagerStorageSettings4 settings4 = settings as IRecipeManagerStorageSettings4;
+			bool bLimit = settings4 == null || settings4.WriteType == RecipeManagerWriteType.LimitVariables;
+			CheckLoggedIn();
+			List<string> unknown = new List<string>();
+			foreach (RecipeVariable variable in definition.VariableList)
+			{
+				if (SimulatedController.Instance.Read(_applicationGuid, variable.VariableName) == null)
+					unknown.Add(variable.VariableName);
+			}
+			if (unknown.Count > 0)
+				throw new InvalidOperationException(string.Format("The controller does not know these variables of the recipe definition: {0}.", string.Join(", ", unknown)));
+			for (int i = 0; i < definition.VariableList.Count; i++)
+			{
+				RecipeVariable variable = (RecipeVariable)definition.VariableList[i];
+				string stValue = recipe.Values[i].Value;
+				if (stValue.Length == 0)
+					continue;
+				if (bLimit && variable.Boundaries != null)
+					stValue = Limit(stValue, variable.Boundaries);
+				SimulatedController.Instance.Write(_applicationGuid, variable.VariableName, stValue);
+			}
+
+			IRecipeManObject3 manager = _access.Manager as IRecipeManObject3;
+			IRecipeManagerStorageSettings2 settings2 = settings as IRecipeManagerStorageSettings2;
+			if (manager != null && manager.RecipesInPlc && settings2 != null && settings2.AutoSaveRecipes && settings.StorageType != RecipeManagerStorageType.DoNotUseRecipes)
+			{
+				string stFolder = Path.Combine(SimulatedController.Instance.DeviceFolder, DeviceRelativeFolder(settings.FilePath));
+				string stFile = Path.Combine(stFolder, RecipeFileAccess.DefaultFileName(stRecipe, _access.DefinitionName, settings));
+				RecipeFileAccess.Save(definition, recipe, stFile, settings, nTimeoutMs);
+			}
+		}
+
+		public void Dispose()
+		{
+			foreach (RecipeOnlineVariable onlineVariable in _onlineVariables)
+				onlineVariable.SuspendMonitoring();
+			_onlineVariables.Clear();
+		}
+
+		void CheckLoggedIn()
+		{
+			if (_applicationGuid == Guid.Empty)
+				throw new InvalidOperationException(string.Format("The recipe definition '{0}' belongs to no application.", _access.DefinitionName));
+			if (!SimulatedController.Instance.IsLoggedIn(_applicationGuid))
+				throw new InvalidOperationException("The application of the recipe definition is not logged in.");
+		}
+
+		/// <summary>A file path of the settings as a folder below the device's root: "./recipes" or "/recipes" gives "recipes".</summary>
+		static string DeviceRelativeFolder(string stFilePath)
+		{
+			string stPath = stFilePath ?? string.Empty;
+			int nColon = stPath.IndexOf(':');
+			if (nColon >= 0)
+				stPath = stPath.Substring(nColon + 1);
+			return stPath.TrimStart('.', '/', '\\');
+		}
+
+		/// <summary>A numeric value below min or above max becomes that limit; other values stay as they are.</summary>
+		static string Limit(string stValue, IRecipeVariableBoundaries boundaries)
+		{
+			decimal value, limit;
+			if (!TryParseNumber(stValue, out value))
+				return stValue;
+			if (TryParseNumber(boundaries.LowerBound, out limit) && value < limit)
+				return boundaries.LowerBound;
+			if (TryParseNumber(boundaries.UpperBound, out limit) && value > limit)
+				return boundaries.UpperBound;
+			return stValue;
+		}
+
+		/// <summary>Parses a numeric IEC literal: an optional type prefix (INT#), an optional base (16#FF), underscores.</summary>
+		internal static bool TryParseNumber(string stLiteral, out decimal value)
+		{
+			value = 0;
+			if (string.IsNullOrEmpty(stLiteral))
+				return false;
+			string stText = stLiteral.Trim().Replace("_", string.Empty);
+			int nHash = stText.IndexOf('#');
+			if (nHash > 0 && !char.IsDigit(stText[0]))
+				stText = stText.Substring(nHash + 1);
+			nHash = stText.IndexOf('#');
+			if (nHash > 0)
+			{
+				int nBase;
+				if (!int.TryParse(stText.Substring(0, nHash), out nBase) || (nBase != 2 && nBase != 8 && nBase != 16))
+					return false;
+				try
+				{
+					value = Convert.ToUInt64(stText.Substring(nHash + 1), nBase);
+					return true;
+				}
+				catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException)
+				{
+					return false;
+				}
+			}
+			return decimal.TryParse(stText, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+		}
+	}
+
+	/// <summary>A variable of a definition as the editor monitors it while online.</summary>
+	class RecipeOnlineVariable : IRecipeOnlineVariable
+	{
+		readonly Guid _applicationGuid;
+		readonly string _stExpression;
+		bool _bMonitoring = true;
+
+		public RecipeOnlineVariable(Guid applicationGuid, string stExpression)
+		{
+			_applicationGuid = applicationGuid;
+			_stExpression = stExpression;
+		}
+
+		public IOnlineVarRef OnlineVarRef
+		{
+			get { return null; }
+		}
+
+		public void SuspendMonitoring()
+		{
+			_bMonitoring = false;
+		}
+
+		public void ResumeMonitoring()
+		{
+			_bMonitoring = true;
+		}
+	}
+}
