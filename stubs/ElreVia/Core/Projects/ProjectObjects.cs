@@ -1,11 +1,29 @@
-// Stand-in of the ElreVia IDE: the objects of a project file that are not recipe objects.
+// Stand-in of the ElreVia IDE: the objects of a project file that are not recipe objects: the device, its
+// logic node, the applications and the declarations (global variable lists, programs, struct types).
 using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.Core.Projects
 {
 	public class DeviceObjectStandIn : GenericObject2, IDeviceObject
+	{
+		class Identification : IDeviceIdentification
+		{
+			public int Type { get { return 4096; } }
+			public string Id { get { return "SimulatedController"; } }
+			public string Version { get { return "3.5.8.0"; } }
+		}
+
+		public IDeviceIdentification DeviceIdentification
+		{
+			get { return new Identification(); }
+		}
+	}
+
+	/// <summary>The node between a device and its applications.</summary>
+	public class PlcLogicObject : GenericObject2
 	{
 	}
 
