@@ -20,6 +20,12 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			_definition = definition;
 		}
 
+		/// <summary>The definition the access was created for, as it was then.</summary>
+		public RecipeDefinitionObject Created
+		{
+			get { return _definition; }
+		}
+
 		IMetaObject Meta
 		{
 			get

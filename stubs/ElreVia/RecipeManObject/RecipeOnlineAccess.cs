@@ -2,7 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.RecipeManObject
@@ -25,10 +26,17 @@ namespace PELTELOR.ElreVia.RecipeManObject
 
 		public IRecipeOnlineVariable GetOnlineVariable(int nVariableId)
 		{
-			IRecipeVariable3 variable = _access.Read(null).VariableList.GetVariableById(nVariableId);
+			RecipeDefinitionObject definition = _access.Read(null);
+			IRecipeVariable3 variable = definition.VariableList.GetVariableById(nVariableId);
+			if (variable == null)
+			{
+				definition = _access.Created;
+				variable = definition.VariableList.GetVariableById(nVariableId);
+			}
 			if (variable == null)
 				return null;
-			RecipeOnlineVariable onlineVariable = new RecipeOnlineVariable(_applicationGuid, variable.VariableName);
+			RecipeExpression expression = new RecipeExpression(variable.VariableName, RecipeTypes.ResolveType(definition, variable.VariableName));
+			RecipeOnlineVariable onlineVariable = new RecipeOnlineVariable(_applicationGuid, expression);
 			_onlineVariables.Add(onlineVariable);
 			return onlineVariable;
 		}
@@ -66,8 +74,22 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		/// <summary>
 		/// Writes every non-empty value of the recipe, limited to the variable's min and max when the write
 		/// type says so. With auto-save, the controller then keeps the recipe as a file of its file system.
+		/// With bShowError a failure is shown here and ends the command quietly; else it is thrown.
 		/// </summary>
 		public void WriteRecipe(string stRecipe, int nTimeoutMs, bool bShowError)
+		{
+			try
+			{
+				Write(stRecipe, nTimeoutMs);
+			}
+			catch (Exception e) when (bShowError && !(e is RecipeOperationCanceledException))
+			{
+				MessageService.Instance.Error(e.Message);
+				throw new RecipeOperationCanceledException(e.Message);
+			}
+		}
+
+		void Write(string stRecipe, int nTimeoutMs)
 		{
 			RecipeDefinitionObject definition = _access.Read(null);
 			Recipe recipe = _access.FindRecipe(definition, stRecipe);
@@ -98,16 +120,15 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			IRecipeManagerStorageSettings2 settings2 = settings as IRecipeManagerStorageSettings2;
 			if (manager != null && manager.RecipesInPlc && settings2 != null && settings2.AutoSaveRecipes && settings.StorageType != RecipeManagerStorageType.DoNotUseRecipes)
 			{
-				string stFolder = Path.Combine(SimulatedController.Instance.DeviceFolder, DeviceRelativeFolder(settings.FilePath));
-				string stFile = Path.Combine(stFolder, RecipeFileAccess.DefaultFileName(stRecipe, _access.DefinitionName, settings));
-				RecipeFileAccess.Save(definition, recipe, stFile, settings, nTimeoutMs);
+				string stFile = DeviceFolder(settings.FilePath) + "/" + RecipeFileAccess.DefaultFileName(stRecipe, _access.DefinitionName, settings);
+				RecipeFileAccess.Save(definition, recipe, OnlineDevice.LocalPath(stFile), settings, nTimeoutMs);
 			}
 		}
 
 		public void Dispose()
 		{
 			foreach (RecipeOnlineVariable onlineVariable in _onlineVariables)
-				onlineVariable.SuspendMonitoring();
+				onlineVariable.Detach();
 			_onlineVariables.Clear();
 		}
 
@@ -119,14 +140,16 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				throw new InvalidOperationException("The application of the recipe definition is not logged in.");
 		}
 
-		/// <summary>A file path of the settings as a folder below the device's root: "./recipes" or "/recipes" gives "recipes".</summary>
-		static string DeviceRelativeFolder(string stFilePath)
+		/// <summary>
+		/// The device folder of the recipe files, where the upload from the device looks for them: "./recipes" is
+		/// "/recipes", a path with a drive or a leading slash is itself, any other the device's root.
+		/// </summary>
+		static string DeviceFolder(string stFilePath)
 		{
 			string stPath = stFilePath ?? string.Empty;
-			int nColon = stPath.IndexOf(':');
-			if (nColon >= 0)
-				stPath = stPath.Substring(nColon + 1);
-			return stPath.TrimStart('.', '/', '\\');
+			if (stPath.StartsWith("."))
+				return stPath.Substring(1);
+			return stPath.Contains(":") || stPath.StartsWith("/") ? stPath : string.Empty;
 		}
 
 		/// <summary>A numeric value below min or above max becomes that limit; other values stay as they are.</summary>
@@ -172,22 +195,27 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		}
 	}
 
-	/// <summary>A variable of a definition as the editor monitors it while online.</summary>
-	class RecipeOnlineVariable : IRecipeOnlineVariable
+	/// <summary>
+	/// A variable of a definition as the editor monitors it while online: its own monitored reference to the
+	/// expression on the controller. While suspended it is not accessible and reports no changes.
+	/// </summary>
+	class RecipeOnlineVariable : IRecipeOnlineVariable, IOnlineVarRef
 	{
 		readonly Guid _applicationGuid;
-		readonly string _stExpression;
+		readonly RecipeExpression _expression;
 		bool _bMonitoring = true;
+		OnlineVarRefEventHandler _changed;
 
-		public RecipeOnlineVariable(Guid applicationGuid, string stExpression)
+		public RecipeOnlineVariable(Guid applicationGuid, RecipeExpression expression)
 		{
 			_applicationGuid = applicationGuid;
-			_stExpression = stExpression;
+			_expression = expression;
 		}
 
+		/// <summary>Null when the expression does not resolve in the application.</summary>
 		public IOnlineVarRef OnlineVarRef
 		{
-			get { return null; }
+			get { return _expression.Type != null ? this : null; }
 		}
 
 		public void SuspendMonitoring()
@@ -198,6 +226,97 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		public void ResumeMonitoring()
 		{
 			_bMonitoring = true;
+		}
+
+		public IExpression Expression
+		{
+			get { return _expression; }
+		}
+
+		public object Value
+		{
+			get { return _bMonitoring ? SimulatedController.Instance.Read(_applicationGuid, _expression.ToString()) : null; }
+		}
+
+		public VarRefState State
+		{
+			get { return Value != null ? VarRefState.Valid : VarRefState.NotAccessible; }
+		}
+
+		public bool Forced
+		{
+			get { return false; }
+		}
+
+		public string GetStateMessage()
+		{
+			if (State == VarRefState.Valid)
+				return string.Empty;
+			return _bMonitoring ? "The controller does not know " + _expression : "Not monitored";
+		}
+
+		/// <summary>Listens to the controller only while someone listens here.</summary>
+		public event OnlineVarRefEventHandler Changed
+		{
+			add
+			{
+				if (_changed == null)
+					SimulatedController.Instance.ValueChanged += OnValueChanged;
+				_changed += value;
+			}
+			remove
+			{
+				_changed -= value;
+				if (_changed == null)
+					SimulatedController.Instance.ValueChanged -= OnValueChanged;
+			}
+		}
+
+		/// <summary>Stops listening to the controller.</summary>
+		public void Detach()
+		{
+			if (_changed != null)
+				SimulatedController.Instance.ValueChanged -= OnValueChanged;
+			_changed = null;
+		}
+
+		void OnValueChanged(object sender, ControllerValueChangedEventArgs e)
+		{
+			OnlineVarRefEventHandler changed = _changed;
+			if (_bMonitoring && changed != null && e.ApplicationGuid == _applicationGuid
+				&& string.Equals(e.Expression.Replace(" ", string.Empty), _expression.ToString().Replace(" ", string.Empty), StringComparison.OrdinalIgnoreCase))
+			{
+				changed(this);
+			}
+		}
+	}
+
+	/// <summary>The expression of a recipe variable with the type the language model gives it.</summary>
+	class RecipeExpression : IExpression
+	{
+		readonly string _stText;
+
+		public RecipeExpression(string stText, IType type)
+		{
+			_stText = stText;
+			Type = type;
+		}
+
+		public IType Type { get; private set; }
+
+		public bool IsLiteral
+		{
+			get { return false; }
+		}
+
+		public ILiteralValue Literal(IScope scope)
+		{
+			return null;
+		}
+
+		public override string ToString()
+		{
+			return _stText;
 		}
 	}
 }
