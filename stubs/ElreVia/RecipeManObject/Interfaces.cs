@@ -118,17 +118,6 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		ISourcePositionInfo GetPositionInfo(long nPosition);
 	}
 
-	/// <summary>Which detail of a recipe variable a source position points at.</summary>
-	public enum VariablePositionInfo
-	{
-		VariableName,
-		DataType,
-		COMMENT,
-		MIN_VALUE,
-		MAX_VALUE,
-		DeclarationVariableName
-	}
-
 	/// <summary>
 	/// The variables of a definition. Every recipe of the definition holds one value per variable, in the
 	/// same order, so adding or removing a variable adds or removes that value in each recipe.

@@ -196,26 +196,32 @@ namespace PELTELOR.ElreVia.RecipeManObject
 	}
 
 	/// <summary>
-	/// A variable of a definition as the editor monitors it while online: its own monitored reference to the
-	/// expression on the controller. While suspended it is not accessible and reports no changes.
+	/// A variable of a definition as the editor monitors it while online: the online manager's monitored
+	/// reference to its expression, which while monitoring is suspended is not accessible and reports no change.
 	/// </summary>
 	class RecipeOnlineVariable : IRecipeOnlineVariable, IOnlineVarRef
 	{
-		readonly Guid _applicationGuid;
-		readonly RecipeExpression _expression;
+		readonly OnlineVarRef _varRef;
 		bool _bMonitoring = true;
-		OnlineVarRefEventHandler _changed;
 
+		/// <summary>An expression without a type (it does not resolve) gives no reference.</summary>
 		public RecipeOnlineVariable(Guid applicationGuid, RecipeExpression expression)
 		{
-			_applicationGuid = applicationGuid;
-			_expression = expression;
+			if (expression.Type == null)
+				return;
+			_varRef = new OnlineVarRef(applicationGuid, expression);
+			_varRef.Changed += varRef =>
+			{
+				if (_bMonitoring)
+					Changed?.Invoke(this);
+			};
 		}
 
-		/// <summary>Null when the expression does not resolve in the application.</summary>
+		public event OnlineVarRefEventHandler Changed;
+
 		public IOnlineVarRef OnlineVarRef
 		{
-			get { return _expression.Type != null ? this : null; }
+			get { return _varRef != null ? this : null; }
 		}
 
 		public void SuspendMonitoring()
@@ -230,64 +236,34 @@ namespace PELTELOR.ElreVia.RecipeManObject
 
 		public IExpression Expression
 		{
-			get { return _expression; }
+			get { return _varRef.Expression; }
 		}
 
 		public object Value
 		{
-			get { return _bMonitoring ? SimulatedController.Instance.Read(_applicationGuid, _expression.ToString()) : null; }
+			get { return _bMonitoring ? _varRef.Value : null; }
 		}
 
 		public VarRefState State
 		{
-			get { return Value != null ? VarRefState.Valid : VarRefState.NotAccessible; }
+			get { return _bMonitoring ? _varRef.State : VarRefState.NotAccessible; }
 		}
 
 		public bool Forced
 		{
-			get { return false; }
+			get { return _varRef.Forced; }
 		}
 
 		public string GetStateMessage()
 		{
-			if (State == VarRefState.Valid)
-				return string.Empty;
-			return _bMonitoring ? "The controller does not know " + _expression : "Not monitored";
-		}
-
-		/// <summary>Listens to the controller only while someone listens here.</summary>
-		public event OnlineVarRefEventHandler Changed
-		{
-			add
-			{
-				if (_changed == null)
-					SimulatedController.Instance.ValueChanged += OnValueChanged;
-				_changed += value;
-			}
-			remove
-			{
-				_changed -= value;
-				if (_changed == null)
-					SimulatedController.Instance.ValueChanged -= OnValueChanged;
-			}
+			return _bMonitoring ? _varRef.GetStateMessage() : "Not monitored";
 		}
 
 		/// <summary>Stops listening to the controller.</summary>
 		public void Detach()
 		{
-			if (_changed != null)
-				SimulatedController.Instance.ValueChanged -= OnValueChanged;
-			_changed = null;
-		}
-
-		void OnValueChanged(object sender, ControllerValueChangedEventArgs e)
-		{
-			OnlineVarRefEventHandler changed = _changed;
-			if (_bMonitoring && changed != null && e.ApplicationGuid == _applicationGuid
-				&& string.Equals(e.Expression.Replace(" ", string.Empty), _expression.ToString().Replace(" ", string.Empty), StringComparison.OrdinalIgnoreCase))
-			{
-				changed(this);
-			}
+			if (_varRef != null)
+				_varRef.Dispose();
 		}
 	}
 
