@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		void Remove(IRecipeVariable variable);
 	}
 
-	/// <summary>Variables by their id, unique within the definition.</summary>
+	/// <summary>Variables by their id, positive and unique within the definition.</summary>
 	public interface IRecipeVariableList2 : IRecipeVariableList
 	{
 		IRecipeVariable3 GetVariableById(int nId);
@@ -206,7 +206,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		void Remove(IRecipe recipe);
 	}
 
-	/// <summary>Recipes by their id, unique within the definition.</summary>
+	/// <summary>Recipes by their id, positive and unique within the definition.</summary>
 	public interface IRecipeList2 : IRecipeList
 	{
 		IRecipe2 GetRecipeById(int nId);

@@ -148,7 +148,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		List<RecipeVariable> _items = new List<RecipeVariable>();
 
 		[DefaultSerialization("NextId")]
-		int _nNextId;
+		int _nNextId = 1;
 
 		Dictionary<int, int> _indexById;
 		RecipeDefinitionObject _owner;
@@ -257,19 +257,22 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				_indexById[_items[i].Id] = i;
 		}
 
-		/// <summary>Gives the variables the ids 0, 1, 2, ... in list order.</summary>
+		/// <summary>Gives the variables the ids 1, 2, 3, ... in list order.</summary>
 		internal void RenumberIds()
 		{
 			for (int i = 0; i < _items.Count; i++)
-				_items[i].Id = i;
-			_nNextId = _items.Count;
+				_items[i].Id = i + 1;
+			_nNextId = _items.Count + 1;
 			_indexById = null;
 		}
 
-		/// <summary>Inserts the variable itself; an id that is negative or taken is replaced by a new one.</summary>
+		/// <summary>
+		/// Inserts the variable itself; an id that is not positive or is taken is replaced by a new one (the
+		/// editor's empty row has the id 0).
+		/// </summary>
 		RecipeVariable Insert(RecipeVariable variable, int nIndex)
 		{
-			if (variable.Id < 0 || GetIndexById(variable.Id) >= 0)
+			if (variable.Id <= 0 || GetIndexById(variable.Id) >= 0)
 				variable.Id = _nNextId;
 			_nNextId = Math.Max(_nNextId, variable.Id + 1);
 			if (nIndex < 0 || nIndex > _items.Count)
@@ -442,7 +445,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		List<Recipe> _items = new List<Recipe>();
 
 		[DefaultSerialization("NextId")]
-		int _nNextId;
+		int _nNextId = 1;
 
 		RecipeDefinitionObject _owner;
 
@@ -503,10 +506,10 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			_nNextId = Math.Max(_nNextId, nId + 1);
 		}
 
-		/// <summary>Inserts the recipe itself, with as many values as there are variables; a negative or taken id is replaced.</summary>
+		/// <summary>Inserts the recipe itself, with as many values as there are variables; an id that is not positive or is taken is replaced.</summary>
 		Recipe Insert(Recipe recipe, int nIndex)
 		{
-			if (recipe.Id < 0 || GetRecipeById(recipe.Id) != null)
+			if (recipe.Id <= 0 || GetRecipeById(recipe.Id) != null)
 				recipe.Id = _nNextId;
 			_nNextId = Math.Max(_nNextId, recipe.Id + 1);
 			if (Owner != null)

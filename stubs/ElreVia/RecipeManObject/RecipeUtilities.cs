@@ -115,7 +115,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 
 	/// <summary>
 	/// Reports, as warnings in the message storage, the variables of a definition whose expression does not
-	/// resolve in its application; each check replaces the warnings of the last check of that definition.
+	/// resolve in its application; a warning the storage already holds is not added again.
 	/// </summary>
 	[TypeGuid("{5C3E0C2B-5A0F-4B57-9E54-2F1F3A6A9D41}")]
 	public class RecipeDefinitionChecker : IRecipeDefinitionChecker
@@ -129,11 +129,6 @@ namespace PELTELOR.ElreVia.RecipeManObject
 
 			MessageStorage storage = MessageStorage.Instance;
 			RecipeCheckCategory category = new RecipeCheckCategory();
-			List<IMessage> others = storage.Messages.Where(m => m.Key is RecipeCheckCategory && m.Value.ObjectGuid != meta.ObjectGuid).Select(m => m.Value).ToList();
-			storage.ClearMessages(category);
-			foreach (IMessage message in others)
-				storage.AddMessage(category, message);
-
 			ISourcePositionHelper positions = definition.SourcePositionHelper;
 			foreach (RecipeVariable variable in definition.VariableList)
 			{
@@ -143,6 +138,8 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				info.Variable = variable;
 				info.VariableDetails = VariablePositionInfo.DataType;
 				string stText = string.Format("Recipe definition '{0}': the type of the variable '{1}' cannot be resolved.", meta.Name, variable.VariableName);
+				if (storage.Messages.Any(m => m.Key is RecipeCheckCategory && m.Value.ObjectGuid == meta.ObjectGuid && m.Value.Text == stText))
+					continue;
 				storage.AddMessage(category, new MessageStorageMessage(meta.ProjectHandle, meta.ObjectGuid, stText, (int)Severity.Warning, 0, positions.GetSourcePosition(info), (short)variable.TypeAsString.Length));
 			}
 		}
