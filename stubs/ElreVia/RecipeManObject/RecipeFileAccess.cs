@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				foreach (KeyValuePair<int, IRecipeLoadedEntry> pair in loaded)
 				{
 					RecipeVariable variable = (RecipeVariable)modified.VariableList.GetVariableById(pair.Key);
-					LoadedEntry entry = (LoadedEntry)pair.Value;
+					IRecipeLoadedEntry entry = pair.Value;
 					target.Values[modified.VariableList.IndexOf(variable)].Value = entry.Value;
 					if (Array.IndexOf(columns, COLUMN_NAME) >= 0)
 						variable.Name = entry.Name;

@@ -9,7 +9,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 	/// The definition an access was created for. Each operation reads the definition anew: from the editor
 	/// when one is given, else from the object manager (the definition may have been replaced since), and
 	/// changes the object manager's object through GetObjectToModify and SetObject. A definition that is
-	/// not in a project, or is itself an object to modify, is read and changed directly.
+	/// not in a project is read and changed directly.
 	/// </summary>
 	class RecipeObjectAccess
 	{
@@ -31,7 +31,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			get
 			{
 				IMetaObject meta = _definition.MetaObject;
-				return meta != null && !meta.IsToModify && ObjectManager.Instance.ExistsObject(meta.ProjectHandle, meta.ObjectGuid) ? meta : null;
+				return meta != null && ObjectManager.Instance.ExistsObject(meta.ProjectHandle, meta.ObjectGuid) ? meta : null;
 			}
 		}
 

@@ -45,19 +45,10 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		{
 			RecipeDefinitionObject definition = _access.Read(optEditor);
 			Recipe recipe = _access.FindRecipe(definition, stRecipe);
-			CheckLoggedIn();
+			CheckAccessible(definition);
 			Dictionary<int, string> values = new Dictionary<int, string>();
-			List<string> unreadable = new List<string>();
 			foreach (RecipeVariable variable in definition.VariableList)
-			{
-				string stValue = SimulatedController.Instance.Read(_applicationGuid, variable.VariableName);
-				if (stValue == null)
-					unreadable.Add(variable.VariableName);
-				else
-					values[variable.Id] = stValue;
-			}
-			if (unreadable.Count > 0)
-				throw new InvalidOperationException(string.Format("The controller does not know these variables of the recipe definition: {0}.", string.Join(", ", unreadable)));
+				values[variable.Id] = SimulatedController.Instance.Read(_applicationGuid, variable.VariableName);
 			if (optEditor != null)
 			{
 				optEditor.AssignRecipeValues(recipe.Id, values);
@@ -96,15 +87,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			IRecipeManagerStorageSettings settings = _access.StorageSettings;
 			IRecipeManagerStorageSettings4 settings4 = settings as IRecipeManagerStorageSettings4;
 			bool bLimit = settings4 == null || settings4.WriteType == RecipeManagerWriteType.LimitVariables;
-			CheckLoggedIn();
-			List<string> unknown = new List<string>();
-			foreach (RecipeVariable variable in definition.VariableList)
-			{
-				if (SimulatedController.Instance.Read(_applicationGuid, variable.VariableName) == null)
-					unknown.Add(variable.VariableName);
-			}
-			if (unknown.Count > 0)
-				throw new InvalidOperationException(string.Format("The controller does not know these variables of the recipe definition: {0}.", string.Join(", ", unknown)));
+			CheckAccessible(definition);
 			for (int i = 0; i < definition.VariableList.Count; i++)
 			{
 				RecipeVariable variable = (RecipeVariable)definition.VariableList[i];
@@ -132,12 +115,21 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			_onlineVariables.Clear();
 		}
 
-		void CheckLoggedIn()
+		/// <summary>Throws unless the application is logged in and the controller knows every variable.</summary>
+		void CheckAccessible(RecipeDefinitionObject definition)
 		{
 			if (_applicationGuid == Guid.Empty)
 				throw new InvalidOperationException(string.Format("The recipe definition '{0}' belongs to no application.", _access.DefinitionName));
 			if (!SimulatedController.Instance.IsLoggedIn(_applicationGuid))
 				throw new InvalidOperationException("The application of the recipe definition is not logged in.");
+			List<string> unknown = new List<string>();
+			foreach (RecipeVariable variable in definition.VariableList)
+			{
+				if (SimulatedController.Instance.Read(_applicationGuid, variable.VariableName) == null)
+					unknown.Add(variable.VariableName);
+			}
+			if (unknown.Count > 0)
+				throw new InvalidOperationException(string.Format("The controller does not know these variables of the recipe definition: {0}.", string.Join(", ", unknown)));
 		}
 
 		/// <summary>
