@@ -157,7 +157,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 bool exists;
 
                 // actually create new variable resp. check if we need to create a new
-                if (info.UpdateInfo.UpdateFlag != UpdateStructuredVariablesFlags.None)
+                if (info.UpdateInfo.UpdateFlag != UpdateStructuredVariablesFlag.None)
                 {
                     exists = false;
                     newVar = CreateNewVariable(recipeDefinition, info.UpdateInfo);

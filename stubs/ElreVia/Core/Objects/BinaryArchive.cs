@@ -21,9 +21,12 @@ namespace PELTELOR.ElreVia.Core.Objects
 	{
 		BinaryWriter _writer;
 
+		/// <summary>The archive starts with the code page of its strings' encoding.</summary>
 		public void Initialize(Stream stream, Encoding encoding)
 		{
-			_writer = new BinaryWriter(stream, encoding ?? Encoding.UTF8);
+			encoding = encoding ?? Encoding.UTF8;
+			_writer = new BinaryWriter(stream, encoding);
+			_writer.Write(encoding.CodePage);
 		}
 
 		public void Save(object obj)
@@ -98,7 +101,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 
 		public void Initialize(Stream stream)
 		{
-			_reader = new BinaryReader(stream, Encoding.UTF8);
+			_reader = new BinaryReader(stream, Encoding.GetEncoding(new BinaryReader(stream).ReadInt32()));
 		}
 
 		public object Load()
