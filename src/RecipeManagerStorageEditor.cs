@@ -47,16 +47,16 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
         private void InitializeComponent()
         {
-            this._cbStorageType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(140, 12), Size = new Size(200, 21) };
+            this._cbStorageType = new ComboBox { Name = "_cbStorageType", DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(140, 12), Size = new Size(200, 21) };
             this._cbStorageType.Items.AddRange(new object[] { Strings.Textual, Strings.Binary });
-            this._tbFilePath = new TextBox { Location = new Point(140, 42), Size = new Size(300, 20) };
-            this._btnSelectDirectory = new Button { Text = "...", Location = new Point(446, 41), Size = new Size(30, 22) };
-            this._tbFileExtension = new TextBox { Location = new Point(140, 72), Size = new Size(120, 20) };
-            this._cbSeparator = new ComboBox { Location = new Point(140, 102), Size = new Size(120, 21) };
+            this._tbFilePath = new TextBox { Name = "_tbFilePath", Location = new Point(140, 42), Size = new Size(300, 20) };
+            this._btnSelectDirectory = new Button { Name = "_btnSelectDirectory", Text = "...", Location = new Point(446, 41), Size = new Size(30, 22) };
+            this._tbFileExtension = new TextBox { Name = "_tbFileExtension", Location = new Point(140, 72), Size = new Size(120, 20) };
+            this._cbSeparator = new ComboBox { Name = "_cbSeparator", Location = new Point(140, 102), Size = new Size(120, 21) };
             this._cbSeparator.Items.AddRange(new object[] { Strings.DiffTab, Strings.DiffSemicolon, Strings.DiffComma, Strings.DiffSpace });
-            this._clbColumns = new CheckedListBox { Location = new Point(140, 132), Size = new Size(200, 115), CheckOnClick = true };
+            this._clbColumns = new CheckedListBox { Name = "_clbColumns", Location = new Point(140, 132), Size = new Size(200, 115), CheckOnClick = true };
             this._clbColumns.Items.AddRange(COLUMNS);
-            this._errorLabel = new Label { Location = new Point(12, 257), Size = new Size(464, 36), ForeColor = Color.Red };
+            this._errorLabel = new Label { Name = "_errorLabel", Location = new Point(12, 257), Size = new Size(464, 36), ForeColor = Color.Red };
 
             string[] labels = new string[] { Strings.DiffStorageType, Strings.DiffFilePath, Strings.DiffFileExtension, Strings.DiffTokenSeparator, Strings.DiffColumnList };
             for (int i = 0; i < labels.Length; i++)

@@ -29,6 +29,9 @@ namespace PELTELOR.ElreVia.Host
 		/// <summary>The plug-in's assembly file, next to the host.</summary>
 		public const string PlugInAssembly = "RecipeManEditor";
 
+		/// <summary>The system instances live as long as the process, as in the IDE; a second session does not start them again.</summary>
+		static bool s_bSystemInstancesStarted;
+
 		readonly List<IEditorView> _views = new List<IEditorView>();
 
 		/// <summary>
@@ -47,8 +50,12 @@ namespace PELTELOR.ElreVia.Host
 				.ToList();
 			Factories = Create<IEditorViewFactory>();
 			Commands = Create<ICommand>();
-			foreach (ISystemInstanceRequiresInitialization instance in SystemInstances())
-				instance.OnAllSystemInstancesAvailable();
+			if (!s_bSystemInstancesStarted)
+			{
+				s_bSystemInstancesStarted = true;
+				foreach (ISystemInstanceRequiresInitialization instance in SystemInstances())
+					instance.OnAllSystemInstancesAvailable();
+			}
 			ObjectManager.Instance.ObjectModified += OnObjectModified;
 		}
 

@@ -41,8 +41,9 @@ namespace PELTELOR.ElreVia.Host
 			Size = new Size(1200, 800);
 			Session = new HostSession(stProjectPath, this, false);
 
-			SplitContainer vertical = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal, SplitterDistance = 560 };
-			SplitContainer horizontal = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 240 };
+			SplitContainer vertical = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal, FixedPanel = FixedPanel.Panel2 };
+			SplitContainer horizontal = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
+			Load += (s, e) => { vertical.SplitterDistance = vertical.Height - 160; horizontal.SplitterDistance = 220; };
 			horizontal.Panel1.Controls.Add(_tree);
 			horizontal.Panel2.Controls.Add(_tabs);
 			vertical.Panel1.Controls.Add(horizontal);
