@@ -142,7 +142,8 @@ namespace PELTELOR.ElreVia.ProjectCompare
 
 	/// <summary>
 	/// Compares the [DefaultSerialization] members deeply: strings (without whitespace if asked), objects with serialized members
-	/// member by member, dictionaries by key, arrays and lists element by element, other values by Equals.
+	/// member by member, dictionaries by key, arrays and lists element by element, value types by Equals, other objects
+	/// (the project file's plain data, objects that hold nothing of their own) by their public fields.
 	/// </summary>
 	public class GenericObjectComparer : IGenericObjectComparer
 	{
@@ -194,7 +195,10 @@ namespace PELTELOR.ElreVia.ProjectCompare
 				}
 				return !itemsB.MoveNext();
 			}
-			return a.Equals(b);
+			if (a.GetType().IsValueType)
+				return a.Equals(b);
+			return a.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)
+				.All(field => ValuesEqual(field.GetValue(a), field.GetValue(b), bIgnoreWhitespace));
 		}
 
 		static string WithoutWhitespace(string st)

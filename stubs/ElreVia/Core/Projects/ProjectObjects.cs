@@ -51,7 +51,9 @@ namespace PELTELOR.ElreVia.Core.Projects
 			Declaration = declaration;
 		}
 
+		[DefaultSerialization("Kind")]
 		public PouKind Kind { get; private set; }
+		[DefaultSerialization("Declaration")]
 		public PouXml Declaration { get; private set; }
 
 		public override object Clone()
