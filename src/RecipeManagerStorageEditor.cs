@@ -128,12 +128,12 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 RecipeManagerTargetsettings targetSettings = Utilities.GetTargetSettings(_parentEditor.GetObjectToRead());
                 if (targetSettings != null)
                 {
-                    AdaptControlState(_cbStorageType, targetSettings.StorageTypeAccess);
-                    AdaptControlState(_tbFilePath, targetSettings.FilePathAccess);
-                    AdaptControlState(_btnSelectDirectory, targetSettings.FilePathAccess);
-                    AdaptControlState(_tbFileExtension, targetSettings.FileExtensionAccess);
-                    AdaptControlState(_cbSeparator, targetSettings.TokenSeparatorAccess);
-                    AdaptControlState(_clbColumns, targetSettings.ColumnListAccess);
+                    RecipeManagerGeneralEditor.AdaptControlState(_cbStorageType, targetSettings.StorageTypeAccess);
+                    RecipeManagerGeneralEditor.AdaptControlState(_tbFilePath, targetSettings.FilePathAccess);
+                    RecipeManagerGeneralEditor.AdaptControlState(_btnSelectDirectory, targetSettings.FilePathAccess);
+                    RecipeManagerGeneralEditor.AdaptControlState(_tbFileExtension, targetSettings.FileExtensionAccess);
+                    RecipeManagerGeneralEditor.AdaptControlState(_cbSeparator, targetSettings.TokenSeparatorAccess);
+                    RecipeManagerGeneralEditor.AdaptControlState(_clbColumns, targetSettings.ColumnListAccess);
                 }
             }
             finally
@@ -143,25 +143,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         }
 
         #endregion
-
-        /// <summary>
-        /// ReadOnly only disables and Secret only hides, as on the General tab.
-        /// </summary>
-        private static void AdaptControlState(Control control, TargetSettingAccess access)
-        {
-            if (access == TargetSettingAccess.ReadOnly)
-            {
-                control.Enabled = false;
-            }
-            else if (access == TargetSettingAccess.Secret)
-            {
-                control.Visible = false;
-            }
-            else
-            {
-                control.Enabled = control.Visible = true;
-            }
-        }
 
         /// <summary>
         /// Writes one change into the object to modify. Without one, or during a reload, the page

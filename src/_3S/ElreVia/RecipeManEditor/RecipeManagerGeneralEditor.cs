@@ -246,7 +246,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         /// ReadOnly only disables and Secret only hides. Any other value is treated as Editable and
         /// both enables and shows the control.
         /// </summary>
-        private void AdaptControlState(Control control, TargetSettingAccess access)
+        internal static void AdaptControlState(Control control, TargetSettingAccess access)
         {
             if (access == TargetSettingAccess.ReadOnly)
             {
