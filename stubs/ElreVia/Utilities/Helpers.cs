@@ -53,7 +53,8 @@ namespace PELTELOR.ElreVia.Utilities
 		/// </summary>
 		public static T GetFirstFocusedUiElement<T>() where T : class
 		{
-			Form form = Form.ActiveForm;
+			// Without a window manager (as under Xvfb) no form is active; the form that holds the focus stands for it.
+			Form form = Form.ActiveForm ?? Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.ContainsFocus);
 			for (Control control = form == null ? null : form.ActiveControl; control != null; control = control.Parent)
 			{
 				ContainerControl container = control as ContainerControl;
