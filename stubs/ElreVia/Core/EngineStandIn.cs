@@ -248,7 +248,7 @@ namespace PELTELOR.ElreVia.Core
 				return nDefault;
 			using (Form dialog = new Form { Text = "Prompt", FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, MinimizeBox = false, MaximizeBox = false })
 			{
-				FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(10) };
+				FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Padding = new Padding(10) };
 				panel.Controls.Add(new Label { Text = stMessage, AutoSize = true, MaximumSize = new Size(500, 0) });
 				int nChosen = -1;
 				for (int i = 0; i < options.Length; i++)
