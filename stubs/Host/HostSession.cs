@@ -33,6 +33,8 @@ namespace PELTELOR.ElreVia.Host
 		static bool s_bSystemInstancesStarted;
 
 		readonly List<IEditorView> _views = new List<IEditorView>();
+		/// <summary>The view shown in front, as the host's tabs show one view at a time.</summary>
+		IView _shown;
 
 		/// <summary>
 		/// Starts a session on a project file. window is the host's main window, null for tests; a
@@ -130,13 +132,15 @@ namespace PELTELOR.ElreVia.Host
 			return view;
 		}
 
+		/// <summary>Brings a view to front; only the view that was shown and the one now shown are told of their visibility change.</summary>
 		public void BringToFront(IView view)
 		{
-			foreach (INotifyOnVisibilityChanged other in _views.OfType<INotifyOnVisibilityChanged>())
-				if (other != view)
-					other.OnVisibilityChanged(false);
+			if (_shown != view && _shown is INotifyOnVisibilityChanged)
+				((INotifyOnVisibilityChanged)_shown).OnVisibilityChanged(false);
+			bool bChanged = _shown != view;
+			_shown = view;
 			Frame.BringToFront(view);
-			if (view is INotifyOnVisibilityChanged)
+			if (bChanged && view is INotifyOnVisibilityChanged)
 				((INotifyOnVisibilityChanged)view).OnVisibilityChanged(true);
 		}
 
@@ -145,6 +149,8 @@ namespace PELTELOR.ElreVia.Host
 		{
 			view.Editor.Save(true);
 			_views.Remove(view);
+			if (_shown == view)
+				_shown = null;
 			Frame.RemoveView(view);
 			view.Control.Dispose();
 		}
