@@ -1,7 +1,8 @@
 // Stand-in of the ElreVia IDE: the host's session. It loads a project file into the object manager, finds
 // the plug-in's components by their [TypeGuid], starts its system instances, opens objects in the view of
 // the first editor view factory that takes them, runs commands the host's way, logs in and out of the
-// simulated controller, and runs batch scripts. The window (MainForm) and the tests both work through it.
+// simulated controller, and runs batch scripts (with the host's own lines "online login" and "online
+// logout"). The window (MainForm) and the tests both work through it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -294,6 +295,13 @@ namespace PELTELOR.ElreVia.Host
 			return words.ToArray();
 		}
 
+		/// <summary>The host's own script lines, "online login" and "online logout"; null for any other line.</summary>
+		Action HostCommand(string[] words)
+		{
+			string stLine = string.Join(" ", words).ToLowerInvariant();
+			return stLine == "online login" ? Login : stLine == "online logout" ? (Action)Logout : null;
+		}
+
 		/// <summary>
 		/// Runs each line of a script as a batch command: its first words name the command as its
 		/// BatchCommand does, the rest are its arguments. Prints each message added to the message
@@ -319,14 +327,18 @@ namespace PELTELOR.ElreVia.Host
 					string[] words = SplitLine(stLine);
 					if (words.Length == 0 || words[0].StartsWith("#"))
 						continue;
+					Action hostCommand = HostCommand(words);
 					ICommand command = Commands.FirstOrDefault(c => c.BatchCommand.Length <= words.Length
 						&& c.BatchCommand.Select((w, i) => string.Equals(w, words[i], StringComparison.OrdinalIgnoreCase)).All(b => b));
 					try
 					{
-						if (command == null)
+						if (command == null && hostCommand == null)
 							throw new ArgumentException("Unknown command: " + stLine);
 						output.WriteLine("> " + stLine);
-						command.ExecuteBatch(words.Skip(command.BatchCommand.Length).ToArray());
+						if (hostCommand != null)
+							hostCommand();
+						else
+							command.ExecuteBatch(words.Skip(command.BatchCommand.Length).ToArray());
 					}
 					catch (Exception e)
 					{
