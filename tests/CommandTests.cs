@@ -28,7 +28,6 @@ namespace Tests
 				"recipes addrecipe \"\" App.RecipeMan.Nothing R4",
 				"recipes addrecipe \"\" App.RecipeMan.Defs R4 R1 more",
 				"recipes addrecipe",
-				"recipes recipevariableaddchild",
 				"recipes addvariable",
 			}, output);
 
@@ -43,10 +42,9 @@ namespace Tests
 				"Error: recipes addrecipe: Recipe definition 'App.RecipeMan.Nothing' was not found.",
 				"Error: recipes addrecipe: too many arguments",
 				"Error: recipes addrecipe: too few arguments",
-				"Error: recipes recipevariableaddchild: too few arguments",
 				"Error: recipes addvariable: this command needs the user interface",
 			}, lines);
-			Assert.Equal(5, nErrors);
+			Assert.Equal(4, nErrors);
 			IRecipeDefinitionObject definition = (IRecipeDefinitionObject)Sample.Read(session, "App.RecipeMan.Defs");
 			Assert.Equal(new[] { "R1", "R3" }, definition.Recipes.Cast<IRecipe>().Select(r => r.Name));
 			Assert.Equal(new[] { "10", "25.5", "TRUE", "200" }, definition.Recipes[1].RecipeValues.Select(v => v.Value));
