@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.Core.Commands
 	public class BatchTooManyArgumentsException : BatchExecutionException
 	{
 		public BatchTooManyArgumentsException(string[] batchCommand, int nGiven, int nExpected)
-			: base(batchCommand, string.Format("too many arguments ({0} given, at most {1} expected)", nGiven, nExpected))
+			: base(batchCommand, nExpected > 0 ? string.Format("too many arguments ({0} given, at most {1} expected)", nGiven, nExpected) : string.Format("too many arguments ({0} given)", nGiven))
 		{
 		}
 	}
@@ -22,7 +22,7 @@ namespace PELTELOR.ElreVia.Core.Commands
 	public class BatchTooFewArgumentsException : BatchExecutionException
 	{
 		public BatchTooFewArgumentsException(string[] batchCommand, int nGiven, int nExpected)
-			: base(batchCommand, string.Format("too few arguments ({0} given, at least {1} expected)", nGiven, nExpected))
+			: base(batchCommand, nExpected > 0 ? string.Format("too few arguments ({0} given, at least {1} expected)", nGiven, nExpected) : string.Format("too few arguments ({0} given)", nGiven))
 		{
 		}
 	}
