@@ -28,11 +28,22 @@ namespace PELTELOR.ElreVia.IECTextEditor
 
 	public class SingleLineIECTextEditor : ISingleLineIECTextEditor
 	{
-		readonly TextBox _textBox = new TextBox { BorderStyle = BorderStyle.None };
+		readonly EditBox _textBox = new EditBox { BorderStyle = BorderStyle.None };
 		readonly ListBox _list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
 		PopupForm _popup;
 		IntelliSenseItemsCallback _callback;
 		int _nWordStart;
+
+		/// <summary>Takes Enter, Tab and Escape for an open list before the view that holds the box does.</summary>
+		class EditBox : TextBox
+		{
+			public Func<Keys, bool> PopupKey;
+
+			protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+			{
+				return PopupKey(keyData) || base.ProcessCmdKey(ref msg, keyData);
+			}
+		}
 
 		class PopupForm : Form
 		{
@@ -52,6 +63,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		public SingleLineIECTextEditor()
 		{
 			_textBox.KeyDown += OnKeyDown;
+			_textBox.PopupKey = OnPopupKey;
 			_textBox.KeyPress += OnKeyPress;
 			_textBox.TextChanged += (sender, e) => { if (PopupVisible) ShowItems(); };
 			_textBox.LostFocus += (sender, e) => _textBox.BeginInvoke(new Action(() => { if (!_textBox.Focused && (_popup == null || !_popup.ContainsFocus)) ClosePopup(); }));
@@ -131,14 +143,17 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				_list.SelectedIndex = Math.Max(0, Math.Min(_list.Items.Count - 1, _list.SelectedIndex + (e.KeyCode == Keys.Up ? -1 : 1)));
 				e.Handled = e.SuppressKeyPress = true;
 			}
-			else if (PopupVisible && (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Tab || e.KeyCode == Keys.Escape))
-			{
-				if (e.KeyCode == Keys.Escape)
-					ClosePopup();
-				else
-					Accept();
-				e.Handled = e.SuppressKeyPress = true;
-			}
+		}
+
+		bool OnPopupKey(Keys keyData)
+		{
+			if (!PopupVisible || (keyData != Keys.Enter && keyData != Keys.Tab && keyData != Keys.Escape))
+				return false;
+			if (keyData == Keys.Escape)
+				ClosePopup();
+			else
+				Accept();
+			return true;
 		}
 
 		/// <summary>Lists the names the callback gives for the access path before the word at the caret that start with that word.</summary>
@@ -175,7 +190,10 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			_list.SelectedIndex = 0;
 			_popup.Bounds = new Rectangle(_textBox.PointToScreen(new Point(0, _textBox.Height)), new Size(Math.Max(200, _textBox.Width), Math.Min(10, matches.Length) * _list.ItemHeight + 6));
 			if (!_popup.Visible)
+			{
 				_popup.Show(_textBox.FindForm());
+				_textBox.Focus();
+			}
 		}
 
 		void Accept()
