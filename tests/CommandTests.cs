@@ -54,7 +54,7 @@ namespace Tests
 		public void AddRecipeInTheEditorCopiesTheValuesOfTheSourceRecipe()
 		{
 			HostSession session = Sample.Open();
-			RecipeDefinitionEditor editor = Open(session, "App.RecipeMan.Defs");
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Defs");
 			session.Command<AddRecipeCommand>().ExecuteBatch(new[] { "R3", "R2" });
 			session.Command<AddRecipeCommand>().ExecuteBatch(new[] { "R4", null });
 
@@ -68,12 +68,12 @@ namespace Tests
 		public void RemoveRecipesRemovesTheRecipeOfTheFocusedColumn()
 		{
 			HostSession session = Sample.Open();
-			RecipeDefinitionEditor editor = Open(session, "App.RecipeMan.Defs");
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Defs");
 			RemoveRecipesCommand command = session.Command<RemoveRecipesCommand>();
 			Assert.False(command.Enabled);
 			// Columns 7 and 8 are the recipes R1 and R2.
-			TreeTable(editor).Nodes[1].Selected = true;
-			TreeTable(editor).Nodes[1].Focus(8);
+			Cells.View(editor).Nodes[1].Selected = true;
+			Cells.View(editor).Nodes[1].Focus(8);
 			Assert.True(command.Enabled);
 
 			session.Run(command);
@@ -84,13 +84,13 @@ namespace Tests
 		public void AddInsertAndRemoveVariablesInTheFlatList()
 		{
 			HostSession session = Sample.Open();
-			RecipeDefinitionEditor editor = Open(session, "App.RecipeMan.Defs");
-			Select(editor, 1);
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Defs");
+			Sample.Select(editor, 1);
 			session.Command<InsertVariableCommand>().ExecuteBatch(new string[0]);
 			session.Command<AddRecipeVariableCommand>().ExecuteBatch(new string[0]);
 			Assert.Equal(new[] { "GVL.iCount", "NewVariable", "GVL.rTemp", "GVL.bRun", "PLC_PRG.nSpeed", "" }, Variables(editor));
 
-			Select(editor, 0, 2);
+			Sample.Select(editor, 0, 2);
 			session.Command<RemoveRecipeVariablesCommand>().ExecuteBatch(new string[0]);
 			Assert.Equal(new[] { "NewVariable", "GVL.bRun", "PLC_PRG.nSpeed", "" }, Variables(editor));
 			Assert.Throws<BatchTooManyArgumentsException>(() => session.Command<RemoveRecipeVariablesCommand>().ExecuteBatch(new[] { "x" }));
@@ -100,7 +100,7 @@ namespace Tests
 		public void AddChildAndSiblingInTheStructuredView()
 		{
 			HostSession session = Sample.Open();
-			RecipeDefinitionEditor editor = Open(session, "App.RecipeMan.Structs");
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Structs");
 			ShowStructuredView(editor, true);
 			try
 			{
@@ -108,7 +108,7 @@ namespace Tests
 				RecipeVariableAddSiblingCommand sibling = session.Command<RecipeVariableAddSiblingCommand>();
 				Assert.False(session.Command<AddRecipeVariableCommand>().Enabled);
 				// The root node GVL holds arrInt and stPoint; its children offered are the other variables of GVL.
-				Select(editor, 0);
+				Sample.Select(editor, 0);
 				Assert.Contains("rTemp", child.Subcommands);
 				Assert.DoesNotContain("stPoint", child.Subcommands);
 
@@ -130,7 +130,7 @@ namespace Tests
 		public void UpdateStructuredVariablesRemovesMembersThatAreGoneAndAddsTheMissingOnes()
 		{
 			HostSession session = Sample.Open();
-			RecipeDefinitionEditor editor = Open(session, "App.RecipeMan.Structs");
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Structs");
 			string[] counts = null;
 			AnswerDialog<UpdateStructuredVariablesDialog>(dialog =>
 			{
@@ -145,25 +145,6 @@ namespace Tests
 			Assert.Equal(new[] { "GVL.arrInt[0]", "GVL.arrInt[1]", "GVL.arrInt[2]", "GVL.stPoint.x", "GVL.stPoint.y" }, Variables(editor));
 			IRecipe r1 = editor.GetImplementationObject(false).Recipes[0];
 			Assert.Equal(new[] { "7", "", "", "1.5", "" }, r1.RecipeValues.Select(v => v.Value));
-		}
-
-		static RecipeDefinitionEditor Open(HostSession session, string stPath)
-		{
-			return (RecipeDefinitionEditor)session.Open(session.FindObject(stPath)).Control;
-		}
-
-		static TreeTableView TreeTable(RecipeDefinitionEditor editor)
-		{
-			return Sample.Find<TreeTableView>(editor, "_ttv");
-		}
-
-		static void Select(RecipeDefinitionEditor editor, params int[] rows)
-		{
-			TreeTableView view = TreeTable(editor);
-			view.DeselectAll();
-			foreach (int nRow in rows)
-				view.Nodes[nRow].Selected = true;
-			view.Nodes[rows[0]].Focus(0);
 		}
 
 		static string[] Variables(RecipeDefinitionEditor editor)

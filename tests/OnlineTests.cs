@@ -31,7 +31,7 @@ namespace Tests
 		public void EditorMonitorsTheControllerWhileWriteAndReadMoveRecipesAndLogoutClearsTheColumn()
 		{
 			HostSession session = _cleanup.OpenShown(Sample.ProjectPath);
-			RecipeDefinitionEditor editor = (RecipeDefinitionEditor)session.Open(session.FindObject(Defs));
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, Defs);
 			session.Login();
 			Assert.Equal(Initial, CurrentValues(editor));
 
@@ -58,7 +58,7 @@ namespace Tests
 		public void AnEditorHiddenAtLoginGoesOnlineWhenItIsShownAgain()
 		{
 			HostSession session = _cleanup.OpenShown(Sample.ProjectPath);
-			RecipeDefinitionEditor editor = (RecipeDefinitionEditor)session.Open(session.FindObject(Defs));
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, Defs);
 			session.Open(session.FindObject("App.GVL"));
 			session.Login();
 			Assert.False(editor.IsOnline);
@@ -71,7 +71,7 @@ namespace Tests
 		public void ReadAndWriteCommandsAreOfferedOnlyWhileTheEditorIsOnline()
 		{
 			HostSession session = _cleanup.OpenShown(Sample.ProjectPath);
-			RecipeDefinitionEditor editor = (RecipeDefinitionEditor)session.Open(session.FindObject(Defs));
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, Defs);
 			Recipes.SelectRecipe(editor, 0);
 			ReadWriteRecipeCommandBase[] commands = { session.Command<ReadRecipeCommand>(), session.Command<WriteRecipeCommand>(),
 				session.Command<LoadWriteRecipeFileCommand>(), session.Command<ReadSaveRecipeFileCommand>() };

@@ -21,7 +21,7 @@ namespace Tests
 		public void SavedRecipeChangedByHandLoadsIntoTheEditorAndUndoPutsItBack()
 		{
 			HostSession session = Sample.Open();
-			RecipeDefinitionEditor editor = (RecipeDefinitionEditor)session.Open(session.FindObject(Defs));
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, Defs);
 			string stFile = Recipes.TempFile();
 
 			// The interactive argument layout (no definition path) as CreateBatchArguments gives it after its dialog.
@@ -57,7 +57,7 @@ namespace Tests
 		{
 			HostSession session = Sample.Open();
 			Recipes.Settings(session, s => { s.ColumnList = "0|1|4"; s.TokenSeparator = ";"; });
-			RecipeDefinitionEditor editor = (RecipeDefinitionEditor)session.Open(session.FindObject(Defs));
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, Defs);
 			string stFile = Recipes.TempFile();
 			session.Command<SaveRecipeFileCommand>().ExecuteBatch(new[] { "5", null, "R2", stFile, "false" });
 			Assert.StartsWith("GVL.iCount;20;parts per run\r\n", File.ReadAllText(stFile));

@@ -33,7 +33,7 @@ namespace Tests
 			File.WriteAllText(Path.Combine(stFolder, "R1.Defs.txtrecipe"), "GVL.iCount:=11\r\nGVL.rTemp:=12.5\r\nGVL.bRun:=FALSE\r\nPLC_PRG.nSpeed:=13\r\n");
 			File.WriteAllText(Path.Combine(stFolder, "R9.Defs.txtrecipe"), "GVL.iCount:=91\r\nGVL.rTemp:=92.5\r\nGVL.bRun:=TRUE\r\nPLC_PRG.nSpeed:=93\r\n");
 			File.WriteAllText(Path.Combine(stFolder, "R1.Structs.txtrecipe"), "GVL.stPoint.x:=1\r\n");
-			RecipeDefinitionEditor editor = (RecipeDefinitionEditor)session.Open(session.FindObject(Defs));
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, Defs);
 			session.Login();
 
 			session.Run(session.Command<UploadRecipesFromDeviceCommand>());
@@ -70,7 +70,7 @@ namespace Tests
 		public void SelectedWatchExpressionsAreAddedToTheDefinitionPickedFromTheSubmenuOpenOrNot()
 		{
 			HostSession session = _cleanup.OpenShown(Sample.ProjectPath);
-			RecipeDefinitionEditor editor = (RecipeDefinitionEditor)session.Open(session.FindObject(Defs));
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, Defs);
 			session.Login();
 			AddVariablesToRecipeDefinitionCommand command = session.Command<AddVariablesToRecipeDefinitionCommand>();
 
