@@ -95,7 +95,7 @@ namespace PELTELOR.ElreVia.Core
 
 		public IEditorView EditorViewInFront
 		{
-			get { return ActiveView as IEditorView ?? _views.OfType<IEditorView>().LastOrDefault(v => v == FrontEditorView); }
+			get { return ActiveView as IEditorView ?? FrontEditorView; }
 		}
 
 		/// <summary>The editor view last brought to front.</summary>
