@@ -5,6 +5,27 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceObject;
 
+/// <summary>
+/// Shows a progress indicator for as long as an instance lives; wrap the long task in a using block
+/// so Dispose always ends it, even on an exception.
+/// </summary>
+class LengthyOperation : IDisposable
+{
+    IProgressCallback _callback;
+
+    public LengthyOperation(string task)
+    {
+        _callback = SystemInstances.Engine.StartLengthyOperation();
+        // A total of -1 is passed instead of a step count.
+        _callback.NextTask(task, -1, string.Empty);
+    }
+
+    public void Dispose()
+    {
+        _callback.Finish();
+    }
+}
+
 namespace PELTELOR.ElreVia.RecipeManEditor
 {
     public abstract class Common
