@@ -91,7 +91,12 @@ namespace PELTELOR.ElreVia.Host
 
 		public void Open(Guid objectGuid)
 		{
-			Guard(() => Session.Open(objectGuid));
+			Guard(() =>
+			{
+				TabPage page = PageOf(Session.Open(objectGuid));
+				if (page != null)
+					_tabs.SelectedTab = page;
+			});
 		}
 
 		void AddTab(IView view)

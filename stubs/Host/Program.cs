@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.Host
@@ -33,7 +34,22 @@ namespace PELTELOR.ElreVia.Host
 				return session.RunBatch(File.ReadAllLines(stScript), Console.Out) == 0 ? 0 : 1;
 			}
 			Application.EnableVisualStyles();
-			Application.Run(new MainForm(stProject));
+			// An error from the window's own events is shown as the IDE does, and the program goes on.
+			Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+			Application.ThreadException += (s, e) => MessageService.Instance.Error(e.Exception.Message);
+			// Mono lets an error from the key preprocessing leave the message loop, so the loop is run again.
+			MainForm form = new MainForm(stProject);
+			while (!form.IsDisposed)
+			{
+				try
+				{
+					Application.Run(form);
+				}
+				catch (Exception e)
+				{
+					MessageService.Instance.Error(e.Message);
+				}
+			}
 			return 0;
 		}
 	}
