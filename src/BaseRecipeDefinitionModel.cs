@@ -278,8 +278,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		public void AddVariableNode(IRecipeVariable3 var,IRecipeVariableList varList, IRecipeList recipes, int iIndex)
 		{
 			HorizontalRecipeDefinitionNode node = new HorizontalRecipeDefinitionNode(UnderlyingModel.Sentinel, this, var, varList, recipes, null);
-			// A negative or too large index appends. With 3 rows, both -1 and 10 give position 3.
+			// A negative index puts the node in front of the trailing empty row, if there is one; a too
+			// large index appends.
 			int iPos = (iIndex >= 0) ? iIndex : UnderlyingModel.Sentinel.ChildCount;
+			if (iIndex < 0 && iPos > 0 && ((HorizontalRecipeDefinitionNode)UnderlyingModel.Sentinel.GetChild(iPos - 1)).IsEmptyNode)
+				iPos--;
 			if (iPos > UnderlyingModel.Sentinel.ChildCount)
 				iPos = UnderlyingModel.Sentinel.ChildCount;
 			UnderlyingModel.InsertRootNode(iPos, node);

@@ -78,9 +78,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 _Id = newVariable.Id;
             }
 
-            // Uses the requested index even when the structured model appended the variable at the
-            // end.
-            AssignRecipeValues(recipes, _iInsertionIndex);
+            // The values go to the index the variable has; the structured model appends it at the end.
+            AssignRecipeValues(recipes, variableList.IndexOf(newVariable));
 
             if (!(Editor.RecipeModel is StructuredRecipeDefinitionModel))
             {

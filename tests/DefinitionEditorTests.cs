@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Host;
+using PELTELOR.ElreVia.RecipeManEditor;
 using PELTELOR.ElreVia.RecipeManObject;
 using Xunit;
 
@@ -21,6 +22,8 @@ namespace Tests
 			Assert.Equal(new[] { "GVL.rTemp", "REAL", "Temperature", "", "-10", "80" }, Cells.Row(ttv.Nodes[1]).Take(6));
 			Assert.Equal(new[] { "25.5", "30" }, Cells.Row(ttv.Nodes[1]).Skip(7));
 
+			// Recipes > Add a New Variable puts its row in front of the empty one; the name goes to that variable.
+			session.Run(session.Command<AddRecipeVariableCommand>());
 			Cells.Edit(ttv.Nodes[4], 0, "GVL.sName");
 			Assert.Equal("STRING", Cells.Row(ttv.Nodes[4])[1]);
 			Cells.Edit(ttv.Nodes[1], 3, "in C");
@@ -29,6 +32,7 @@ namespace Tests
 			view.Editor.Save(true);
 
 			IRecipeDefinitionObject defs = (IRecipeDefinitionObject)Sample.Read(session, "App.RecipeMan.Defs");
+			Assert.Equal(5, defs.Variables.Count);
 			Assert.Equal("GVL.sName", defs.Variables[4].VariableName);
 			Assert.Equal("STRING", defs.Variables[4].TypeAsString);
 			Assert.Equal("in C", ((IRecipeVariable2)defs.Variables[1]).Comment);

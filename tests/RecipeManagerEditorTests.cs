@@ -21,6 +21,9 @@ namespace Tests
 			Sample.Find<ComboBox>(editor, "_cbSeparator").SelectedIndex = 2;
 			CheckedListBox columns = Sample.Find<CheckedListBox>(editor, "_clbColumns");
 			columns.SetItemChecked(4, true);
+			Sample.Find<RadioButton>(editor, "_rbNoNotWriteMinMaxToVariables").Checked = true;
+			CheckBox autoSave = Sample.Find<CheckBox>(editor, "_cbAutoSaveRecipes");
+			autoSave.Checked = !autoSave.Checked;
 			Sample.Find<CheckBox>(editor, "_cbRecipesInPlc").Checked = false;
 			view.Editor.Save(true);
 
@@ -28,6 +31,7 @@ namespace Tests
 			Assert.Equal(",", recipeMan.StorageSettings.TokenSeparator);
 			Assert.Equal("0|1|4", recipeMan.StorageSettings.ColumnList);
 			Assert.False(recipeMan.RecipesInPlc);
+			Assert.Equal(RecipeManagerWriteType.DoNotLimitVariables, ((IRecipeManagerStorageSettings4)recipeMan.StorageSettings).WriteType);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Host;
 using PELTELOR.ElreVia.RecipeManEditor;
@@ -67,6 +68,23 @@ namespace Tests
 			Assert.Equal(before, Rows(structs));
 			Run(structs, Guids.EditRedo);
 			Assert.Equal(5, Rows(structs).Length);
+
+			// Pasted on the empty row of the structured view, the variables are appended with their own values.
+			Run(structs, Guids.EditUndo);
+			ToolStrip bar = Sample.Find<ToolStrip>(structs, "_toolBarRecipes");
+			try
+			{
+				bar.Items["_btStructuredView"].PerformClick();
+				Sample.Select(structs, 1);
+				Run(structs, Guids.EditPaste);
+				Assert.Equal(before.Concat(new[] { "GVL.iCount=10", "GVL.rTemp=25.5" }), Rows(structs));
+				Run(structs, Guids.EditUndo);
+				Assert.Equal(before, Rows(structs));
+			}
+			finally
+			{
+				bar.Items["_btFlatList"].PerformClick();
+			}
 		}
 
 		[Fact]

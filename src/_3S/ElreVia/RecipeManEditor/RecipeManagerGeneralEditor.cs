@@ -143,7 +143,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
             
             //write type
-            this._rbLimitVariablesToMinMax.Checked = true;
             if (storageSettings is IRecipeManagerStorageSettings4)
             {
                 RecipeManagerWriteType eWriteType = ((IRecipeManagerStorageSettings4) storageSettings).WriteType;
@@ -157,6 +156,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     this._rbLimitVariablesToMinMax.Checked = false;
                     this._rbNoNotWriteMinMaxToVariables.Checked = true;
                 }
+            }
+            else
+            {
+                this._rbLimitVariablesToMinMax.Checked = true;
             }
 
             if (storageSettings is IRecipeManagerStorageSettings5)
