@@ -108,6 +108,12 @@ namespace PELTELOR.ElreVia.Core.Objects
 			}
 		}
 
+		/// <summary>The name a member marked [DefaultSerialization] is archived under.</summary>
+		public static string SerializedName(MemberInfo member)
+		{
+			return ((DefaultSerializationAttribute)member.GetCustomAttributes(typeof(DefaultSerializationAttribute), false)[0]).Name;
+		}
+
 		public static object GetMemberValue(object obj, MemberInfo member)
 		{
 			FieldInfo field = member as FieldInfo;

@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 				_writer.Write(members.Count);
 				foreach (MemberInfo member in members)
 				{
-					_writer.Write(((DefaultSerializationAttribute)member.GetCustomAttributes(typeof(DefaultSerializationAttribute), false)[0]).Name);
+					_writer.Write(GenericObject2.SerializedName(member));
 					Write(GenericObject2.GetMemberValue(value, member));
 				}
 			}
@@ -143,8 +143,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 				{
 					Type type = FindType(new Guid(_reader.ReadBytes(16)));
 					object obj = Activator.CreateInstance(type, true);
-					Dictionary<string, MemberInfo> members = GenericObject2.SerializedMembers(type).ToDictionary(
-						m => ((DefaultSerializationAttribute)m.GetCustomAttributes(typeof(DefaultSerializationAttribute), false)[0]).Name);
+					Dictionary<string, MemberInfo> members = GenericObject2.SerializedMembers(type).ToDictionary(GenericObject2.SerializedName);
 					int nCount = _reader.ReadInt32();
 					for (int i = 0; i < nCount; i++)
 					{
@@ -161,18 +160,27 @@ namespace PELTELOR.ElreVia.Core.Objects
 			}
 		}
 
+		static readonly Dictionary<Guid, Type> _typesByGuid = new Dictionary<Guid, Type>();
+
+		/// <summary>The type with the [TypeGuid] among the loaded assemblies; found types are remembered.</summary>
 		static Type FindType(Guid typeGuid)
 		{
-			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			lock (_typesByGuid)
 			{
-				Type[] types;
-				try { types = assembly.GetTypes(); }
-				catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-				foreach (Type type in types)
+				Type found;
+				if (_typesByGuid.TryGetValue(typeGuid, out found))
+					return found;
+				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
 				{
-					foreach (TypeGuidAttribute attr in type.GetCustomAttributes(typeof(TypeGuidAttribute), false))
-						if (attr.Guid == typeGuid)
-							return type;
+					foreach (Type type in ComponentModel.ComponentModel.LoadableTypes(assembly))
+					{
+						foreach (TypeGuidAttribute attr in type.GetCustomAttributes(typeof(TypeGuidAttribute), false))
+							if (attr.Guid == typeGuid)
+							{
+								_typesByGuid[typeGuid] = type;
+								return type;
+							}
+					}
 				}
 			}
 			throw new InvalidDataException("No type with the guid " + typeGuid);
