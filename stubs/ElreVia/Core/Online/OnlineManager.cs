@@ -22,8 +22,6 @@ namespace PELTELOR.ElreVia.Core.Online
 
 		public event AfterApplicationLoginEventHandler AfterApplicationLogin;
 		public event AfterApplicationDownloadEventHandler AfterApplicationDownload2;
-		/// <summary>Raised after a logout, with the application guid.</summary>
-		public event AfterApplicationLoginEventHandler AfterApplicationLogout;
 
 		/// <summary>Logs in to an application, starting the controller's values from the given initial values.</summary>
 		public void Login(Guid applicationGuid, IDictionary<string, string> initialValues)
@@ -36,7 +34,6 @@ namespace PELTELOR.ElreVia.Core.Online
 		public void Logout(Guid applicationGuid)
 		{
 			SimulatedController.Instance.Logout(applicationGuid);
-			AfterApplicationLogout?.Invoke(this, new OnlineEventArgs(applicationGuid));
 		}
 
 		public IOnlineApplication GetApplication(Guid applicationGuid)
@@ -54,11 +51,13 @@ namespace PELTELOR.ElreVia.Core.Online
 	public class OnlineVarRef : IOnlineVarRef, IDisposable
 	{
 		readonly Guid _applicationGuid;
+		readonly string _stKey;
 
 		public OnlineVarRef(Guid applicationGuid, IExpression expression)
 		{
 			_applicationGuid = applicationGuid;
 			Expression = expression;
+			_stKey = SimulatedController.Normalize(expression.ToString());
 			SimulatedController.Instance.ValueChanged += OnValueChanged;
 		}
 
@@ -90,7 +89,7 @@ namespace PELTELOR.ElreVia.Core.Online
 
 		void OnValueChanged(object sender, ControllerValueChangedEventArgs e)
 		{
-			if (e.ApplicationGuid == _applicationGuid && string.Equals(e.Expression.Replace(" ", ""), Expression.ToString().Replace(" ", ""), StringComparison.OrdinalIgnoreCase))
+			if (e.ApplicationGuid == _applicationGuid && string.Equals(e.Expression, _stKey, StringComparison.OrdinalIgnoreCase))
 				Changed?.Invoke(this);
 		}
 

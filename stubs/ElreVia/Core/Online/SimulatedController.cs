@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.Core.Online
 
 		readonly Dictionary<Guid, Dictionary<string, string>> _values = new Dictionary<Guid, Dictionary<string, string>>();
 
-		/// <summary>Raised after a value was written; the argument is the application guid.</summary>
+		/// <summary>Raised after a value was written, with the application guid and the normalized expression.</summary>
 		public event EventHandler<ControllerValueChangedEventArgs> ValueChanged;
 
 		/// <summary>The local folder that stands for the device's file system.</summary>
@@ -58,19 +58,20 @@ namespace PELTELOR.ElreVia.Core.Online
 		/// <summary>Writes a value; returns false when not logged in or the expression is unknown.</summary>
 		public bool Write(Guid applicationGuid, string stExpression, string stValue)
 		{
+			string stKey = Normalize(stExpression);
 			lock (_values)
 			{
 				Dictionary<string, string> values;
-				string stKey = Normalize(stExpression);
 				if (!_values.TryGetValue(applicationGuid, out values) || !values.ContainsKey(stKey))
 					return false;
 				values[stKey] = stValue;
 			}
-			ValueChanged?.Invoke(this, new ControllerValueChangedEventArgs(applicationGuid, stExpression));
+			ValueChanged?.Invoke(this, new ControllerValueChangedEventArgs(applicationGuid, stKey));
 			return true;
 		}
 
-		static string Normalize(string stExpression)
+		/// <summary>The key of an expression: without spaces (the values compare it ignoring case).</summary>
+		internal static string Normalize(string stExpression)
 		{
 			return (stExpression ?? string.Empty).Replace(" ", string.Empty);
 		}
