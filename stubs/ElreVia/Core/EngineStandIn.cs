@@ -279,36 +279,26 @@ namespace PELTELOR.ElreVia.Core
 		public string Text { get; private set; }
 	}
 
-	/// <summary>Progress of a lengthy operation; it keeps what it was told, the host may show it.</summary>
+	/// <summary>Progress of a lengthy operation; the stand-in shows no progress and is never aborted.</summary>
 	public class ProgressCallback : IProgressCallback
 	{
 		public bool Abortable { get; set; }
-		public bool Aborting { get; set; }
-		public string Task { get; private set; }
-		public int TotalSteps { get; private set; }
-		public int DoneSteps { get; private set; }
-		public bool Finished { get; private set; }
+		public bool Aborting { get { return false; } }
 
 		public void NextTask(string stTask, int nTotalSteps, string stUnit)
 		{
-			Task = stTask;
-			TotalSteps = nTotalSteps;
-			DoneSteps = 0;
 		}
 
 		public void TaskProgress(string stInfo)
 		{
-			TaskProgress(stInfo, 1);
 		}
 
 		public void TaskProgress(string stInfo, int nSteps)
 		{
-			DoneSteps += nSteps;
 		}
 
 		public void Finish()
 		{
-			Finished = true;
 		}
 	}
 }

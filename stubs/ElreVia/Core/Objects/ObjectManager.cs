@@ -55,7 +55,6 @@ namespace PELTELOR.ElreVia.Core.Objects
 			public int Handle { get; set; }
 			public string Name { get; set; }
 			public string Id { get { return string.Empty; } }
-			public ProjectFile File;
 			public Dictionary<Guid, Entry> Objects = new Dictionary<Guid, Entry>();
 			public List<Guid> Roots = new List<Guid>();
 
@@ -90,7 +89,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 		/// <summary>Loads a project file and returns its handle.</summary>
 		public int LoadProject(ProjectFile file)
 		{
-			ProjectEntry project = new ProjectEntry { Handle = _nNextHandle++, Name = file.Name, File = file };
+			ProjectEntry project = new ProjectEntry { Handle = _nNextHandle++, Name = file.Name };
 			_projects[project.Handle] = project;
 			foreach (DeviceXml device in file.Devices)
 			{
@@ -132,12 +131,6 @@ namespace PELTELOR.ElreVia.Core.Objects
 		public IProject[] Projects
 		{
 			get { return _projects.Values.ToArray<IProject>(); }
-		}
-
-		/// <summary>The project file a project was loaded from.</summary>
-		public ProjectFile GetProjectFile(int nProjectHandle)
-		{
-			return Project(nProjectHandle).File;
 		}
 
 		/// <summary>The objects at the top of a project, in the order of the file.</summary>

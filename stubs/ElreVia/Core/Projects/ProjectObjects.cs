@@ -55,10 +55,5 @@ namespace PELTELOR.ElreVia.Core.Projects
 		public PouKind Kind { get; private set; }
 		[DefaultSerialization("Declaration")]
 		public PouXml Declaration { get; private set; }
-
-		public override object Clone()
-		{
-			return new PouObject(Kind, Declaration);
-		}
 	}
 }
