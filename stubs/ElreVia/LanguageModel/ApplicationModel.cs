@@ -247,18 +247,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			{ "CHAR", TypeClass.Char }, { "WCHAR", TypeClass.WChar }
 		};
 
-		readonly PouXml[] _declarations;
-
-		AppModel(int nProjectHandle, Guid applicationGuid, List<PouObject> pous, List<Guid> guids)
+		AppModel(int nProjectHandle, Guid applicationGuid)
 		{
 			ProjectHandle = nProjectHandle;
 			ApplicationGuid = applicationGuid;
-			_declarations = pous.Select(p => p.Declaration).ToArray();
-			for (int i = 0; i < pous.Count; i++)
+			ObjectManager om = ObjectManager.Instance;
+			foreach (Guid guid in om.GetMetaObjectStub(nProjectHandle, applicationGuid).SubObjectGuids)
 			{
-				Operator kind = pous[i].Kind == PouKind.Program ? Operator.Program : pous[i].Kind == PouKind.Struct ? Operator.Struct : Operator.GlobalVariableList;
-				Signature signature = new Signature(this, i, pous[i].Declaration.Name, guids[i], kind);
-				foreach (VariableXml declaration in pous[i].Declaration.Variables)
+				PouObject pou = om.GetObjectToRead(nProjectHandle, guid).Object as PouObject;
+				if (pou == null)
+					continue;
+				Operator kind = pou.Kind == PouKind.Program ? Operator.Program : pou.Kind == PouKind.Struct ? Operator.Struct : Operator.GlobalVariableList;
+				Signature signature = new Signature(this, Signatures.Count, pou.Declaration.Name, guid, kind);
+				foreach (VariableXml declaration in pou.Declaration.Variables)
 					signature.Variables.Add(new Variable(signature, declaration));
 				Signatures.Add(signature);
 			}
@@ -276,29 +277,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			return this;
 		}
 
-		/// <summary>The model of an application, built anew when its declarations changed.</summary>
+		/// <summary>
+		/// The model of an application, built on first use. The POUs and their declarations are fixed when the project
+		/// is loaded (a reload gets a new handle), so the model is kept until RemoveLanguageModelOfObject forgets it.
+		/// </summary>
 		public static AppModel Get(int nProjectHandle, Guid applicationGuid)
 		{
-			ObjectManager om = ObjectManager.Instance;
-			if (!om.ExistsObject(nProjectHandle, applicationGuid))
+			if (!ObjectManager.Instance.ExistsObject(nProjectHandle, applicationGuid))
 				return null;
-			List<PouObject> pous = new List<PouObject>();
-			List<Guid> guids = new List<Guid>();
-			foreach (Guid guid in om.GetMetaObjectStub(nProjectHandle, applicationGuid).SubObjectGuids)
-			{
-				PouObject pou = om.GetObjectToRead(nProjectHandle, guid).Object as PouObject;
-				if (pou != null)
-				{
-					pous.Add(pou);
-					guids.Add(guid);
-				}
-			}
 			string stKey = nProjectHandle + ":" + applicationGuid;
 			AppModel model;
 			lock (s_models)
 			{
-				if (!s_models.TryGetValue(stKey, out model) || !model._declarations.SequenceEqual(pous.Select(p => p.Declaration)))
-					s_models[stKey] = model = new AppModel(nProjectHandle, applicationGuid, pous, guids);
+				if (!s_models.TryGetValue(stKey, out model))
+					s_models[stKey] = model = new AppModel(nProjectHandle, applicationGuid);
 			}
 			return model;
 		}
@@ -322,12 +314,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 			{
 				if (objectGuid == Guid.Empty || !om.ExistsObject(project.Handle, objectGuid))
 					continue;
-				for (IMetaObjectStub stub = om.GetMetaObjectStub(project.Handle, objectGuid); stub != null;
-					stub = stub.ParentObjectGuid == Guid.Empty ? null : om.GetMetaObjectStub(project.Handle, stub.ParentObjectGuid))
-				{
-					if (typeof(IApplicationObject).IsAssignableFrom(stub.ObjectType))
-						return Get(project.Handle, stub.ObjectGuid);
-				}
+				IMetaObjectStub application = new ObjectManagerUtilities.ObjectManagerUtilities().FindOwningObject(project.Handle, objectGuid, typeof(IApplicationObject));
+				if (application != null)
+					return Get(project.Handle, application.ObjectGuid);
 			}
 			foreach (IProject project in om.Projects)
 			{

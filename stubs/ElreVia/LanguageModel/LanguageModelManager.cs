@@ -12,14 +12,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
 	public class LanguageModelManager : ILanguageModelManager2
 	{
-		/// <summary>An expression of an application, e.g. "GVL.arr[1].x", with its Type; null when it does not resolve.</summary>
-		public static IExpression ResolveExpression(int nProjectHandle, Guid applicationGuid, string stExpression)
-		{
-			AppModel model = AppModel.Get(nProjectHandle, applicationGuid);
-			PathExpression path = IecParser.TryParseExpression(stExpression) as PathExpression;
-			return model != null && path != null && model.Resolve(path, null, false) != null ? path : null;
-		}
-
 		/// <summary>The type of a declaration's type text in an application, e.g. "ARRAY[1..N] OF MyStruct"; null when unknown.</summary>
 		public static IType ParseType(int nProjectHandle, Guid applicationGuid, string stTypeText)
 		{
