@@ -190,6 +190,5 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		public void RaiseChanged(TreeTableModelEventArgs e) { _underlying.RaiseChanged(e); }
 		public void RaiseInserted(TreeTableModelEventArgs e) { _underlying.RaiseInserted(e); }
 		public void RaiseRemoved(TreeTableModelEventArgs e) { _underlying.RaiseRemoved(e); }
-		public void RaiseStructureChanged() { _underlying.RaiseStructureChanged(); }
 	}
 }

@@ -90,12 +90,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			g.FillRectangle(GetBackColorBrush(node, nColumnIndex), bounds);
 			Rectangle text = Rectangle.Inflate(bounds, -2, 0);
 			TextFormatFlags flags = TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix
-				| (_bPathEllipsis ? TextFormatFlags.PathEllipsis : TextFormatFlags.EndEllipsis);
-			HorizontalAlignment align = node.View.Columns[nColumnIndex].TextAlign;
-			if (align == HorizontalAlignment.Center)
-				flags |= TextFormatFlags.HorizontalCenter;
-			else if (align == HorizontalAlignment.Right)
-				flags |= TextFormatFlags.Right;
+				| (_bPathEllipsis ? TextFormatFlags.PathEllipsis : TextFormatFlags.EndEllipsis)
+				| TreeTableView.AlignmentFlags(node.View.Columns[nColumnIndex].TextAlign);
 			TextRenderer.DrawText(g, GetText(value), node.View.Font, text, node.Selected ? SystemColors.HighlightText : node.View.ForeColor, flags);
 		}
 

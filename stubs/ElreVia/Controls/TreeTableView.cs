@@ -169,12 +169,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			_view.SetFocusedCell(this, nColumnIndex, bEnsureVisible);
 		}
 
-		/// <summary>Expands the ancestors and scrolls the row into view.</summary>
-		public void EnsureVisible()
-		{
-			_view.EnsureVisible(this, -1);
-		}
-
 		public bool BeginEdit(int nColumnIndex)
 		{
 			return _view.BeginEdit(this, nColumnIndex, '\0');
@@ -349,7 +343,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		/// <summary>The node of the first row in the scrolled area.</summary>
 		public TreeTableViewNode TopNode { get { EnsureBuilt(); return GetNodeOfRow(_nTopRow); } }
 
-		public bool IsEditing { get { return _editControl != null; } }
 		/// <summary>The control of the running edit, null if none.</summary>
 		public Control EditControl { get { return _editControl; } }
 
@@ -996,7 +989,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 			return new Rectangle(nCenterX - PlusMinusSize / 2, nCenterY - PlusMinusSize / 2, PlusMinusSize - 1, PlusMinusSize - 1);
 		}
 
-		static TextFormatFlags AlignmentFlags(HorizontalAlignment align)
+		internal static TextFormatFlags AlignmentFlags(HorizontalAlignment align)
 		{
 			return align == HorizontalAlignment.Center ? TextFormatFlags.HorizontalCenter
 				: align == HorizontalAlignment.Right ? TextFormatFlags.Right : TextFormatFlags.Left;

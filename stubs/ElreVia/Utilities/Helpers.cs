@@ -57,14 +57,7 @@ namespace PELTELOR.ElreVia.Utilities
 			Form form = Form.ActiveForm ?? Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.ContainsFocus);
 			for (Control control = form == null ? null : form.ActiveControl; control != null; control = control.Parent)
 			{
-				ContainerControl container = control as ContainerControl;
-				if (container != null && container.ActiveControl != null && container.ActiveControl != control && !(control is T))
-				{
-					T inner = Find<T>(container.ActiveControl);
-					if (inner != null)
-						return inner;
-				}
-				T found = (control as T) ?? (control.Tag as T);
+				T found = (control as T) ?? Find<T>(control);
 				if (found != null)
 					return found;
 			}
