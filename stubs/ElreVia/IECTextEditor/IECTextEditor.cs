@@ -126,9 +126,12 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		{
 			if (e.KeyChar != '.' || _callback == null)
 				return;
+			// An open list is refreshed by the TextChanged handler, which setting SelectedText raises at once.
+			bool bWasVisible = PopupVisible;
 			_textBox.SelectedText = ".";
 			e.Handled = true;
-			ShowItems();
+			if (!bWasVisible)
+				ShowItems();
 		}
 
 		void OnKeyDown(object sender, KeyEventArgs e)
