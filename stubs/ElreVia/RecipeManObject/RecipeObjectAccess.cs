@@ -104,17 +104,11 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		{
 			get
 			{
-				IMetaObject meta = _definition.MetaObject;
-				if (meta == null || !ObjectManager.Instance.ExistsObject(meta.ProjectHandle, meta.ObjectGuid))
+				IMetaObject meta = Meta;
+				if (meta == null)
 					return Guid.Empty;
-				IMetaObjectStub stub = ObjectManager.Instance.GetMetaObjectStub(meta.ProjectHandle, meta.ObjectGuid);
-				while (!typeof(IApplicationObject).IsAssignableFrom(stub.ObjectType))
-				{
-					if (stub.ParentObjectGuid == Guid.Empty)
-						return Guid.Empty;
-					stub = ObjectManager.Instance.GetMetaObjectStub(meta.ProjectHandle, stub.ParentObjectGuid);
-				}
-				return stub.ObjectGuid;
+				IMetaObjectStub stub = new ObjectManagerUtilities.ObjectManagerUtilities().FindOwningObject(meta.ProjectHandle, meta.ObjectGuid, typeof(IApplicationObject));
+				return stub != null ? stub.ObjectGuid : Guid.Empty;
 			}
 		}
 	}
