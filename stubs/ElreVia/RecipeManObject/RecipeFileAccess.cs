@@ -219,7 +219,8 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			return columns.ToArray();
 		}
 
-		static string ColumnText(RecipeVariable variable, string stValue, int nColumn)
+		/// <summary>The text of a column of an entry: the variable's detail, or the given value for the value column.</summary>
+		internal static string ColumnText(RecipeVariable variable, string stValue, int nColumn)
 		{
 			switch (nColumn)
 			{
@@ -374,11 +375,11 @@ namespace PELTELOR.ElreVia.RecipeManObject
 	{
 		public LoadedEntry(RecipeVariable variable, string stCurrentValue, string[] entry, int[] columns)
 		{
-			Value = Column(entry, columns, RecipeFileAccess.COLUMN_VALUE, stCurrentValue);
-			Name = Column(entry, columns, RecipeFileAccess.COLUMN_NAME, variable.Name);
-			Comment = Column(entry, columns, RecipeFileAccess.COLUMN_COMMENT, variable.Comment);
-			MinVal = Column(entry, columns, RecipeFileAccess.COLUMN_MIN, variable.Boundaries != null ? variable.Boundaries.LowerBound : string.Empty);
-			MaxVal = Column(entry, columns, RecipeFileAccess.COLUMN_MAX, variable.Boundaries != null ? variable.Boundaries.UpperBound : string.Empty);
+			Value = Column(entry, columns, RecipeFileAccess.COLUMN_VALUE, variable, stCurrentValue);
+			Name = Column(entry, columns, RecipeFileAccess.COLUMN_NAME, variable, stCurrentValue);
+			Comment = Column(entry, columns, RecipeFileAccess.COLUMN_COMMENT, variable, stCurrentValue);
+			MinVal = Column(entry, columns, RecipeFileAccess.COLUMN_MIN, variable, stCurrentValue);
+			MaxVal = Column(entry, columns, RecipeFileAccess.COLUMN_MAX, variable, stCurrentValue);
 		}
 
 		public string Value { get; private set; }
@@ -387,10 +388,10 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		public string MinVal { get; private set; }
 		public string MaxVal { get; private set; }
 
-		static string Column(string[] entry, int[] columns, int nColumn, string stDefault)
+		static string Column(string[] entry, int[] columns, int nColumn, RecipeVariable variable, string stCurrentValue)
 		{
 			int nIndex = Array.IndexOf(columns, nColumn);
-			return nIndex >= 0 ? entry[nIndex] : stDefault;
+			return nIndex >= 0 ? entry[nIndex] : RecipeFileAccess.ColumnText(variable, stCurrentValue, nColumn);
 		}
 	}
 }

@@ -69,9 +69,9 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				case VariablePositionInfo.COMMENT:
 					return variable.Name;
 				case VariablePositionInfo.MIN_VALUE:
-					return variable.Boundaries != null ? variable.Boundaries.LowerBound : string.Empty;
+					return RecipeFileAccess.ColumnText(variable, null, RecipeFileAccess.COLUMN_MIN);
 				case VariablePositionInfo.MAX_VALUE:
-					return variable.Boundaries != null ? variable.Boundaries.UpperBound : string.Empty;
+					return RecipeFileAccess.ColumnText(variable, null, RecipeFileAccess.COLUMN_MAX);
 				default:
 					return variable.VariableName;
 			}
