@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		RecipeManagerStorageSettings _settings = new RecipeManagerStorageSettings();
 
 		[DefaultSerialization("RecipesInPlc")]
-		bool _bRecipesInPlc = true;
+		bool _bRecipesInPlc;
 
 		public RecipeManagerObject()
 			: this(new RecipeManagerXml())
@@ -54,6 +54,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		}
 	}
 
+	/// <summary>The storage settings of a recipe manager; the manager sets every one from its RecipeManagerXml.</summary>
 	[TypeGuid("{F278D3F3-E346-47C6-BB8A-041016A014D2}")]
 	public class RecipeManagerStorageSettings : GenericObject2, IRecipeManagerStorageSettings6
 	{
@@ -61,16 +62,16 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		public RecipeManagerStorageType StorageType { get; set; }
 
 		[DefaultSerialization("FilePath")]
-		public string FilePath { get; set; } = string.Empty;
+		public string FilePath { get; set; }
 
 		[DefaultSerialization("FileExtension")]
-		public string FileExtension { get; set; } = ".txtrecipe";
+		public string FileExtension { get; set; }
 
 		[DefaultSerialization("TokenSeparator")]
-		public string TokenSeparator { get; set; } = ";";
+		public string TokenSeparator { get; set; }
 
 		[DefaultSerialization("ColumnList")]
-		public string ColumnList { get; set; } = "0|1";
+		public string ColumnList { get; set; }
 
 		[DefaultSerialization("AutoSaveRecipes")]
 		public bool AutoSaveRecipes { get; set; }
