@@ -94,8 +94,6 @@ namespace PELTELOR.ElreVia.RecipeManObject
 		IRecipe CreateRecipe(string stName);
 		/// <summary>A new variable of this definition, not yet in the variable list.</summary>
 		IRecipeVariable CreateVariable();
-		/// <summary>The text at a source position; nPosition and nLength are set to where it is.</summary>
-		string GetContentString(ref long nPosition, ref int nLength, bool bWithoutDecoration);
 		ISourcePositionHelper SourcePositionHelper { get; }
 	}
 

@@ -112,7 +112,8 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			return null;
 		}
 
-		public string GetContentString(ref long nPosition, ref int nLength, bool bReserved)
+		/// <summary>The text at a source position, empty when there is none; nLength is set to its length.</summary>
+		public override string GetContentString(ref long nPosition, ref int nLength, bool bReserved)
 		{
 			string stText = SourcePositions.GetText(this, nPosition) ?? string.Empty;
 			nLength = stText.Length;
