@@ -130,6 +130,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			MessageStorage storage = MessageStorage.Instance;
 			RecipeCheckCategory category = new RecipeCheckCategory();
 			ISourcePositionHelper positions = definition.SourcePositionHelper;
+			HashSet<string> reported = new HashSet<string>(storage.Messages.Where(m => m.Key is RecipeCheckCategory && m.Value.ObjectGuid == meta.ObjectGuid).Select(m => m.Value.Text));
 			foreach (RecipeVariable variable in definition.VariableList)
 			{
 				if (RecipeTypes.ResolveType(definition, variable.VariableName) != null)
@@ -138,7 +139,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				info.Variable = variable;
 				info.VariableDetails = VariablePositionInfo.DataType;
 				string stText = string.Format("Recipe definition '{0}': the type of the variable '{1}' cannot be resolved.", meta.Name, variable.VariableName);
-				if (storage.Messages.Any(m => m.Key is RecipeCheckCategory && m.Value.ObjectGuid == meta.ObjectGuid && m.Value.Text == stText))
+				if (!reported.Add(stText))
 					continue;
 				storage.AddMessage(category, new MessageStorageMessage(meta.ProjectHandle, meta.ObjectGuid, stText, (int)Severity.Warning, 0, positions.GetSourcePosition(info), (short)variable.TypeAsString.Length));
 			}
