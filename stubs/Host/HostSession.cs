@@ -33,7 +33,6 @@ namespace PELTELOR.ElreVia.Host
 		/// <summary>The system instances live as long as the process, as in the IDE; a second session does not start them again.</summary>
 		static bool s_bSystemInstancesStarted;
 
-		readonly List<IEditorView> _views = new List<IEditorView>();
 		/// <summary>The view shown in front, as the host's tabs show one view at a time.</summary>
 		IView _shown;
 
@@ -70,11 +69,6 @@ namespace PELTELOR.ElreVia.Host
 		public List<IEditorViewFactory> Factories { get; private set; }
 		public List<ICommand> Commands { get; private set; }
 
-		public IEditorView[] Views
-		{
-			get { return _views.ToArray(); }
-		}
-
 		public MessageStorage Messages
 		{
 			get { return MessageStorage.Instance; }
@@ -82,6 +76,12 @@ namespace PELTELOR.ElreVia.Host
 
 		/// <summary>Raised after a view was opened.</summary>
 		public event EventHandler<ViewEventArgs> ViewOpened;
+
+		/// <summary>The open editor views, in the frame's list of views.</summary>
+		IEnumerable<IEditorView> Views
+		{
+			get { return Frame.GetViews().OfType<IEditorView>(); }
+		}
 
 		List<T> Create<T>()
 		{
@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.Host
 		/// <summary>Opens an object in the view of the first editor view factory that takes its type; an open view of it is brought to front.</summary>
 		public IEditorView Open(Guid objectGuid)
 		{
-			IEditorView view = _views.FirstOrDefault(v => v.Editor.ObjectGuid == objectGuid && v.Editor.ProjectHandle == ProjectHandle);
+			IEditorView view = Views.FirstOrDefault(v => v.Editor.ObjectGuid == objectGuid && v.Editor.ProjectHandle == ProjectHandle);
 			if (view == null)
 			{
 				Type objectType = ObjectManager.Instance.GetMetaObjectStub(ProjectHandle, objectGuid).ObjectType;
@@ -124,7 +124,6 @@ namespace PELTELOR.ElreVia.Host
 				if (notified != null)
 					notified.EnableVisibilityChangeNotification();
 				view.Editor.Reload();
-				_views.Add(view);
 				Frame.AddView(view);
 				SetOnlineState(view);
 				ViewOpened?.Invoke(this, new ViewEventArgs(view));
@@ -149,7 +148,6 @@ namespace PELTELOR.ElreVia.Host
 		public void Close(IEditorView view)
 		{
 			view.Editor.Save(true);
-			_views.Remove(view);
 			if (_shown == view)
 				_shown = null;
 			Frame.RemoveView(view);
@@ -159,7 +157,7 @@ namespace PELTELOR.ElreVia.Host
 		/// <summary>Views showing an object that someone else changed read it again.</summary>
 		void OnObjectModified(object sender, ObjectModifiedEventArgs e)
 		{
-			foreach (IEditorView view in _views.ToArray())
+			foreach (IEditorView view in Views)
 				if (view != e.Editor && view.Editor.ObjectGuid == e.ObjectGuid && view.Editor.ProjectHandle == e.ProjectHandle)
 					view.Editor.Reload();
 		}
@@ -205,7 +203,7 @@ namespace PELTELOR.ElreVia.Host
 		{
 			foreach (Guid app in Applications)
 				OnlineManager.Instance.Login(app, LanguageModelManager.InitialValues(ProjectHandle, app));
-			foreach (IEditorView view in _views)
+			foreach (IEditorView view in Views)
 				SetOnlineState(view);
 		}
 
@@ -213,7 +211,7 @@ namespace PELTELOR.ElreVia.Host
 		{
 			foreach (Guid app in Applications)
 				OnlineManager.Instance.Logout(app);
-			foreach (IEditorView view in _views)
+			foreach (IEditorView view in Views)
 				SetOnlineState(view);
 		}
 
@@ -244,16 +242,18 @@ namespace PELTELOR.ElreVia.Host
 		public List<Guid> CompareWith(int nOtherProjectHandle)
 		{
 			List<Guid> differing = new List<Guid>();
+			List<IObjectComparer> comparers = Create<IObjectComparer>();
+			GenericObjectComparer genericComparer = new GenericObjectComparer();
 			foreach (Guid guid in ObjectManager.Instance.GetAllObjects(ProjectHandle))
 			{
 				if (!ObjectManager.Instance.ExistsObject(nOtherProjectHandle, guid))
 					continue;
 				IObject left = ObjectManager.Instance.GetObjectToRead(ProjectHandle, guid).Object;
 				IObject right = ObjectManager.Instance.GetObjectToRead(nOtherProjectHandle, guid).Object;
-				IObjectComparer comparer = Create<IObjectComparer>().FirstOrDefault(c => c.AcceptsObjectType(left.GetType(), new Type[0]));
+				IObjectComparer comparer = comparers.FirstOrDefault(c => c.AcceptsObjectType(left.GetType(), new Type[0]));
 				bool bEqual = comparer != null
 					? comparer.CheckEquality(left, right, false, false, true)
-					: new GenericObjectComparer().CheckEqualityGeneric(left, right, false, false, true);
+					: genericComparer.CheckEqualityGeneric(left, right, false, false, true);
 				if (!bEqual)
 					differing.Add(guid);
 			}

@@ -25,8 +25,6 @@ namespace PELTELOR.ElreVia.Host
 
 		public WatchListView(HostSession session, Guid objectGuid)
 		{
-			ProjectHandle = session.ProjectHandle;
-			ObjectGuid = objectGuid;
 			_applicationGuid = session.ApplicationOf(objectGuid);
 			_list.Columns.Add("Expression", 200);
 			_list.Columns.Add("Type", 160);
@@ -40,7 +38,6 @@ namespace PELTELOR.ElreVia.Host
 			};
 			_refresh.Tick += (s, e) => ShowValues();
 			_refresh.Start();
-			Reload();
 		}
 
 		/// <summary>The list control, so the host and tests can select and focus its items.</summary>
