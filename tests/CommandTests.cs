@@ -88,11 +88,11 @@ namespace Tests
 			Sample.Select(editor, 1);
 			session.Command<InsertVariableCommand>().ExecuteBatch(new string[0]);
 			session.Command<AddRecipeVariableCommand>().ExecuteBatch(new string[0]);
-			Assert.Equal(new[] { "GVL.iCount", "NewVariable", "GVL.rTemp", "GVL.bRun", "PLC_PRG.nSpeed", "" }, Variables(editor));
+			Assert.Equal(new[] { "GVL.iCount", "NewVariable", "GVL.rTemp", "GVL.bRun", "PLC_PRG.nSpeed", "" }, Sample.VariableNames(editor.GetImplementationObject(false)));
 
 			Sample.Select(editor, 0, 2);
 			session.Command<RemoveRecipeVariablesCommand>().ExecuteBatch(new string[0]);
-			Assert.Equal(new[] { "NewVariable", "GVL.bRun", "PLC_PRG.nSpeed", "" }, Variables(editor));
+			Assert.Equal(new[] { "NewVariable", "GVL.bRun", "PLC_PRG.nSpeed", "" }, Sample.VariableNames(editor.GetImplementationObject(false)));
 			Assert.Throws<BatchTooManyArgumentsException>(() => session.Command<RemoveRecipeVariablesCommand>().ExecuteBatch(new[] { "x" }));
 		}
 
@@ -101,7 +101,7 @@ namespace Tests
 		{
 			HostSession session = Sample.Open();
 			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Structs");
-			ShowStructuredView(editor, true);
+			Sample.ShowStructuredView(editor, true);
 			try
 			{
 				RecipeVariableAddChildCommand child = session.Command<RecipeVariableAddChildCommand>();
@@ -113,16 +113,16 @@ namespace Tests
 				Assert.DoesNotContain("stPoint", child.Subcommands);
 
 				child.ExecuteBatch(new[] { "rTemp" });
-				Assert.Equal("GVL.rTemp", Variables(editor).Last());
+				Assert.Equal("GVL.rTemp", Sample.VariableNames(editor.GetImplementationObject(false)).Last());
 				// The new variable is selected; its sibling goes next to it under GVL.
 				Assert.Equal("GVL.rTemp", ((BaseRecipeDefinitionNode)editor.SelectedTreeTableNodeInView).VariablePathToNode);
 				sibling.ExecuteBatch(new[] { "bRun" });
-				Assert.Equal("GVL.bRun", Variables(editor).Last());
+				Assert.Equal("GVL.bRun", Sample.VariableNames(editor.GetImplementationObject(false)).Last());
 				Assert.Throws<BatchTooManyArgumentsException>(() => sibling.ExecuteBatch(new[] { "a", "b" }));
 			}
 			finally
 			{
-				ShowStructuredView(editor, false);
+				Sample.ShowStructuredView(editor, false);
 			}
 		}
 
@@ -132,53 +132,18 @@ namespace Tests
 			HostSession session = Sample.Open();
 			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Structs");
 			string[] counts = null;
-			AnswerDialog<UpdateStructuredVariablesDialog>(dialog =>
+			Sample.AnswerDialog<UpdateStructuredVariablesDialog>(() => session.Command<UpdateStructuredVariablesCommand>().ExecuteBatch(new string[0]), dialog =>
 			{
 				counts = new[] { "_lbRemoveVars", "_lbUpdateStructsFBs", "_lbUpdateArrays" }.Select(n => Sample.Find<Control>(dialog, n).Text).ToArray();
 				// Only what is out of date, not the other variables of the list.
 				Sample.Find<CheckBox>(dialog, "_cbUpdateGVLs").Checked = false;
 				Sample.Find<Button>(dialog, "_btOK").PerformClick();
 			});
-			session.Command<UpdateStructuredVariablesCommand>().ExecuteBatch(new string[0]);
 
 			Assert.Equal(new[] { "1 variables", "1 variables", "2 variables" }, counts);
-			Assert.Equal(new[] { "GVL.arrInt[0]", "GVL.arrInt[1]", "GVL.arrInt[2]", "GVL.stPoint.x", "GVL.stPoint.y" }, Variables(editor));
+			Assert.Equal(new[] { "GVL.arrInt[0]", "GVL.arrInt[1]", "GVL.arrInt[2]", "GVL.stPoint.x", "GVL.stPoint.y" }, Sample.VariableNames(editor.GetImplementationObject(false)));
 			IRecipe r1 = editor.GetImplementationObject(false).Recipes[0];
 			Assert.Equal(new[] { "7", "", "", "1.5", "" }, r1.RecipeValues.Select(v => v.Value));
-		}
-
-		static string[] Variables(RecipeDefinitionEditor editor)
-		{
-			return editor.GetImplementationObject(false).Variables.Cast<IRecipeVariable>().Select(v => v.VariableName).ToArray();
-		}
-
-		/// <summary>Clicks the editor's tool bar button for the structured view or the flat list (an option that outlives the test).</summary>
-		static void ShowStructuredView(RecipeDefinitionEditor editor, bool bStructured)
-		{
-			Sample.Find<ToolStrip>(editor, "_toolBarRecipes").Items[bStructured ? "_btStructuredView" : "_btFlatList"].PerformClick();
-		}
-
-		/// <summary>Answers the next modal dialog of type T once it is shown, as a user would.</summary>
-		static void AnswerDialog<T>(Action<T> answer) where T : Form
-		{
-			EventHandler idle = null;
-			idle = (s, e) =>
-			{
-				T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal);
-				if (dialog == null)
-					return;
-				Application.Idle -= idle;
-				try
-				{
-					answer(dialog);
-				}
-				finally
-				{
-					if (dialog.DialogResult == DialogResult.None)
-						dialog.DialogResult = DialogResult.Cancel;
-				}
-			};
-			Application.Idle += idle;
 		}
 	}
 }

@@ -66,11 +66,11 @@ namespace Tests
 			Assert.Empty(session.CompareWith(same));
 
 			Guid recipeMan = session.FindObject("App.RecipeMan");
-			Modify<IRecipeManObject3>(same, recipeMan, r => ((IRecipeManagerStorageSettings6)r.StorageSettings).OverwriteOnDownload = true);
+			Sample.Modify<IRecipeManObject3>(same, recipeMan, r => ((IRecipeManagerStorageSettings6)r.StorageSettings).OverwriteOnDownload = true);
 			RecipeManagerObjectComparer comparer = new RecipeManagerObjectComparer();
 			IObject left = Sample.Read(session, "App.RecipeMan");
 			Assert.True(comparer.CheckEquality(left, ObjectManager.Instance.GetObjectToRead(same, recipeMan).Object, false, false, true));
-			Modify<IRecipeManObject3>(same, recipeMan, r => r.RecipesInPlc = false);
+			Sample.Modify<IRecipeManObject3>(same, recipeMan, r => r.RecipesInPlc = false);
 			Assert.False(comparer.CheckEquality(left, ObjectManager.Instance.GetObjectToRead(same, recipeMan).Object, false, false, true));
 		}
 
@@ -80,7 +80,7 @@ namespace Tests
 			HostSession session = Sample.Open();
 			int other = LoadCompared(session);
 			Guid recipeMan = session.FindObject("App.RecipeMan");
-			Modify<IRecipeManObject3>(other, recipeMan, r => { r.StorageSettings.TokenSeparator = "\t"; r.StorageSettings.ColumnList = "0|3|4"; });
+			Sample.Modify<IRecipeManObject3>(other, recipeMan, r => { r.StorageSettings.TokenSeparator = "\t"; r.StorageSettings.ColumnList = "0|3|4"; });
 
 			IEmbeddedDiffViewer viewer = session.CreateDiffViewer(recipeMan, other);
 			Assert.Equal(new[] { ":= Modified Tab", "Variable, Current Value Modified Variable, Name, Comment" }, viewer.Differences.Select(Text));
@@ -123,13 +123,6 @@ namespace Tests
 		static string Text(IDiffGenericNodePair pair)
 		{
 			return (pair.Left != null ? pair.Left.GetString() : "-") + " " + pair.State + " " + (pair.Right != null ? pair.Right.GetString() : "-");
-		}
-
-		static void Modify<T>(int nProjectHandle, Guid objectGuid, Action<T> change)
-		{
-			IMetaObject metaObject = ObjectManager.Instance.GetObjectToModify(nProjectHandle, objectGuid);
-			change((T)metaObject.Object);
-			ObjectManager.Instance.SetObject(metaObject, true);
 		}
 	}
 }

@@ -56,7 +56,7 @@ namespace Tests
 
 			IRecipeDefinitionObject defs = (IRecipeDefinitionObject)Sample.Read(session, "App.RecipeMan.Defs");
 			Assert.Equal(new[] { "GVL.iCount", "GVL.rTemp", "PLC_PRG.nSpeed", "GVL.arrInt[0]", "GVL.arrInt[1]", "GVL.arrInt[2]" },
-				defs.Variables.Cast<IRecipeVariable>().Select(v => v.VariableName));
+				Sample.VariableNames(defs));
 			Assert.Equal(new[] { "20", "30", "2000" }, defs.Recipes[1].RecipeValues.Take(3).Select(v => v.Value));
 		}
 	}

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Host;
 using PELTELOR.ElreVia.RecipeManEditor;
 using PELTELOR.ElreVia.RecipeManObject;
@@ -114,15 +113,13 @@ namespace Tests
 		/// <summary>Changes the storage settings of the sample's recipe manager.</summary>
 		public static void Settings(HostSession session, Action<IRecipeManagerStorageSettings6> change)
 		{
-			IMetaObject manager = ObjectManager.Instance.GetObjectToModify(session.ProjectHandle, session.FindObject("App.RecipeMan"));
-			change((IRecipeManagerStorageSettings6)((IRecipeManObject3)manager.Object).StorageSettings);
-			ObjectManager.Instance.SetObject(manager, true);
+			Sample.Modify<IRecipeManObject3>(session.ProjectHandle, session.FindObject("App.RecipeMan"), r => change((IRecipeManagerStorageSettings6)r.StorageSettings));
 		}
 
 		/// <summary>Focuses a recipe's cell in the first row, which makes it the editor's selected recipe.</summary>
 		public static void SelectRecipe(RecipeDefinitionEditor editor, int nRecipe)
 		{
-			TreeTableView view = Sample.Find<TreeTableView>(editor, "_ttv");
+			TreeTableView view = Cells.View(editor);
 			view.Nodes[0].Selected = true;
 			view.Nodes[0].Focus(BaseRecipeDefinitionNode.COLUMNINDEX_FIRSTRECIPE + nRecipe);
 		}

@@ -30,7 +30,7 @@ namespace Tests
 					"GVL.arrBuffer[0]", "GVL.arrBuffer[1]", "GVL.arrBuffer[2]", "GVL.arrBuffer[3]",
 					"GVL.stLine.pStart.x", "GVL.stLine.pStart.y", "GVL.stLine.pEnd.x", "GVL.stLine.pEnd.y",
 				},
-				structs.Variables.Cast<IRecipeVariable>().Skip(3).Select(v => v.VariableName));
+				Sample.VariableNames(structs).Skip(3));
 			Assert.Equal("BYTE", structs.Variables[7].TypeAsString);
 			Assert.Equal("REAL", structs.Variables[14].TypeAsString);
 		}
@@ -58,11 +58,10 @@ namespace Tests
 		{
 			HostSession session = Sample.Open();
 			IEditorView view = session.Open(session.FindObject("App.RecipeMan.Structs"));
-			ToolStrip bar = Sample.Find<ToolStrip>(view.Control, "_toolBarRecipes");
 			TreeTableView ttv = Cells.View(view);
 			try
 			{
-				bar.Items["_btStructuredView"].PerformClick();
+				Sample.ShowStructuredView(view.Control, true);
 				Assert.Equal(new[] { "GVL", "" }, ttv.Nodes.Select(n => Cells.Row(n)[0]));
 				TreeTableViewNode gvl = ttv.Nodes[0];
 				gvl.Expand();
@@ -78,14 +77,14 @@ namespace Tests
 				Cells.Edit(ttv.Nodes[1], 0, "GVL.stLine");
 				Assert.Equal(new[] { "stPoint", "arrInt", "stLine" }, ttv.Nodes[0].Nodes.Select(n => Cells.Row(n)[0]));
 
-				bar.Items["_btFlatList"].PerformClick();
+				Sample.ShowStructuredView(view.Control, false);
 				Assert.Equal(new[] { "GVL.stPoint.x", "2.5" }, Cells.Row(ttv.Nodes[0]).Where((c, i) => i == 0 || i == 7));
 				Assert.Equal(new[] { "GVL.stLine.pStart.x", "GVL.stLine.pStart.y", "GVL.stLine.pEnd.x", "GVL.stLine.pEnd.y", "" },
 					ttv.Nodes.Skip(3).Select(n => Cells.Row(n)[0]));
 			}
 			finally
 			{
-				bar.Items["_btFlatList"].PerformClick();
+				Sample.ShowStructuredView(view.Control, false);
 			}
 		}
 
@@ -123,27 +122,15 @@ namespace Tests
 		static string[] Pick(TreeTableViewNode node, int nColumn, string stItem)
 		{
 			string[] listed = null;
-			EventHandler pick = (s, e) =>
+			Assert.True(node.View.BeginEdit(node, nColumn, '\0'));
+			Sample.AnswerDialog<Form>(() => node.View.EditControl.Controls.OfType<Button>().Single().PerformClick(), dialog =>
 			{
-				Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-				if (dialog == null)
-					return;
 				ListView list = dialog.Controls.OfType<ListView>().Single();
 				listed = list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
 				list.Items.Cast<ListViewItem>().Single(i => i.Text == stItem).Selected = true;
 				dialog.DialogResult = DialogResult.OK;
-			};
-			Application.Idle += pick;
-			try
-			{
-				Assert.True(node.View.BeginEdit(node, nColumn, '\0'));
-				node.View.EditControl.Controls.OfType<Button>().Single().PerformClick();
-				node.View.AcceptEdit();
-			}
-			finally
-			{
-				Application.Idle -= pick;
-			}
+			});
+			node.View.AcceptEdit();
 			return listed;
 		}
 	}

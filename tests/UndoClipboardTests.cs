@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Host;
 using PELTELOR.ElreVia.RecipeManEditor;
@@ -71,10 +70,9 @@ namespace Tests
 
 			// Pasted on the empty row of the structured view, the variables are appended with their own values.
 			Run(structs, Guids.EditUndo);
-			ToolStrip bar = Sample.Find<ToolStrip>(structs, "_toolBarRecipes");
 			try
 			{
-				bar.Items["_btStructuredView"].PerformClick();
+				Sample.ShowStructuredView(structs, true);
 				Sample.Select(structs, 1);
 				Run(structs, Guids.EditPaste);
 				Assert.Equal(before.Concat(new[] { "GVL.iCount=10", "GVL.rTemp=25.5" }), Rows(structs));
@@ -83,7 +81,7 @@ namespace Tests
 			}
 			finally
 			{
-				bar.Items["_btFlatList"].PerformClick();
+				Sample.ShowStructuredView(structs, false);
 			}
 		}
 

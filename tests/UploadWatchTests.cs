@@ -80,12 +80,12 @@ namespace Tests
 			session.Run(command, 0);
 			editor.Save(true);
 			Assert.Equal(new[] { "GVL.iCount", "GVL.rTemp", "GVL.bRun", "PLC_PRG.nSpeed", "GVL.sName", "GVL.arrInt[0]", "GVL.arrInt[1]", "GVL.arrInt[2]" },
-				VariableNames(session, Defs));
+				Sample.VariableNames((IRecipeDefinitionObject)Sample.Read(session, Defs)));
 
 			// Structs has no open editor: the object itself gets the variable.
 			OpenWatchList(session, "App.PLC_PRG", "nSpeed");
 			session.Run(command, 1);
-			Assert.Equal("PLC_PRG.nSpeed", VariableNames(session, "App.RecipeMan.Structs").Last());
+			Assert.Equal("PLC_PRG.nSpeed", Sample.VariableNames((IRecipeDefinitionObject)Sample.Read(session, "App.RecipeMan.Structs")).Last());
 		}
 
 		[Fact]
@@ -110,11 +110,6 @@ namespace Tests
 			foreach (ListViewItem item in watch.List.Items)
 				item.Selected = expressions.Contains(item.Text);
 			watch.List.Focus();
-		}
-
-		static string[] VariableNames(HostSession session, string stDefinition)
-		{
-			return ((IRecipeDefinitionObject)Sample.Read(session, stDefinition)).Variables.Cast<IRecipeVariable>().Select(v => v.VariableName).ToArray();
 		}
 
 		/// <summary>A new empty folder for the device's file system.</summary>
