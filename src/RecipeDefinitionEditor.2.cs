@@ -61,13 +61,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
 
             _visible = visible;
-            // The pending flag is cleared even when the editor turns hidden, so a hide
-            // notification drops a postponed adaptation.
+            // The pending flag is cleared only when the editor turns visible and adapts, so a hide
+            // notification keeps a postponed adaptation.
             if (_shouldAdaptOnlineMode)
             {
-                _shouldAdaptOnlineMode = false;
                 if (_visible)
                 {
+                    _shouldAdaptOnlineMode = false;
                     _owningEd.AdaptOnlineMode(true, false, false);
                 }
             }
@@ -560,17 +560,18 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 {
                     acceptedNodes.Add(recipeNode, true);
                     // The branch is chosen from recipeNode, not from the child being iterated, so
-                    // for a one-sided recipe line the same Insert or Delete is issued once per
-                    // child.
+                    // a one-sided recipe line is inserted or deleted once, with its first child.
                     foreach (IDiffGenericNodePair recipeValueElementNode in _parentViewer.GetChildren(recipeNode))
                     {
                         if (recipeNode.Left == null)
                         {
                             Insert(recipeNode.Right);
+                            break;
                         }
                         else if (recipeNode.Right == null)
                         {
                             Delete(recipeNode.Left);
+                            break;
                         }
                         else
                         {

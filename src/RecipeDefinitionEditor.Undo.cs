@@ -141,8 +141,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             foreach (var info in _insertInfos)
             {
                 // An abort stops the loop, and the entries not yet processed are neither inserted
-                // nor recorded.
-                if ((_progressCallback != null) && _progressCallback.Aborting)
+                // nor recorded; a later redo stops where the first one stopped.
+                if (((_progressCallback != null) && _progressCallback.Aborting) || (_bFirstRedoDone && index == _ids.Count))
                     break;
 
                 _progressCallback?.TaskProgress(info.UpdateInfo.VariableName);

@@ -206,7 +206,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                             if (var.Boundaries.LowerBound != null)
                                                 hashCalculation.Update(
                                                     Encoding.Default.GetBytes(var.Boundaries.LowerBound));
-                                            if (var.Boundaries.LowerBound != null)
+                                            if (var.Boundaries.UpperBound != null)
                                                 hashCalculation.Update(
                                                     Encoding.Default.GetBytes(var.Boundaries.UpperBound));
                                         }
@@ -381,7 +381,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     // if the origin is a watchlist and the recipes are in the PLC, ask before taking over the variables
                     var selectedMessageService = ((IEngine)APEnvironment.Engine).MessageService as IMessageService4;
                     var recipObj = APEnvironment.ObjectMgr.
-                        GetObjectToRead(this._metaObject.ProjectHandle, this._metaObject.ParentObjectGuid).
+                        GetObjectToRead(ProjectHandle, GetObjectToRead().ParentObjectGuid).
                         Object as IRecipeManObject3;
                     if (selectedMessageService== null || recipObj == null)
                         return;
@@ -406,7 +406,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         AddVariableHelp(metaobjgui.Name + "." + variable, null);
                     }
 
-                    SwitchToOffline(true);
+                    AdaptOnlineMode(false, false);
 
                     return;
 
@@ -1074,12 +1074,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             if (_metaObject == null)
             {
                 _metaObject = APEnvironment.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
-                // new objects or renamed objects could conatain variables with duplicate IDs
-                CheckForDuplicateIds();
-
                 // Workaround: GetObjectToRead may return NULL here, so the object is retrieved an additional time.
                 if (_metaObject == null)
                     _metaObject = APEnvironment.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
+
+                // new objects or renamed objects could conatain variables with duplicate IDs
+                if (_metaObject != null)
+                    CheckForDuplicateIds();
             }
             return _metaObject;
         }
@@ -1432,7 +1433,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 if (node != null)
                     return node;
                 // use fall back
-                return FindVariableNodeByPredicate(node1 => spi.Variable != null && spi.Variable.Name == node1.VariableName);
+                return FindVariableNodeByPredicate(node1 => spi.Variable != null && spi.Variable.VariableName == node1.VariableName);
             }
             ITreeTableNode node2 =
                 FindBaseNodeByPredicate(_model.Sentinel, node1 =>
@@ -2394,7 +2395,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             _undoMgr.BeginCompoundAction("Edit");
                             _ttv.BeginUpdate();
                             ExecuteShowDownloadMessage = false;
-                            int index = node.GetIndex(node);
+                            var variables = (IRecipeVariableList2)obj.Variables;
+                            int index = variables.IndexOf(variables.GetVariableById(node.VariableId));
                             PerformUndoAction(new RemoveRecipeVariablesUndoAction(this, new RecipeVariableIdentificationAndLocation(node)));
                             var helper = new AddVariableHelper(this, index);
                             helper.AddRecipeVariables(obj, node.VariableName, _objectGuid);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Host;
 using PELTELOR.ElreVia.RecipeManEditor;
 using PELTELOR.ElreVia.RecipeManObject;
@@ -62,6 +63,8 @@ namespace Tests
 			session.Open(session.FindObject("App.GVL"));
 			session.Login();
 			Assert.False(editor.IsOnline);
+			// A further notice that it is hidden keeps the adaptation for when it is shown.
+			((INotifyOnVisibilityChanged)editor).OnVisibilityChanged(false);
 			session.Open(session.FindObject("App.PLC_PRG"));
 			session.Open(session.FindObject(Defs));
 			Assert.Equal(Initial, CurrentValues(editor));

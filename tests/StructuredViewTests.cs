@@ -76,9 +76,13 @@ namespace Tests
 				Cells.Edit(stPoint.Nodes[0], 7, "2.5");
 				Cells.Edit(ttv.Nodes[1], 0, "GVL.stLine");
 				Assert.Equal(new[] { "stPoint", "arrInt", "stLine" }, ttv.Nodes[0].Nodes.Select(n => Cells.Row(n)[0]));
+				// A variable of another type takes the place of the one it replaces.
+				ttv.Nodes[0].Nodes[0].Expand();
+				Cells.Edit(ttv.Nodes[0].Nodes[0].Nodes[1], 0, "GVL.bRun");
 
 				Sample.ShowStructuredView(view.Control, false);
 				Assert.Equal(new[] { "GVL.stPoint.x", "2.5" }, Cells.Row(ttv.Nodes[0]).Where((c, i) => i == 0 || i == 7));
+				Assert.Equal(new[] { "GVL.bRun", "BOOL" }, Cells.Row(ttv.Nodes[1]).Take(2));
 				Assert.Equal(new[] { "GVL.stLine.pStart.x", "GVL.stLine.pStart.y", "GVL.stLine.pEnd.x", "GVL.stLine.pEnd.y", "" },
 					ttv.Nodes.Skip(3).Select(n => Cells.Row(n)[0]));
 			}

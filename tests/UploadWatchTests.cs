@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Online;
@@ -81,6 +82,14 @@ namespace Tests
 			editor.Save(true);
 			Assert.Equal(new[] { "GVL.iCount", "GVL.rTemp", "GVL.bRun", "PLC_PRG.nSpeed", "GVL.sName", "GVL.arrInt[0]", "GVL.arrInt[1]", "GVL.arrInt[2]" },
 				Sample.VariableNames((IRecipeDefinitionObject)Sample.Read(session, Defs)));
+
+			// Dropped on the saved editor, the selected expressions are added and the editor stays online.
+			OpenWatchList(session, "App.GVL", "stPoint");
+			typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Sample.Find<Control>(editor, "_ttv"),
+				new object[] { new DragEventArgs(new DataObject("stPoint"), 0, 0, 0, DragDropEffects.All, DragDropEffects.None) });
+			Assert.True(editor.IsOnline);
+			editor.Save(true);
+			Assert.Equal(new[] { "GVL.stPoint.x", "GVL.stPoint.y" }, Sample.VariableNames((IRecipeDefinitionObject)Sample.Read(session, Defs)).Skip(8));
 
 			// Structs has no open editor: the object itself gets the variable.
 			OpenWatchList(session, "App.PLC_PRG", "nSpeed");
