@@ -2400,7 +2400,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             PerformUndoAction(new RemoveRecipeVariablesUndoAction(this, new RecipeVariableIdentificationAndLocation(node)));
                             var helper = new AddVariableHelper(this, index);
                             helper.AddRecipeVariables(obj, node.VariableName, _objectGuid);
-                            if (_ttv.Nodes.Count > index)
+                            if (_bFlatView && _ttv.Nodes.Count > index)
                                 ((IEngine)APEnvironment.Engine).InvokeInPrimaryThread(new VoidDelegate(SetFocus), new object[] { index, 0 }, true);
                         }
                         finally
