@@ -1630,15 +1630,19 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         private void AddVariable(IRecipeDefinitionObject obj, string stVariable, string stType, string stLowerBound = "", string stUpperBound = "")
         {
             // -1 means append: duplicates are checked and the variable is added via an undo action
-            // or directly. Otherwise each variable is inserted at the next index, and the index
-            // then moves past it.
+            // or directly. Otherwise each variable is inserted at the next index, with its bounds
+            // and type, and the index then moves past it.
             if (this._iInsertionIndex == -1)
             {
                 AddVariableWithoutIndex(obj, stVariable, stType, stLowerBound, stUpperBound);
             }
             else
             {
-                this._editor.PerformUndoAction(new InsertNewVariableUndoAction(this._editor, stVariable, this._iInsertionIndex, true, true, "", ""));
+                this._editor.PerformUndoAction(new InsertNewVariableUndoAction(this._editor, stVariable, this._iInsertionIndex, true, true, stLowerBound, stUpperBound));
+                if (!string.IsNullOrEmpty(stType))
+                {
+                    ((IRecipeVariable5)obj.Variables[this._iInsertionIndex]).UserDefTypeAsString = stType;
+                }
                 this._iInsertionIndex++;
             }
         }

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Host;
 using PELTELOR.ElreVia.RecipeManEditor;
@@ -102,6 +104,22 @@ namespace Tests
 
 			Run(editor, Guids.EditSelectAll);
 			Assert.Equal(4, editor.SelectedVariables.Length);
+		}
+
+		[Fact]
+		public void AVariableNamePastedOnARowIsInsertedThereWithTheBoundsAndTypeOfItsSubrange()
+		{
+			HostSession session = new HostSession(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Subrange.project.xml"), null, false);
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "Plant.RecipeMan.Defs");
+			Clipboard.SetText("GVL.nLevel");
+			Sample.Select(editor, 0);
+			Run(editor, Guids.EditPaste);
+
+			IRecipeVariable inserted = editor.GetImplementationObject(false).Variables[0];
+			Assert.Equal("GVL.nLevel", inserted.VariableName);
+			Assert.NotNull(inserted.Boundaries);
+			Assert.Equal(new[] { "0", "10" }, new[] { inserted.Boundaries.LowerBound, inserted.Boundaries.UpperBound });
+			Assert.Equal("INT", ((IRecipeVariable5)inserted).UserDefTypeAsString);
 		}
 
 		/// <summary>Runs an Edit command the host's way: only when the editor says it can.</summary>
