@@ -333,8 +333,9 @@ public abstract class CommandHelper
             else //for a sibbling
             {
                 string st = selectedNode.VariablePathToNode;
-                int iCut = st.LastIndexOf('.');
-                // A top-level node has no parent path, so the name is returned unchanged.
+                // An empty placeholder row has no path; like a top-level node it has no parent
+                // path, so the name is returned unchanged.
+                int iCut = st != null ? st.LastIndexOf('.') : -1;
                 if (iCut == -1)
                 {
                     //we are at the beginning

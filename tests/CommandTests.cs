@@ -127,6 +127,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AddSiblingOnTheEmptyRowOfTheStructuredViewAddsTheVariableAsNamed()
+		{
+			HostSession session = Sample.Open();
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Structs");
+			Sample.ShowStructuredView(editor, true);
+			try
+			{
+				// The last root row is the empty one; it has no variable path.
+				Sample.Select(editor, Cells.View(editor).Nodes.Count - 1);
+				session.Command<RecipeVariableAddSiblingCommand>().ExecuteBatch(new[] { "GVL.bRun" });
+				Assert.Equal("GVL.bRun", Sample.VariableNames(editor.GetImplementationObject(false)).Last());
+			}
+			finally
+			{
+				Sample.ShowStructuredView(editor, false);
+			}
+		}
+
+		[Fact]
 		public void UpdateStructuredVariablesRemovesMembersThatAreGoneAndAddsTheMissingOnes()
 		{
 			HostSession session = Sample.Open();
