@@ -252,7 +252,7 @@ public abstract class CommandHelper
                         // geschwister sind alle, die mit dem start_String (also hier nicht mehr die
                         // Array-Elemente, sonder der Arrayname) beginnen, aber nicht mit dem
                         // vollständigem Pfad (sind zwar gleich, aber nicht auf derselben Ebene)
-                        if (st.StartsWith(startString))
+                        if (st.StartsWith(startString) && !st.StartsWith(recipedefinitionSelected.VariablePathToNode))
                         {
                             sibblingsTemp.Add(
                                 st.Substring(st.LastIndexOf(".") + 1)
