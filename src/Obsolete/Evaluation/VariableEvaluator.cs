@@ -22,8 +22,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor.Obsolete.Evaluation
             int i = 0;
             while (!found && i < constants.Length)
             {
-                // Case-sensitive match. When no constant has this name, the result is 0.
-                if (constants[i].Name.Equals(varExpr.Name))
+                // Case-insensitive match, as names are in the language. When no constant has this
+                // name, the result is 0.
+                if (constants[i].Name.Equals(varExpr.Name, StringComparison.OrdinalIgnoreCase))
                 {
                     found = true;
                 }
