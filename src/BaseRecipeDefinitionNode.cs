@@ -61,11 +61,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             
             if (iIndex >= 0)
             {
-                // Remove first, then check for an empty group, then select this node. The check
-                // may remove this node from its own parent before it is selected.
+                // Remove first, then select this node, then check for an empty group. The check
+                // may remove this node from its own parent, which then selects the parent.
                 RemoveChild(iIndex);                
-                CheckLastChildRemoved();
                 Model.SelectSingleNode(this);
+                CheckLastChildRemoved();
             }
 
         }
