@@ -229,10 +229,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                     string stNewVarName = (string)value;
 
-                    // Only a non-empty name turns an empty node into a variable node; an empty
-                    // node given an empty name falls through to the branch that raises
+                    // Only a name that is not blank turns an empty node into a variable node; an
+                    // empty node given a blank name falls through to the branch that raises
                     // VariableRemoved.
-                    if (IsEmptyNode && stNewVarName.Length > 0)
+                    if (IsEmptyNode && stNewVarName.Trim().Length > 0)
                     {
                         // Change empty node to normal node
 
