@@ -123,7 +123,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			#region pre-condition testing
 
 			// This command is only callable when a RecipeDefinition Editor is in front.
-			if (APEnvironment.Engine.Frame == null)
+			if (APEnvironment.Engine.Frame == null || !CommandHelper.IsRecipeEdInFront)
 			{
 				throw new BatchInteractiveException(BatchCommand);
 			}
@@ -139,7 +139,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 index = CommandHelper.RecipeEdInFront.EmptyLineOnlySelectedIndex;
             }
             // An index of -1 means neither a variable nor an empty line was selected.
-            Debug.Assert(index >= 0, "index >= 0");
+            if (index < 0)
+            {
+                throw new BatchInteractiveException(BatchCommand);
+            }
             CommandHelper.RecipeEdInFront.InsertNewVariable(index);
 		}
         #endregion
