@@ -21,6 +21,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor.Obsolete.Evaluation
             ILiteralValue lv = expr.Literal(globalSc);
             bool isOverflow = false;
             int literalValue = lv.GetInt(out isOverflow);
+            if (isOverflow)
+            {
+                throw new OverflowException(expr.ToString());
+            }
             return literalValue;
         }
         #endregion
