@@ -268,6 +268,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			// The state is stored whatever the dialog result, so a moved or resized window is
 			// remembered after Cancel too.
 			DialogHelper.StoreState(detailsDialog, STATE_GUID);
+			detailsDialog.Dispose();
 		}
 
 		private void _lbRemoveVars_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
