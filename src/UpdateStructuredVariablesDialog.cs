@@ -38,6 +38,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		public UpdateStructuredVariablesDialog(bool bRecipeManInPlc)
 		{
 			InitializeComponent();
+			// Dispose releases only the designer's components; the italic font that ShowHint makes
+			// is released with the dialog.
+			Disposed += delegate { if (_italicFont != null) _italicFont.Dispose(); };
 			_bRecipeManInPlc = bRecipeManInPlc;
 			IOEMCustomization oem = APEnvironment.Engine.OEMCustomization;
 			if (oem.HasValue("RecipeManager", "UpdateStructuredVariablesWarningLimit"))
