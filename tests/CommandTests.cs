@@ -119,25 +119,10 @@ namespace Tests
 				sibling.ExecuteBatch(new[] { "bRun" });
 				Assert.Equal("GVL.bRun", Sample.VariableNames(editor.GetImplementationObject(false)).Last());
 				Assert.Throws<BatchTooManyArgumentsException>(() => sibling.ExecuteBatch(new[] { "a", "b" }));
-			}
-			finally
-			{
-				Sample.ShowStructuredView(editor, false);
-			}
-		}
-
-		[Fact]
-		public void AddSiblingOnTheEmptyRowOfTheStructuredViewAddsTheVariableAsNamed()
-		{
-			HostSession session = Sample.Open();
-			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Structs");
-			Sample.ShowStructuredView(editor, true);
-			try
-			{
-				// The last root row is the empty one; it has no variable path.
+				// The last root row is the empty one; it has no path, so the sibling is added as named.
 				Sample.Select(editor, Cells.View(editor).Nodes.Count - 1);
-				session.Command<RecipeVariableAddSiblingCommand>().ExecuteBatch(new[] { "GVL.bRun" });
-				Assert.Equal("GVL.bRun", Sample.VariableNames(editor.GetImplementationObject(false)).Last());
+				sibling.ExecuteBatch(new[] { "GVL.sName" });
+				Assert.Equal("GVL.sName", Sample.VariableNames(editor.GetImplementationObject(false)).Last());
 			}
 			finally
 			{
