@@ -104,8 +104,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             IScope scope = APEnvironment.LanguageModelMgr.GlobalSignatures(false);
             ILiteralValue value = ((ILiteralExpression)expr).Literal(scope);
             bool bRetValue=false;
-            // The success flag returned by GetInt is not checked.
-            return value.GetInt(ref bRetValue);
+            int nValue = value.GetInt(ref bRetValue);
+            // GetInt sets the flag when the literal overflows an int.
+            if (bRetValue)
+                throw new System.OverflowException(expr.ToString());
+            return nValue;
         }
     }
 
@@ -123,10 +126,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             IVariable[] constants = infos[0].Signature.Constant;
             bool bFound = false;
             int constIndex = 0;
-            // Linear search by exact, case-sensitive name; the first matching constant wins.
+            // Linear search by name, ignoring case as the language does; the first matching constant wins.
             while (!bFound && constIndex < constants.Length)
             {
-                if (constants[constIndex].Name.Equals(varExpr.Name))
+                if (constants[constIndex].Name.Equals(varExpr.Name, System.StringComparison.OrdinalIgnoreCase))
                 {
                     bFound = true;
                 }
