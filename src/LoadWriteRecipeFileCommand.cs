@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 
 using PELTELOR.ElreVia;
@@ -31,6 +32,17 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             bool withoutModifications)
         {
             CheckForInvalidTypes(stRecipeDefPath);
+            // The marker asks for the file here, with the dialog id LoadRecipeFile uses, rather
+            // than in LoadRecipeFile, so that cancelling the dialog also skips the write.
+            if (stFilePath == "::OpenFileDialog::")
+            {
+                stFilePath = GetRecipeDefinitionInteractiveOrNot(stRecipeDefPath).CreateFileAccess().AskForRecipeFile(
+                    OpenFile, FileDialogTitle, new Guid("{506EF164-972D-4047-B8FF-26B3EEC793EA}"));
+                if (stFilePath == null)
+                {
+                    return;
+                }
+            }
             try
             {
                 // Nesting order matters: the lengthy operation is outermost, and the temporary

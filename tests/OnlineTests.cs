@@ -118,6 +118,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LoadAndWriteWhoseFileDialogIsCancelledWritesNothing()
+		{
+			HostSession session = _cleanup.Session = Sample.Open();
+			session.Login();
+			Sample.AnswerDialog<Form>(() => session.Command<LoadWriteRecipeFileCommand>().ExecuteBatch(new[] { "5", Defs, "R2", "::OpenFileDialog::", "false" }), f => { });
+			Assert.Equal(Initial, ControllerValues(session));
+		}
+
+		[Fact]
 		public void LoginToTheApplicationClearsTheRecipeMessages()
 		{
 			HostSession session = _cleanup.Session = Sample.Open();
