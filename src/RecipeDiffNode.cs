@@ -87,8 +87,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
       }
       else {
 
-        // The value loop can only return false; when all values match, or the counts differ, the
-        // result is decided by name alone.
+        // The value loop can only return false; when all values match, the result is decided by
+        // name, and recipes with a different number of values differ.
         if (_recipe.Name == other._recipe.Name && _recipe.RecipeValues.Length == other._recipe.RecipeValues.Length)
         {
           for (int i = 0; i < _recipe.RecipeValues.Length; i++)
@@ -100,7 +100,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
           }
         }
-        return (_recipe.Name == other._recipe.Name);
+        return (_recipe.Name == other._recipe.Name && _recipe.RecipeValues.Length == other._recipe.RecipeValues.Length);
       }
     }
 

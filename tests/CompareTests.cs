@@ -28,7 +28,7 @@ namespace Tests
 			Assert.Equal(new[] { recipeMan, defs }, session.CompareWith(other));
 			Assert.Equal(new[] { ":= Modified Semicolon" }, session.CreateDiffViewer(recipeMan, other).Differences.Select(Text));
 			string r2 = "R2 Deleted -";
-			Assert.Equal(new[] { "10 Modified 15", r2, r2, r2, r2, "- Inserted PLC_PRG.bAlarm", r2 },
+			Assert.Equal(new[] { "10 Modified 15", r2, r2, r2, r2, "- Inserted PLC_PRG.bAlarm", "R1 Deleted -", r2, "- Inserted R1" },
 				session.CreateDiffViewer(defs, other).Differences.Select(Text));
 		}
 
@@ -55,7 +55,7 @@ namespace Tests
 			Assert.Equal("15", definition.Recipes[0].RecipeValues[0].Value);
 			Assert.Equal(new[] { 4, 2 }, new[] { definition.Variables.Count, definition.Recipes.Count });
 			Assert.Equal("15", defsView.RecipeModel.Sentinel.GetChild(0).GetValue(BaseRecipeDefinitionNode.COLUMNINDEX_FIRSTRECIPE));
-			Assert.Equal(6, viewer.Differences.Count);
+			Assert.Equal(8, viewer.Differences.Count);
 		}
 
 		[Fact]
@@ -102,15 +102,15 @@ namespace Tests
 
 			// R2 below a variable goes only with the recipe in the definition's recipe list, which takes all of them.
 			Assert.False(viewer.Accept(viewer.Differences[1]));
-			Assert.True(viewer.Accept(viewer.Differences.Last()));
-			Assert.Equal(new[] { "10 Modified 15", "- Inserted PLC_PRG.bAlarm" }, viewer.Differences.Select(Text));
+			Assert.True(viewer.Accept(viewer.Differences.Last(p => Text(p) == "R2 Deleted -")));
+			Assert.Equal(new[] { "10 Modified 15", "- Inserted PLC_PRG.bAlarm", "R1 Deleted -", "- Inserted R1" }, viewer.Differences.Select(Text));
 			Assert.True(viewer.Accept(viewer.Differences[1]));
 			viewer.Finish(true);
 
 			IRecipeDefinitionObject definition = (IRecipeDefinitionObject)Sample.Read(session, "App.RecipeMan.Defs");
 			Assert.Equal(new[] { "R1" }, definition.Recipes.Cast<IRecipe>().Select(r => r.Name));
 			Assert.Equal(new[] { "10", "25.5", "TRUE", "200", "FALSE" }, definition.Recipes[0].RecipeValues.Select(v => v.Value));
-			// With as many values on both sides, R1 of the recipe list compares its values too.
+			// With as many values on both sides, R1 of the recipe list still differs by Count's value.
 			Assert.Equal(new[] { "10 Modified 15", "R1 Deleted -", "- Inserted R1" }, viewer.Differences.Select(Text));
 		}
 
