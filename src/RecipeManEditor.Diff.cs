@@ -37,12 +37,12 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
 		/// <summary>
 		/// Splits a stored list such as "0|3|4" and yields the localized column name for each
-		/// number. A number outside 0 to 6 yields an empty string, and a part that is not an
-		/// integer makes int.Parse throw, for example on an empty stored list.
+		/// number. A number outside 0 to 6 yields an empty string, an empty stored list yields
+		/// nothing, and a part that is not an integer makes int.Parse throw.
 		/// </summary>
 		private static IEnumerable<string> SeparateColumnsTexts(string stColumns)
 		{
-			string[] Columns = stColumns.Split('|');
+			string[] Columns = stColumns.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
 			foreach (string value in Columns)
 			{

@@ -93,6 +93,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnEmptyColumnListIsShownAsNoColumns()
+		{
+			HostSession session = Sample.Open();
+			int other = session.LoadOtherProject(Sample.ProjectPath);
+			Guid recipeMan = session.FindObject("App.RecipeMan");
+			Sample.Modify<IRecipeManObject3>(other, recipeMan, r => r.StorageSettings.ColumnList = "");
+			Assert.Equal(new[] { "Variable, Current Value Modified " }, session.CreateDiffViewer(recipeMan, other).Differences.Select(Text));
+		}
+
+		[Fact]
 		public void AcceptingTheMissingRecipeAndTheExtraVariableMakesTheDefinitionEqual()
 		{
 			HostSession session = Sample.Open();
