@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 {
                     // The inner catch disconnects only on failure and rethrows. On success the
                     // connection stays open and is released in the finally below, after all
-                    // uploads.
+                    // uploads, or by GetDirectoryEntriesCB when no recipe file was found.
                     _onlineDevice.SharedConnect(directoryFunctionService);
                     try
                     {
@@ -288,9 +288,12 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
             finally
             {
-                // Disconnects here even on success; the caller disconnects again when the uploads
-                // end, relying on shared-connection counting.
-                _onlineDevice.SharedDisconnect(directoryFunctionService);
+                // Without recipe files the caller returns before its uploads, so the connection
+                // is released here; otherwise the caller releases it when the uploads end.
+                if (_allRecipeFilesOnPlc.Count == 0)
+                {
+                    _onlineDevice.SharedDisconnect(directoryFunctionService);
+                }
                 cb?.Finish();
             }
         }

@@ -36,8 +36,10 @@ namespace Tests
 			File.WriteAllText(Path.Combine(stFolder, "R1.Structs.txtrecipe"), "GVL.stPoint.x:=1\r\n");
 			RecipeDefinitionEditor editor = Sample.OpenEditor(session, Defs);
 			session.Login();
+			int nConnections = OnlineDevice.SharedConnections;
 
 			session.Run(session.Command<UploadRecipesFromDeviceCommand>());
+			Assert.Equal(nConnections, OnlineDevice.SharedConnections);
 			editor.Save(true);
 			IRecipeDefinitionObject definition = (IRecipeDefinitionObject)Sample.Read(session, Defs);
 			Assert.Equal(new[] { "R1", "R2", "R9" }, definition.Recipes.Cast<IRecipe>().Select(r => r.Name));

@@ -137,12 +137,17 @@ namespace PELTELOR.ElreVia.Core.Online
 			return new FileUpload(hostFile, LocalPath(stRemoteFileName));
 		}
 
+		/// <summary>The shared connections open now: each SharedConnect adds one, each SharedDisconnect takes one away.</summary>
+		public static int SharedConnections;
+
 		public void SharedConnect(object service)
 		{
+			SharedConnections++;
 		}
 
 		public void SharedDisconnect(object service)
 		{
+			SharedConnections--;
 		}
 
 		public IAsyncResult BeginGetDirectoryInfos(AsyncCallback callback, object state, string stPath, bool bWithFiles)
