@@ -155,12 +155,14 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 stRemoteFileName = string.Format("{0}/{1}", _stRootDirectory, stFilenameOnPlc);
             }
 
-            var fileService = _onlineDevice.CreateFileUpload(file, stRemoteFileName) as IFileUpload2;
-            var copyHostPath = fileService as IFileUpload3;
-            copyHostPath?.SetHostPath(stHostFile);
-            var res = fileService.BeginUpload(true, null, null);
+            IFileUpload2 fileService;
+            IAsyncResult res;
             try
             {
+                fileService = _onlineDevice.CreateFileUpload(file, stRemoteFileName) as IFileUpload2;
+                var copyHostPath = fileService as IFileUpload3;
+                copyHostPath?.SetHostPath(stHostFile);
+                res = fileService.BeginUpload(true, null, null);
                 cb.NextTask(stFilenameOnPlc, 1, string.Empty);
                 // Polls every 10 ms and pumps the UI message loop so the progress dialog stays
                 // responsive while the upload runs.
@@ -199,6 +201,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             catch (Exception e)
             {
                 res = null;
+                // Nothing reads the temp file after a failed upload, so it is removed.
+                file.Close();
+                AuthFile.Delete(stHostFile);
                 throw e;
             }
             finally
