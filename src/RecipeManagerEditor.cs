@@ -176,9 +176,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 					{	//RecipeInPlc is changed - get operation and set "new master"
 						removeLanguageModel = !rmo.RecipesInPlc;	// false -> remove from language model
 						addLanguageModel = rmo.RecipesInPlc;	// true -> add to language model
-						// set the RecipesInPLC - do not save it before we removed the elements from the languagemodel or we
-						// are not able to remove it if we would save it before
-						_oldRecipesInPlc = rmo.RecipesInPlc;
 					}
 					
 					//set the new object first, then call Remove/UpdateLanguageModel
@@ -187,6 +184,12 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 						bCommit,					// commit only if we want to save
 						this								// sender
 						);
+					// The new baseline is set only once the object is stored, so a save that
+					// failed still sees the change when it is retried.
+					if (removeLanguageModel || addLanguageModel)
+					{
+						_oldRecipesInPlc = rmo.RecipesInPlc;
+					}
 
 					// Runs after SetObject, so the code model is changed only once the object has
 					// been stored.
