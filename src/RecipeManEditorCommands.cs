@@ -795,17 +795,18 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             if (arguments.Length > 1)
                 throw new BatchTooManyArgumentsException(BatchCommand, arguments.Length, 0);
 
-            // arguments[0] is read after only the upper bound is checked, so an empty argument
-            // array reaches this index and throws IndexOutOfRangeException rather than a batch
-            // exception. The single argument is the recipe definition name chosen from
-            // Subcommands, matched case-insensitively below.
+            if (arguments.Length < 1)
+                throw new BatchTooFewArgumentsException(BatchCommand, arguments.Length, 1);
+
+            // The single argument is the recipe definition name chosen from Subcommands, matched
+            // case-insensitively below.
             string compositeName = arguments[0];
             // Editor returns this field, so it is cleared before the search; the base class sees a
             // non-null editor only once a matching open recipe definition view has been found in
             // this run.
             _currentEditor = null;
 
-            if (APEnvironment.FrameForm == null)
+            if (APEnvironment.FrameForm == null || APEnvironment.Engine.Frame.EditorViewInFront == null || APEnvironment.Engine.Frame.EditorViewInFront.Editor == null)
                 throw new BatchInteractiveException(BatchCommand);
 
             Guid guidEditedObject = APEnvironment.Engine.Frame.EditorViewInFront.Editor.ObjectGuid;
