@@ -892,12 +892,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                     if (typeof(IRecipeDefinitionObject).IsAssignableFrom(stub.ObjectType) && string.Compare(compositeName, stub.Name, StringComparison.OrdinalIgnoreCase) == 0)
                                     {
                                         IMetaObject mon = null;
+                                        bool bAdded = false;
                                         try
                                         {
-                                            // The object is fetched for modification and written
-                                            // back in the finally block, so changes made before a
-                                            // failure are still stored. The empty catch swallows
-                                            // every error from this step.
+                                            // The object is fetched for modification and handed
+                                            // back in the finally block; it is stored only when
+                                            // every variable was added, and an error goes on to
+                                            // the caller.
                                             mon = APEnvironment.ObjectMgr.GetObjectToModify(primaryProjHandle, applicationObjectGuid);
 
                                             if (mon != null)
@@ -914,14 +915,15 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                                     simis.AddRecipeVariables(recipeDef, recipestub.Name + "." + selectedExpression, applicationObjectGuid);
                                                 }
                                             }
+                                            bAdded = true;
                                         }
-                                        catch { }
                                         finally
                                         {
-                                            // The object is stored only while it is still marked
-                                            // as being modified; SetObject is given true here.
+                                            // The object is handed back only while it is still
+                                            // marked as being modified, and committed only when
+                                            // the variables were added.
                                             if (mon != null && mon.IsToModify)
-                                                APEnvironment.ObjectMgr.SetObject(mon, true);
+                                                APEnvironment.ObjectMgr.SetObject(mon, bAdded);
                                         }
                                     }
                                 }
