@@ -689,9 +689,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		public override bool EqualsFlat(IDiffGenericNode other_)
 		{
 			RecipeVariableMinNode other = other_ as RecipeVariableMinNode;
-			// When either side's bound is null, the nodes are never equal, even if both are null.
-			if (other == null || Value == null || other.Value == null) return false;
-			return Value.ToString() == other.Value.ToString();
+			// object.Equals treats two null bounds as equal.
+			if (other == null) return false;
+			return object.Equals(Value, other.Value);
 		}
 
 		protected override void AssignValue(IRecipeVariable3 recipeVariable, object value)
@@ -731,10 +731,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		public override bool EqualsFlat(IDiffGenericNode other_)
 		{
 			RecipeVariableMaxNode other = other_ as RecipeVariableMaxNode;
-			// Same rule as the minimum: a null bound on either side means the nodes are never
-			// equal.
-			if (other == null || Value == null || other.Value == null) return false;
-			return Value.ToString() == other.Value.ToString();
+			// Same rule as the minimum: two null bounds are equal.
+			if (other == null) return false;
+			return object.Equals(Value, other.Value);
 		}
 
 		protected override void AssignValue(IRecipeVariable3 recipeVariable, object value)
