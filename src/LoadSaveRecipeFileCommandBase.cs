@@ -86,7 +86,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             fileAccess.SaveRecipe(stRecipe, stFilePath, 3 * 1000);
         }
 
-        protected void LoadRecipeFile(string stRecipeDefPath, string stRecipe, string stFilePath)
+        protected bool LoadRecipeFile(string stRecipeDefPath, string stRecipe, string stFilePath)
         {
             if (string.IsNullOrEmpty(stFilePath))
             {
@@ -100,12 +100,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 stFilePath = fileAccess.AskForRecipeFile(OpenFile, FileDialogTitle, customFileDialogGuid);
                 if (stFilePath == null)
                 {
-                    return;
+                    return false;
                 }
             }
             // The editor is passed only in interactive runs so loading updates the open view.
             IRecipeDefinitionEditor ed = InteractiveCall(stRecipeDefPath) ? Editor : null;
             fileAccess.LoadRecipe(stRecipe, stFilePath, ed, null);
+            return true;
         }
 
         /// <summary>

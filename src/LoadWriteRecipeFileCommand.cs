@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 
 using PELTELOR.ElreVia;
@@ -32,17 +31,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             bool withoutModifications)
         {
             CheckForInvalidTypes(stRecipeDefPath);
-            // The marker asks for the file here, with the dialog id LoadRecipeFile uses, rather
-            // than in LoadRecipeFile, so that cancelling the dialog also skips the write.
-            if (stFilePath == "::OpenFileDialog::")
-            {
-                stFilePath = GetRecipeDefinitionInteractiveOrNot(stRecipeDefPath).CreateFileAccess().AskForRecipeFile(
-                    OpenFile, FileDialogTitle, new Guid("{506EF164-972D-4047-B8FF-26B3EEC793EA}"));
-                if (stFilePath == null)
-                {
-                    return;
-                }
-            }
             try
             {
                 // Nesting order matters: the lengthy operation is outermost, and the temporary
@@ -67,13 +55,14 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             )
                             {
                                 // The file must be loaded before writing, since WriteRecipe sends
-                                // whatever the named recipe holds at that moment.
-                                LoadRecipeFile(
+                                // whatever the named recipe holds at that moment; a cancelled file
+                                // dialog loads nothing and nothing is written.
+                                if (LoadRecipeFile(
                                     stRecipeDefPath,
                                     temporaryRecipe.RecipeName,
                                     stFilePath
-                                );
-                                WriteRecipe(stRecipeDefPath, temporaryRecipe.RecipeName);
+                                ))
+                                    WriteRecipe(stRecipeDefPath, temporaryRecipe.RecipeName);
                             }
                         }
                     }
