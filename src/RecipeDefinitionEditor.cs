@@ -380,9 +380,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     }
                     // if the origin is a watchlist and the recipes are in the PLC, ask before taking over the variables
                     var selectedMessageService = ((IEngine)APEnvironment.Engine).MessageService as IMessageService4;
-                    var recipObj = APEnvironment.ObjectMgr.
-                        GetObjectToRead(ProjectHandle, GetObjectToRead().ParentObjectGuid).
-                        Object as IRecipeManObject3;
+                    var recipObj = GetRecipeManToRead();
                     if (selectedMessageService== null || recipObj == null)
                         return;
 
