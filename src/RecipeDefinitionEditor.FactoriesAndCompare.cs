@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.ProjectCompare;
 using PELTELOR.ElreVia.RecipeManObject;
-using System.Collections;
 
 namespace PELTELOR.ElreVia.RecipeManEditor
 {
@@ -97,7 +96,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
         public System.Drawing.Icon LargeIcon
         {
-            get { return ((IEngine)APEnvironment.Engine).ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.RecipeManEditor.Resources.RecipeDefinitionLarge.ico"); }
+            get { return APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.RecipeManEditor.Resources.RecipeDefinitionLarge.ico"); }
         }
 
         public string Description
@@ -112,7 +111,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
         public System.Drawing.Icon SmallIcon
         {
-            get { return ((IEngine)APEnvironment.Engine).ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.RecipeManEditor.Resources.RecipeDefinitionSmall.ico"); }
+            get { return APEnvironment.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.RecipeManEditor.Resources.RecipeDefinitionSmall.ico"); }
         }
 
         #endregion
@@ -468,7 +467,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                         foreach (AdditionalRecipeValues addValue in _additionalRecipeValues)
                         {
-                            foreach (IRecipe recipe in (IEnumerable)recipeList)
+                            foreach (IRecipe recipe in recipeList)
                             {
                                 // Every recipe whose name matches gets the value, so duplicate
                                 // recipe names all receive it; a name with no match is silently
