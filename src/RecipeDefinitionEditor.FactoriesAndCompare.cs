@@ -534,28 +534,28 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
         private void AcceptRecipeNode(IDiffGenericNodePair selection, IDiffGenericNodePair recipeNode, Dictionary<IDiffGenericNodePair, bool> acceptedNodes)
         {
-            RecipeDiffNode recipeNodeIn = null;
-            RecipeDiffNode recipeNodeOut = null;
+            RecipeDiffNode selectedRecipeNode = null;
+            RecipeDiffNode candidateRecipeNode = null;
             // With no right node the selection is a deletion, so the left side identifies the
             // recipe and the left side of each candidate line is compared; otherwise the right
             // sides are used.
             if (selection.Right == null)
             {
-                recipeNodeIn = selection.Left as RecipeDiffNode;
-                recipeNodeOut = recipeNode.Left as RecipeDiffNode;
+                selectedRecipeNode = selection.Left as RecipeDiffNode;
+                candidateRecipeNode = recipeNode.Left as RecipeDiffNode;
             }
             else
             {
-                recipeNodeIn = selection.Right as RecipeDiffNode;
-                recipeNodeOut = recipeNode.Right as RecipeDiffNode;
+                selectedRecipeNode = selection.Right as RecipeDiffNode;
+                candidateRecipeNode = recipeNode.Right as RecipeDiffNode;
             }
-            Debug.Assert(recipeNodeIn != null, "recipeNodeIn != null");
-            if (recipeNodeOut != null)
+            Debug.Assert(selectedRecipeNode != null, "selectedRecipeNode != null");
+            if (candidateRecipeNode != null)
             {
                 // Only recipe lines whose flat content matches the selected recipe are taken over,
                 // and each such line is recorded once in acceptedNodes; a second Add of the same
                 // pair would throw.
-                if (recipeNodeIn.EqualsFlat(recipeNodeOut))
+                if (selectedRecipeNode.EqualsFlat(candidateRecipeNode))
                 {
                     acceptedNodes.Add(recipeNode, true);
                     // The branch is chosen from recipeNode, not from the child being iterated, so
@@ -605,9 +605,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
             // The selection is expected two levels below a node whose children include the
             // variables section, so GetParentNode is applied twice to reach it.
-            IDiffGenericNodePair recipeValueNode = _parentViewer.GetParentNode(selection);
-            IDiffGenericNodePair recipeNode = _parentViewer.GetParentNode(recipeValueNode);
-            foreach (IDiffGenericNodePair recipeDefinitionChildNode in _parentViewer.GetChildren(recipeNode))
+            IDiffGenericNodePair recipesNode = _parentViewer.GetParentNode(selection);
+            IDiffGenericNodePair recipeDefinitionNode = _parentViewer.GetParentNode(recipesNode);
+            foreach (IDiffGenericNodePair recipeDefinitionChildNode in _parentViewer.GetChildren(recipeDefinitionNode))
             {
                 // Only sections present on both sides are walked; one-sided sections hold no
                 // counterpart recipe lines to match against.
