@@ -54,21 +54,21 @@ namespace PELTELOR.ElreVia.RecipeManEditor
       IRecipeDefinitionObject recipeDefinition = obj as IRecipeDefinitionObject;
       Debug.Assert((null != recipeDefinition), "recipeDefinition != null");
       // Keyed and sorted by virtual index, so enumerating the values gives the merged order.
-      SortedList<int, RecipeVariableInformationDiff> virtIndex2hotkey = new SortedList<int, RecipeVariableInformationDiff>();
+      SortedList<int, RecipeVariableInformationDiff> virtIndex2RecipeVariable = new SortedList<int, RecipeVariableInformationDiff>();
       {
         // Existing variables go in first so inserted ones fill the remaining virtual slots and
         // deleted ones can be removed by index.
-        InsertRecipeVariablesAtVirtualIndex(recipeDefinition, virtIndex2hotkey);
+        InsertRecipeVariablesAtVirtualIndex(recipeDefinition, virtIndex2RecipeVariable);
         foreach (IDiffGenericListMemberNode inserted in insertions)
         {
-          Debug.Assert(!virtIndex2hotkey.ContainsKey(inserted.VirtualIndex), "!virtIndex2hotkey.ContainsKey(inserted.VirtualIndex)");
+          Debug.Assert(!virtIndex2RecipeVariable.ContainsKey(inserted.VirtualIndex), "!virtIndex2RecipeVariable.ContainsKey(inserted.VirtualIndex)");
           RecipeVariableDiffNode rvNode = inserted as RecipeVariableDiffNode;
           Debug.Assert(rvNode != null, "rvNode != null");
-          virtIndex2hotkey.Add(inserted.VirtualIndex, new RecipeVariableInformationDiff(rvNode));
+          virtIndex2RecipeVariable.Add(inserted.VirtualIndex, new RecipeVariableInformationDiff(rvNode));
         }
         foreach (IDiffGenericListMemberNode deleted in deletions)
         {
-          virtIndex2hotkey.Remove(deleted.VirtualIndex);
+          virtIndex2RecipeVariable.Remove(deleted.VirtualIndex);
         }
       }
       // All variables are cleared and reinserted in virtual-index order; the snapshots taken above
@@ -79,7 +79,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         recipeDefinition.Variables.Remove(removed);
       }
       int nVariableIndex = 0;
-      foreach (RecipeVariableInformationDiff diffValue in virtIndex2hotkey.Values)
+      foreach (RecipeVariableInformationDiff diffValue in virtIndex2RecipeVariable.Values)
       {
         ((IRecipeVariableList2)recipeDefinition.Variables).InsertVariableAt(diffValue.Variable, recipeDefinition.Variables.Count);
         // The counter matches the position just appended, so values land in the slot of the

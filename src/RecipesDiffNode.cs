@@ -128,7 +128,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         InsertRecipesAtVirtualIndex(recipeDefinition, virtIndex2Recipe);
         foreach (IDiffGenericListMemberNode inserted in insertions)
         {
-          Debug.Assert(!virtIndex2Recipe.ContainsKey(inserted.VirtualIndex), "!virtIndex2hotkey.ContainsKey(inserted.VirtualIndex)");
+          Debug.Assert(!virtIndex2Recipe.ContainsKey(inserted.VirtualIndex), "!virtIndex2Recipe.ContainsKey(inserted.VirtualIndex)");
           RecipeDiffNode recipeNode = inserted as RecipeDiffNode;
           Debug.Assert(recipeNode != null, "recipeNode != null");
           virtIndex2Recipe.Add(inserted.VirtualIndex, recipeNode.Recipe);
