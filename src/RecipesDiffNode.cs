@@ -66,13 +66,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
       Debug.Assert((null != recipeDefinition), "recipeDefinition != null");
       IRecipeList recipeList = recipeDefinition.Recipes;
 
-      bool isAtVariables = false;
+      bool isDefinitionRecipeList = false;
       IDiffGenericNodePair parentNode = (_provider as RecipeDefinitionDiffContentProvider).ParentViewer.GetParentNode(this);
       // Under a category node this is the definition-level recipe list, which is reordered;
       // otherwise it is the list under one variable.
       if(parentNode.Left != null && parentNode.Left as CategoryDiffNode != null || parentNode.Right != null && parentNode.Right as CategoryDiffNode != null)
       {
-        isAtVariables = true;
+        isDefinitionRecipeList = true;
       }
       else
       {
@@ -86,11 +86,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         IRecipeVariableList recipeVariableList = recipeDefinition.Variables;
         int iIndexOfVariable = -1;
         int iCounter = 0;
-        foreach (IRecipeVariable var in recipeVariableList)
+        foreach (IRecipeVariable variable in recipeVariableList)
         {
           // The variable is located by name in the target definition, so its name must already
           // match the right-hand node.
-          if (var.VariableName == recipeVariableNode.RecipeVariable.VariableName)
+          if (variable.VariableName == recipeVariableNode.RecipeVariable.VariableName)
           {
             iIndexOfVariable = iCounter;
             break;
@@ -139,7 +139,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         }
       }
 
-      if (isAtVariables)
+      if (isDefinitionRecipeList)
       {
         // Recipes are cleared and re-added in virtual-index order.
         while (recipeDefinition.Recipes.Count > 0)
