@@ -166,7 +166,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
       foreach (IDiffGenericNode pNode in node.ChildNodes)
       {
         // only if node is a recipesdiffnode we take the recipe values
-        if (pNode as RecipesDiffNode != null)
+        if (pNode is RecipesDiffNode)
         {
           // each recipe value node we add to our recipe values list.
           foreach (RecipeDiffNode pContainsValueNode in pNode.ChildNodes)

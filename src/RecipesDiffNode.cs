@@ -67,17 +67,17 @@ namespace PELTELOR.ElreVia.RecipeManEditor
       IRecipeList recipeList = recipeDefinition.Recipes;
 
       bool isDefinitionRecipeList = false;
-      IDiffGenericNodePair parentNode = (_provider as RecipeDefinitionDiffContentProvider).ParentViewer.GetParentNode(this);
+      IDiffGenericNodePair parentNode = _provider.ParentViewer.GetParentNode(this);
       // Under a category node this is the definition-level recipe list, which is reordered;
       // otherwise it is the list under one variable.
-      if(parentNode.Left != null && parentNode.Left as CategoryDiffNode != null || parentNode.Right != null && parentNode.Right as CategoryDiffNode != null)
+      if(parentNode.Left != null && parentNode.Left is CategoryDiffNode || parentNode.Right != null && parentNode.Right is CategoryDiffNode)
       {
         isDefinitionRecipeList = true;
       }
       else
       {
         RecipeVariableDiffNode recipeVariableNode = null;
-        if(parentNode.Right != null && parentNode.Right as RecipeVariableDiffNode != null)
+        if(parentNode.Right != null && parentNode.Right is RecipeVariableDiffNode)
         {
           recipeVariableNode = parentNode.Right as RecipeVariableDiffNode;
         }
