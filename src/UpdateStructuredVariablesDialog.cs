@@ -267,7 +267,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			detailsDialog.SetTitle(title);
 			detailsDialog.SetColumnWidth();
 
-			DialogResult result = detailsDialog.ShowDialog(CommandHelper.RecipeEdInFront.Control);
+			detailsDialog.ShowDialog(CommandHelper.RecipeEdInFront.Control);
 			// The state is stored whatever the dialog result, so a moved or resized window is
 			// remembered after Cancel too.
 			DialogHelper.StoreState(detailsDialog, STATE_GUID);
