@@ -170,8 +170,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             // appended at the end of the list.
             if (Editor.RecipeModel is StructuredRecipeDefinitionModel)
             {
-                int iIndex = variableList.Count;
-                return variableList.InsertVariableAt(_storedInfo.Variable, iIndex);
+                return variableList.InsertVariableAt(_storedInfo.Variable, variableList.Count);
             }
 
             return variableList.InsertVariableAt(_storedInfo.Variable, iInsertionIndex);
@@ -249,7 +248,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             // insertion.
             bool bWasDoneBefore = this._bFirstRedoDone;
 
-            object desccriptor = base.DoRedo(recipeDefinition, variableList, recipes);
+            object result = base.DoRedo(recipeDefinition, variableList, recipes);
 
             if (_startEditing && Editor.RecipeModel is HorizontalRecipeDefinitionModel)
             {
@@ -259,7 +258,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     Editor.StartEditing(_iInsertionIndex, 0);
             }
 
-            return desccriptor;
+            return result;
         }
     }
 }
