@@ -253,9 +253,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             if (_startEditing && Editor.RecipeModel is HorizontalRecipeDefinitionModel)
             {
                 // Column 0 of the inserted row.
-                Editor.SetFocus(_iInsertionIndex, 0);
+                Editor.SetFocus(_iInsertionIndex, BaseRecipeDefinitionNode.COLUMNINDEX_VARIABLE);
                 if (!bWasDoneBefore)
-                    Editor.StartEditing(_iInsertionIndex, 0);
+                    Editor.StartEditing(_iInsertionIndex, BaseRecipeDefinitionNode.COLUMNINDEX_VARIABLE);
             }
 
             return result;
