@@ -101,7 +101,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         /// other field keeps its current value. For example, with "3" and "5" listed, the name and
         /// lower limit come from the entry while the comment and upper limit stay as they are.
         /// </summary>
-        internal EditRecipeVariableUndoAction(RecipeDefinitionEditor editor, int iVariableId, int iRecipeId, IRecipeLoadedEntry stNewRecipeValues, IRecipeManagerStorageSettings storageSettings, bool showDownloadMessage)
+        internal EditRecipeVariableUndoAction(RecipeDefinitionEditor editor, int iVariableId, int iRecipeId, IRecipeLoadedEntry loadedEntry, IRecipeManagerStorageSettings storageSettings, bool showDownloadMessage)
             : base(editor, showDownloadMessage)
         {
             _iVariableId = iVariableId;
@@ -116,22 +116,22 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             _stNewVariableName = oldVariable.VariableName;
 
             if (storageSettings.ColumnList.Contains("3"))
-                _stNewName = stNewRecipeValues.Name;
+                _stNewName = loadedEntry.Name;
             else
                 _stNewName = oldVariable.Name;
 
             if (storageSettings.ColumnList.Contains("4"))
-                _stNewComment = stNewRecipeValues.Comment;
+                _stNewComment = loadedEntry.Comment;
             else
                 _stNewComment = oldVariable.Comment;
 
             if (storageSettings.ColumnList.Contains("5"))
-                _stOptMinVal = stNewRecipeValues.MinVal;
+                _stOptMinVal = loadedEntry.MinVal;
             else
                 _stOptMinVal = oldVariable.Boundaries != null ? oldVariable.Boundaries.LowerBound : string.Empty;
 
             if (storageSettings.ColumnList.Contains("6"))
-                _stOptMaxVal = stNewRecipeValues.MaxVal;
+                _stOptMaxVal = loadedEntry.MaxVal;
             else
                 _stOptMaxVal = oldVariable.Boundaries != null ? oldVariable.Boundaries.UpperBound : string.Empty;
 
@@ -146,7 +146,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 if (recipe.Id == iRecipeId)
                 {
                     // The value is always taken from the entry, whatever the column list says.
-                    _stsNewValues[j] = stNewRecipeValues.Value;
+                    _stsNewValues[j] = loadedEntry.Value;
                 }
                 else
                 {
