@@ -696,20 +696,20 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         /// <seealso cref="RecipeUndoActionBase.DoRedo"/>
         protected override void DoRedo(IRecipeDefinitionObject recipeDefinition, IRecipeList2 recipes)
         {
-            IRecipe intermediateRecipe = null;
+            IRecipe sourceRecipe = null;
             if (_stOptRecipeToCopyInfoFrom != null)
             {
-                intermediateRecipe = FindRecipeByName(recipeDefinition.Recipes, _stOptRecipeToCopyInfoFrom);
+                sourceRecipe = FindRecipeByName(recipeDefinition.Recipes, _stOptRecipeToCopyInfoFrom);
             }
             IRecipe2 newRecipe = (IRecipe2)recipeDefinition.CreateRecipe(_stRecipeName);
             // Values are copied by position. A source name that isn't found leaves the new recipe
             // as CreateRecipe built it.
-            if (intermediateRecipe != null)
+            if (sourceRecipe != null)
             {
-                Debug.Assert(intermediateRecipe.RecipeValues.Length == newRecipe.RecipeValues.Length);
-                for (int i = 0; i < intermediateRecipe.RecipeValues.Length; i++)
+                Debug.Assert(sourceRecipe.RecipeValues.Length == newRecipe.RecipeValues.Length);
+                for (int i = 0; i < sourceRecipe.RecipeValues.Length; i++)
                 {
-                    newRecipe.RecipeValues[i].Value = intermediateRecipe.RecipeValues[i].Value;
+                    newRecipe.RecipeValues[i].Value = sourceRecipe.RecipeValues[i].Value;
                 }
             }
             recipes.Add(newRecipe);
