@@ -643,8 +643,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 {
                     recipesToDelete.Add(rio);
                     // save clone to restore use clone because structure is changing
-                    IRecipe2 storedRecipe = (IRecipe2)((ICloneable)recipe).Clone();
-                    storedRecipes.Add(storedRecipe);
+                    storedRecipes.Add((IRecipe2)((ICloneable)recipe).Clone());
                     recipes.Remove(rio.RecipeId);
                 }
             }
