@@ -436,8 +436,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             if (arguments == null)
                 throw new ArgumentNullException("arguments");
-            if (arguments == null)
-                throw new ArgumentNullException("arguments");
             if (arguments.Length < 1)
                 throw new BatchTooFewArgumentsException(BatchCommand, arguments.Length, 1);
             if (arguments.Length > 1)
