@@ -624,15 +624,14 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         /// </summary>
         protected override void Execute(string stRecipeDefPath, string stRecipe, string stFilePath, bool withoutModifications)
         {
-            CheckForInvalidTypes((stRecipeDefPath));
+            CheckForInvalidTypes(stRecipeDefPath);
 
             // Progress display and the editor update bracket are both released by the using
             // blocks, including when the upload throws.
             using (new LengthyOperation(Name))
             using (new BeginUpdateEndUpdateAssignerIfEditor(Editor))
             {
-                var RemoteDirFSServ = new RemoteDirFileServices();
-                RemoteDirFSServ.UploadRecipesFromDeviceAndSynchronizeCommand(Editor);
+                new RemoteDirFileServices().UploadRecipesFromDeviceAndSynchronizeCommand(Editor);
             }
         }
     }
