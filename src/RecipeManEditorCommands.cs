@@ -908,8 +908,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                                     // A fresh helper is built for each expression, with
                                                     // no editor and -1, and it writes straight to the
                                                     // recipe definition object.
-                                                    var simis = new AddVariableHelper(null, -1);
-                                                    simis.AddRecipeVariables(recipeDef, recipestub.Name + "." + selectedExpression, applicationObjectGuid);
+                                                    new AddVariableHelper(null, -1).AddRecipeVariables(recipeDef, recipestub.Name + "." + selectedExpression, applicationObjectGuid);
                                                 }
                                             }
                                             bAdded = true;
