@@ -941,7 +941,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 // the watch list's application and then from that application's recipe manager
                 // children. Names already present are skipped in the second pass only, so two open
                 // views with the same name still give two entries.
-                List<string> applicationnames = new List<string>();
+                List<string> recipeDefinitionNames = new List<string>();
                 var watchListView = UIHelper.GetFirstFocusedUiElement<IWatchListView8>();
                 // If no watch list has focus, the list is empty, and IsVisible then hides the
                 // command.
@@ -958,7 +958,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             if (recipeDefinitionEditor != null && AddVariableHelper.GetApplicationGuid(recipeDefinitionEditor.ProjectHandle, recipeDefinitionEditor.ObjectGuid) == applicationGuid)
                             {
                                 var stub = APEnvironment.ObjectMgr.GetMetaObjectStub(recipeDefinitionEditor.ProjectHandle, recipeDefinitionEditor.ObjectGuid);
-                                applicationnames.Add(stub.Name);
+                                recipeDefinitionNames.Add(stub.Name);
                             }
                         }
                     }
@@ -973,14 +973,14 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             foreach (var applicationObjectGuid in APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, guidManager).SubObjectGuids)
                             {
                                 var stub = APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, applicationObjectGuid);
-                                if (typeof(IRecipeDefinitionObject).IsAssignableFrom(stub.ObjectType) && !applicationnames.Contains(stub.Name))
-                                    applicationnames.Add(stub.Name);
+                                if (typeof(IRecipeDefinitionObject).IsAssignableFrom(stub.ObjectType) && !recipeDefinitionNames.Contains(stub.Name))
+                                    recipeDefinitionNames.Add(stub.Name);
                             }
                         }
                     }
                 }
 
-                return applicationnames.ToArray();
+                return recipeDefinitionNames.ToArray();
             }
         }
 
