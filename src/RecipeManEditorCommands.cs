@@ -881,9 +881,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                             if (guidManager != Guid.Empty)
                             {
-                                foreach (var applicationObjectGuid in APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, guidManager).SubObjectGuids)
+                                foreach (var guidSubObject in APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, guidManager).SubObjectGuids)
                                 {
-                                    var stub = APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, applicationObjectGuid);
+                                    var stub = APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, guidSubObject);
                                     // This check is not followed by a break, so every child with a
                                     // matching name receives the variables.
                                     if (typeof(IRecipeDefinitionObject).IsAssignableFrom(stub.ObjectType) && string.Compare(compositeName, stub.Name, StringComparison.OrdinalIgnoreCase) == 0)
@@ -896,7 +896,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                             // back in the finally block; it is stored only when
                                             // every variable was added, and an error goes on to
                                             // the caller.
-                                            mon = APEnvironment.ObjectMgr.GetObjectToModify(primaryProjHandle, applicationObjectGuid);
+                                            mon = APEnvironment.ObjectMgr.GetObjectToModify(primaryProjHandle, guidSubObject);
 
                                             if (mon != null)
                                             {
@@ -908,7 +908,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                                     // A fresh helper is built for each expression, with
                                                     // no editor and -1, and it writes straight to the
                                                     // recipe definition object.
-                                                    new AddVariableHelper(null, -1).AddRecipeVariables(recipeDef, recipestub.Name + "." + selectedExpression, applicationObjectGuid);
+                                                    new AddVariableHelper(null, -1).AddRecipeVariables(recipeDef, recipestub.Name + "." + selectedExpression, guidSubObject);
                                                 }
                                             }
                                             bAdded = true;
@@ -970,9 +970,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                         if (guidManager != Guid.Empty)
                         {
-                            foreach (var applicationObjectGuid in APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, guidManager).SubObjectGuids)
+                            foreach (var guidSubObject in APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, guidManager).SubObjectGuids)
                             {
-                                var stub = APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, applicationObjectGuid);
+                                var stub = APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjHandle, guidSubObject);
                                 if (typeof(IRecipeDefinitionObject).IsAssignableFrom(stub.ObjectType) && !recipeDefinitionNames.Contains(stub.Name))
                                     recipeDefinitionNames.Add(stub.Name);
                             }
