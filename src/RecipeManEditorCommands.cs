@@ -325,10 +325,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             // The path is built whether or not a node is selected, but the variable is added only
             // when a node is selected. With no selection the command does nothing and reports
             // nothing.
-            var active = CommandHelper.RecipeEdInFront.SelectedTreeTableNodeInView;
+            var selectedNode = CommandHelper.RecipeEdInFront.SelectedTreeTableNodeInView;
             var wholeExpression = CommandHelper.GetWholePathForNewChildOrSibling(true, arguments[0]);
 
-            if (active != null)
+            if (selectedNode != null)
             {
                 CommandHelper.RecipeEdInFront.AddVariableToStructuredViewAndObject(wholeExpression);
             }
