@@ -313,16 +313,16 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         /// Constructs a new RemoveRecipeVariablesUndoAction for the specified editor and a single variable to remove.
         /// </summary>
         /// <param name="editor">Editor on which this Undo action operates.</param>
-        /// <param name="variablesToDelete">The variable to delete.</param>
+        /// <param name="variableToDelete">The variable to delete.</param>
         internal RemoveRecipeVariablesUndoAction(RecipeDefinitionEditor editor,
-            RecipeVariableIdentificationAndLocation variablesToDelete)
+            RecipeVariableIdentificationAndLocation variableToDelete)
             : base(editor, true)
         {
             // A single entry needs no sorting.
-            if (variablesToDelete == null)
-                throw new ArgumentNullException("variablesToDelete");
+            if (variableToDelete == null)
+                throw new ArgumentNullException("variableToDelete");
 
-            _variablesToDelete = new List<RecipeVariableIdentificationAndLocation> { variablesToDelete };
+            _variablesToDelete = new List<RecipeVariableIdentificationAndLocation> { variableToDelete };
         }
 
         /// <summary>
