@@ -52,7 +52,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             get
             {
-                return (_lstStoredInfo.AsReadOnly());
+                return _lstStoredInfo.AsReadOnly();
             }
         }
 
