@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
   class RecipeMessage : MessageStorageMessage, IMessage
   {
     public RecipeMessage(string stText)
-      : base(ProjectHandleIntern, Guid.Empty, stText, 16, 0, 0, 0)
+      : base(ProjectHandleIntern, Guid.Empty, stText, (int)Severity.Text, 0, 0, 0)
     {
     }
 
