@@ -263,7 +263,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             var directoryFunctionService = asyncResult.AsyncState as IDirectoryFunctionService;
             IProgressCallback cb = null;
-            int iFlags = 0;
 
             try
             {
@@ -276,7 +275,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         {
                             // Flag value 0 is the only one accepted, and the extension match is
                             // case-sensitive. Entries with a null name are skipped.
-                            if (entries[i].Name != null && (int)entries[i].Flag == iFlags && entries[i].Name.EndsWith(stFileExtension))
+                            if (entries[i].Name != null && entries[i].Flag == DirectoryEntryFlag.File && entries[i].Name.EndsWith(stFileExtension))
                             {
                                 _allRecipeFilesOnPlc.Add(entries[i].Name);
                             }
