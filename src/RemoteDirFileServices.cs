@@ -262,7 +262,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         private void GetDirectoryEntriesCB(IAsyncResult asyncResult, string stFileExtension)
         {
             var directoryFunctionService = asyncResult.AsyncState as IDirectoryFunctionService;
-            IProgressCallback cb = null;
 
             try
             {
@@ -298,7 +297,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 {
                     _onlineDevice.SharedDisconnect(directoryFunctionService);
                 }
-                cb?.Finish();
             }
         }
     }
