@@ -38,7 +38,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             {
                 var stFilename = editor.GetObjectToRead().Name;
                 var applGuid = AddVariableHelper.GetApplicationGuid(editor.ProjectHandle, editor.ObjectGuid);
-                var recipeManagerStub = APEnvironment.ObjectMgr.GetMetaObjectStub(editor.ProjectHandle, editor.ObjectGuid);
+                var recipeDefinitionStub = APEnvironment.ObjectMgr.GetMetaObjectStub(editor.ProjectHandle, editor.ObjectGuid);
                 var deviceStub = APEnvironment.ObjectMgrUtilities.FindOwningObject(editor.ProjectHandle, applGuid, typeof(IDeviceObject));
                 _bSupportsSynchronizedFileTransfer = UploadDownloadTransferHelper.SupportsSynchronizedFileTransfer(deviceStub.ObjectGuid);
                 // Empty by default; the placeholder prefix is used only when the runtime supports
@@ -49,19 +49,19 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     _stRootDirectory = UploadDownloadTransferHelper.PATH_PLACEHOLDER;
                 }
 
-                var recipeManObject = APEnvironment.ObjectMgr.GetObjectToRead(editor.ProjectHandle, recipeManagerStub.ParentObjectGuid);
-                Debug.Assert(recipeManObject != null);
-                var recipeObject = recipeManObject.Object as IRecipeManObject2;
-                if (recipeObject != null)
+                var recipeManMetaObject = APEnvironment.ObjectMgr.GetObjectToRead(editor.ProjectHandle, recipeDefinitionStub.ParentObjectGuid);
+                Debug.Assert(recipeManMetaObject != null);
+                var recipeManObject = recipeManMetaObject.Object as IRecipeManObject2;
+                if (recipeManObject != null)
                 {
-                    var result = recipeObject.StorageSettings;
+                    var storageSettings = recipeManObject.StorageSettings;
                     // stFilename holds only the configured extension from here on, and it is the
                     // suffix used to filter directory entries. With name "Recipes" and extension
                     // ".txtrecipe" it becomes "Recipes.txtrecipe".
-                    stFilename += result.FileExtension;
-                    if (!string.IsNullOrEmpty(result.FilePath))
+                    stFilename += storageSettings.FileExtension;
+                    if (!string.IsNullOrEmpty(storageSettings.FilePath))
                     {
-                        var stPath = result.FilePath;
+                        var stPath = storageSettings.FilePath;
                         // A path such as "./recipes" is appended without its dot, giving
                         // "$IecFilePath$/recipes" on a synchronized device or "/recipes"
                         // otherwise. A drive or absolute path replaces the root, and any other
