@@ -112,9 +112,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 try
                 {
                     progressCallback = APEnvironment.Engine.StartLengthyOperation();
-                    foreach (var fileInfo in _allRecipeFilesOnPlc)
+                    foreach (var stFilenameOnPlc in _allRecipeFilesOnPlc)
                     {
-                        UploadRecipeFileAndSynchronize(editor, fileInfo, progressCallback);
+                        UploadRecipeFileAndSynchronize(editor, stFilenameOnPlc, progressCallback);
                     }
                 }
                 catch (Exception ex)
@@ -160,8 +160,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             try
             {
                 fileService = _onlineDevice.CreateFileUpload(file, stRemoteFileName) as IFileUpload2;
-                var copyHostPath = fileService as IFileUpload3;
-                copyHostPath?.SetHostPath(stHostFile);
+                var fileService3 = fileService as IFileUpload3;
+                fileService3?.SetHostPath(stHostFile);
                 res = fileService.BeginUpload(true, null, null);
                 cb.NextTask(stFilenameOnPlc, 1, string.Empty);
                 // Polls every 10 ms and pumps the UI message loop so the progress dialog stays
