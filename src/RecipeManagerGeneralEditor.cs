@@ -198,14 +198,14 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     "EnabledAutoSaveRecipes");
             }
 
-            RecipeManagerTargetsettings pouSetting = Utilities.GetTargetSettings(this._parentEditor.GetObjectToRead());
+            RecipeManagerTargetsettings targetSettings = Utilities.GetTargetSettings(this._parentEditor.GetObjectToRead());
 
-            if (pouSetting != null)
+            if (targetSettings != null)
             {
                 // An Editable target setting sets both Enabled and Visible to true. It can
                 // re-enable a checkbox the OEM customization disabled above.
-                AdaptControlState(this._cbRecipesInPlc, pouSetting.RecipesInPlcAccess);
-                AdaptControlState(this._cbAutoSaveRecipes, pouSetting.AutoSaveRecipesAccess);
+                AdaptControlState(this._cbRecipesInPlc, targetSettings.RecipesInPlcAccess);
+                AdaptControlState(this._cbAutoSaveRecipes, targetSettings.AutoSaveRecipesAccess);
             }
 
             if (storageSettings.StorageType == RecipeManagerStorageType.DoNotUseRecipes)
