@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 	internal static class GlobalOptionsHelper
 	{
 		public const string DISPLAY_MODE = "DisplayMode";
-		public const string DISPAY_MODE_SUB_KEY = "{EFD5A0D8-B437-41b2-87B6-1D745A74AD55}";
+		public const string DISPLAY_MODE_SUB_KEY = "{EFD5A0D8-B437-41b2-87B6-1D745A74AD55}";
 		public const int DISPLAYMODE_BINARY = 0;
 		public const int DISPLAYMODE_DECIMAL = 1;
 		public const int DISPLAYMODE_HEXADECIMAL = 2;
@@ -46,7 +46,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		{
 			get
 			{
-				return APEnvironment.OptionStorage.GetRootKey(OptionRoot.CurrentUser).CreateSubKey(DISPAY_MODE_SUB_KEY);
+				return APEnvironment.OptionStorage.GetRootKey(OptionRoot.CurrentUser).CreateSubKey(DISPLAY_MODE_SUB_KEY);
 			}
                 
 		}
