@@ -54,16 +54,15 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
         }
 
-        private Type GetByInterfaceType(object classType)
+        private Type GetByInterfaceType(object expr)
         {
             Type retType = null;
 
-            ICollection keys = expressionEvaluatorMappings.Keys;
-            foreach (Type t in keys)
+            foreach (Type t in expressionEvaluatorMappings.Keys)
             {
                 // Keys come from a Hashtable, so their order is not fixed; an expression
                 // implementing more than one mapped interface may get either evaluator.
-                if (t != null && t.IsAssignableFrom(classType.GetType()))
+                if (t != null && t.IsAssignableFrom(expr.GetType()))
                 {
                     retType = t;
                     break;
@@ -81,13 +80,12 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         /// <returns>A concrete evaluator that matches the interface type of the expression</returns>
         internal IExpressionEvaluator GetExpressionEvaluator(IExpression expr)
         {
-            Type retType = GetByInterfaceType(expr);
+            Type interfaceType = GetByInterfaceType(expr);
             // An unmatched expression yields a null key here, and indexing a Hashtable with a null
             // key throws.
-            Type t = expressionEvaluatorMappings[retType] as Type;
+            Type t = expressionEvaluatorMappings[interfaceType] as Type;
             // A new evaluator is created per call; the evaluators hold no state.
-            IExpressionEvaluator iExprEval = Activator.CreateInstance(t) as IExpressionEvaluator;
-            return iExprEval;
+            return Activator.CreateInstance(t) as IExpressionEvaluator;
         }
     }
 
@@ -102,11 +100,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             Debug.Assert(expr is ILiteralExpression, "No ILiteralExpression passed");
 
             IScope scope = APEnvironment.LanguageModelMgr.GlobalSignatures(false);
-            ILiteralValue value = ((ILiteralExpression)expr).Literal(scope);
-            bool bRetValue=false;
-            int nValue = value.GetInt(ref bRetValue);
+            ILiteralValue value = expr.Literal(scope);
+            bool bOverflow=false;
+            int nValue = value.GetInt(ref bOverflow);
             // GetInt sets the flag when the literal overflows an int.
-            if (bRetValue)
+            if (bOverflow)
                 throw new System.OverflowException(expr.ToString());
             return nValue;
         }
