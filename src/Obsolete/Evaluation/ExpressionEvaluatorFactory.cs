@@ -38,9 +38,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor.Obsolete.Evaluation
         /// <summary>
         ///  go through all class types and look for an interface type in the class hierachy
         /// </summary>
-        /// <param name="classType"></param>
+        /// <param name="expr"></param>
         /// <returns></returns>
-        private Type GetByInterfaceType(object classType)
+        private Type GetByInterfaceType(object expr)
         {
             Type interfaceKey = null;
             // Returns the first mapped interface the expression implements. Hashtable key order is
@@ -48,7 +48,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor.Obsolete.Evaluation
             // of their evaluators.
             foreach (Type t in expressionEvaluatorMappings.Keys)
             {
-                if (null != t && t.IsAssignableFrom(classType.GetType()))
+                if (null != t && t.IsAssignableFrom(expr.GetType()))
                 {
                     interfaceKey = t;
                     break;

@@ -14,9 +14,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor.Obsolete.Evaluation
             IVariableExpression varExpr = expr as IVariableExpression;
             // The name is looked up in the owning object's context; only the first identifier info
             // is used.
-            IIdentifierInfo[] reqSignature = APEnvironment.LanguageModelMgr.GetPrecompileContext(Guid.Empty).GetIdentifierInfo(guidOwningObject, varExpr.Name);
+            IIdentifierInfo[] identifierInfos = APEnvironment.LanguageModelMgr.GetPrecompileContext(Guid.Empty).GetIdentifierInfo(guidOwningObject, varExpr.Name);
 
-            IVariable[] constants = reqSignature[0].Signature.Constant;
+            IVariable[] constants = identifierInfos[0].Signature.Constant;
             bool found = false;
 
             int i = 0;
@@ -36,7 +36,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor.Obsolete.Evaluation
             int exprEval = 0;
             if (found)
             {
-                IExpression initExpr = reqSignature[0].Signature.Constant[i].Initial;
+                IExpression initExpr = identifierInfos[0].Signature.Constant[i].Initial;
                 // A constant's value is its initial expression, evaluated through the factory, so
                 // constants defined from other constants resolve as well.
                 exprEval = ExpressionEvaluatorFactory.Instance.GetExpressionEvaluator(initExpr).GetValue(initExpr, guidOwningObject);
