@@ -70,13 +70,13 @@ public abstract class CommandHelper
 
         // A path like "A.B.C" becomes the segments A, B, C; empty segments from doubled or
         // trailing dots are dropped.
-        string[] strings = stRecipeDefPath.Split(
+        string[] pathSegments = stRecipeDefPath.Split(
             new char[] { '.' },
             StringSplitOptions.RemoveEmptyEntries
         );
         Guid[] recipeDefIDs = APEnvironment.ObjectMgr.GetAllObjects(
             APEnvironment.Engine.Projects.PrimaryProject.Handle,
-            strings
+            pathSegments
         );
         // Exactly one match is required; none or several both throw, so an ambiguous path is never
         // resolved silently.
@@ -125,7 +125,7 @@ public abstract class CommandHelper
                 = new AddVariableHelper(RecipeEdInFront, null);
             addVariableHelper.StructuredView = true;
             addVariableHelper.UseLengthyOperation = false;
-            IRecipeDefinitionObject recipeLang
+            IRecipeDefinitionObject recipeDef
                 = RecipeEdInFront.GetImplementationObject(false);
             //Find the path, where we have to start our search for
             //possible variable names
@@ -169,7 +169,7 @@ public abstract class CommandHelper
                 // siblings for children of a structure or childs for an array: return all components
                 // of an array or all element of a structure
                 availableChilds = addVariableHelper.FindAvailableChilds(
-                    recipeLang,
+                    recipeDef,
                     stPath,
                     RecipeEdInFront.ObjectGuid,
                     true);
@@ -179,7 +179,7 @@ public abstract class CommandHelper
                 // childs for children of an array or siblings of a structure element: return
                 // all (childs of) components of all (childs of this) arrays and all (childs of) structure elements of all (childs of this) structures
                 availableChilds = addVariableHelper.FindAvailableChilds(
-                    recipeLang,
+                    recipeDef,
                     stPath,
                     RecipeEdInFront.ObjectGuid,
                     false);
