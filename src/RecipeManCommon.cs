@@ -98,13 +98,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
             _variable = (IRecipeVariable3)variableToEdit.Clone();
 
-            int iRecipeIndex = variableList.IndexOf(variableToEdit);
-            Debug.Assert(iRecipeIndex >= 0);
+            int iVariableIndex = variableList.IndexOf(variableToEdit);
+            Debug.Assert(iVariableIndex >= 0);
 
             List<RecipeNameAndValue> valueList = new List<RecipeNameAndValue>();
             foreach (IRecipe recipeIt in recipes)
             {
-                valueList.Add(new RecipeNameAndValue(recipeIt.Name, recipeIt.RecipeValues[iRecipeIndex].Value));
+                valueList.Add(new RecipeNameAndValue(recipeIt.Name, recipeIt.RecipeValues[iVariableIndex].Value));
             }
             _recipeValues = valueList.ToArray();
         }
