@@ -264,22 +264,22 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
          }
 
-         foreach (var var in dups)
+         foreach (var dup in dups)
          {
             IRecipeVariable recVar = null;
-            if (varList.TryGetValue(var.Key, out recVar))
+            if (varList.TryGetValue(dup.Key, out recVar))
             {
                dupsToWarning.Add(recVar);
             }
          }
          dupsToWarning.Reverse();
 
-         foreach (var var in dupsToWarning)
+         foreach (var dupVar in dupsToWarning)
          {
             ISourcePositionInfo info = recipeDef.SourcePositionHelper.CreateNewPositionInfo();
-            info.Variable = var;
+            info.Variable = dupVar;
             info.VariableDetails = VariablePositionInfo.DeclarationVariableName;
-            string stWarning = String.Format(Strings.Recipes_VariableDuplicate_Warning, var.VariableName, recipeDef.MetaObject.Name);
+            string stWarning = String.Format(Strings.Recipes_VariableDuplicate_Warning, dupVar.VariableName, recipeDef.MetaObject.Name);
 
             RecipeMessage msg = new RecipeMessage(PELTELOR.ElreVia.Core.Messages.Severity.Warning, stWarning, objectGuid, nProjectHandle, recipeDef.SourcePositionHelper.GetSourcePosition(info));
             APEnvironment.MessageStorage.AddMessage(APEnvironment.RecipeMessageCategory, msg);
@@ -293,8 +293,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
       /// <returns></returns>
       private static bool ContainsValidIdentifierChars(string stName, char[] arrInvalidChars)
       {
-         int index = stName.IndexOfAny(arrInvalidChars);
-         return index < 0;
+         return stName.IndexOfAny(arrInvalidChars) < 0;
       }
       /// <summary>
       /// Rejects backquote, backslash, slash, and any character invalid in a path or file name.
