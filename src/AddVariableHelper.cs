@@ -441,11 +441,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             // Only entries with a flag other than None come back. FilterVariableForAvailableChilds
             // records only names not already in _FilterPath, which are the children not yet stored
             // in the recipe.
-            foreach (UpdateStructuredVariablesInformation var in _updateInfosFirstStep)
+            foreach (UpdateStructuredVariablesInformation uInfo in _updateInfosFirstStep)
             {
-                if (var.UpdateFlag != UpdateStructuredVariablesFlag.None)
+                if (uInfo.UpdateFlag != UpdateStructuredVariablesFlag.None)
                 {
-                    lFiltered.Add(var.VariableName);
+                    lFiltered.Add(uInfo.VariableName);
                 }
             }
             if (lFiltered.Count > 0)
@@ -568,8 +568,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			{
 				throw new InvalidOperationException("This object does not belong to a meta object.");
 			}
-			Guid applicationgdApp = GetApplicationGuid(obj.MetaObject.ProjectHandle, obj.MetaObject.ObjectGuid);
-			if (applicationgdApp == Guid.Empty)
+			Guid gdApp = GetApplicationGuid(obj.MetaObject.ProjectHandle, obj.MetaObject.ObjectGuid);
+			if (gdApp == Guid.Empty)
 			{
 				throw new InvalidOperationException("RecipeDefinition.ApplicationGuid, Application not found");
 			}
@@ -581,7 +581,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			_dictNewVarNames = dictVariableNames;
 			_dictNewVarNamesFirstStep = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 			_bGetUpdateStructuredVariablesInformation = true;
-			IPreCompileContext pcc = APEnvironment.LanguageModelMgr.GetPrecompileContext(applicationgdApp);
+			IPreCompileContext pcc = APEnvironment.LanguageModelMgr.GetPrecompileContext(gdApp);
 			if (recipeVariablesStructuredView != null)
 			{
 				_bUpdateInfosForStructuredVariables = true;
@@ -665,16 +665,16 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			this._bUpdateStructuredVariablesSecondStep = true;
 			foreach (string varname in existingVars)
 			{
-				ISignature[] stTemp = pcc.FindSignature(varname);//Ticket#20070103_02
+				ISignature[] signatures = pcc.FindSignature(varname);//Ticket#20070103_02
 				IExpressionInfo ei = GetExpressionInfo(pcc, obj.MetaObject.ObjectGuid, varname);
 				WalkTypeContextInfo walkContext = new WalkTypeContextInfo();
 				if (ei != null && ei.Type != null)
 				{
 					// A name that resolves to exactly one signature is a POU or global list.
 					// Programs get UpdatePRGs, everything else UpdateGVLs.
-					if (stTemp != null && stTemp.Length == 1)//Ticket#20070103_02
+					if (signatures != null && signatures.Length == 1)//Ticket#20070103_02
 					{
-						if (stTemp[0].POUType == Operator.Program)
+						if (signatures[0].POUType == Operator.Program)
 						{
 							_currentUpdateFlag = UpdateStructuredVariablesFlag.UpdatePRGs;
 						}
@@ -1027,16 +1027,16 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             var stem = propertyVar.Substring(0, lastDot);
             var propName = propertyVar.Substring(lastDot + 1);
             var accessorName = getter ? "__get" : "__set";
-            var addresses = pcc.GetIdentifierInfo(Guid.Empty, $"{stem}.{accessorName}{propName}");
-            return (addresses?.Length > 0 && addresses[0].Type != null);
+            var accessorInfos = pcc.GetIdentifierInfo(Guid.Empty, $"{stem}.{accessorName}{propName}");
+            return (accessorInfos?.Length > 0 && accessorInfos[0].Type != null);
         }
 
         private void ProcessUserdefType(IRecipeDefinitionObject obj, IPreCompileContext pcc, IType type, string sVariable, Guid guidOwningObject, WalkTypeContextInfo walkContext)
         {
-            string stVariable = string.Empty;
+            string stVariableWithoutIndex = string.Empty;
             // For names with a numeric index, the members cached for the index-less form "x[]" are
             // reused, which avoids a FindSubelements call per element.
-            IIdentifierInfo[] identifierInfos = GetIdentifierInfoWithoutIndex(sVariable, ref stVariable);
+            IIdentifierInfo[] identifierInfos = GetIdentifierInfoWithoutIndex(sVariable, ref stVariableWithoutIndex);
             if (identifierInfos == null)
             {
                 bool bIsFilteredByAttributes = false;
@@ -1047,9 +1047,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             {
                 // Caches the member list under "x[]" so later elements of the same array hit the
                 // cache.
-                if (!string.IsNullOrEmpty(stVariable) && !_htIdentifierInfos.ContainsKey(stVariable))
+                if (!string.IsNullOrEmpty(stVariableWithoutIndex) && !_htIdentifierInfos.ContainsKey(stVariableWithoutIndex))
                 {
-                    _htIdentifierInfos.Add(stVariable, identifierInfos);
+                    _htIdentifierInfos.Add(stVariableWithoutIndex, identifierInfos);
                 }
                 foreach (IIdentifierInfo ii in identifierInfos)
                 {
@@ -1084,10 +1084,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             else
             {
                 // try to resolve alias types
-                IType ptr = CheckForAliasType(pcc, type, guidOwningObject, sVariable);
-                if (ptr != null)
+                IType aliasType = CheckForAliasType(pcc, type, guidOwningObject, sVariable);
+                if (aliasType != null)
                 {
-                    WalkType(obj, pcc, ptr, sVariable, PropertyVariableInfo.Undefined, guidOwningObject, walkContext);
+                    WalkType(obj, pcc, aliasType, sVariable, PropertyVariableInfo.Undefined, guidOwningObject, walkContext);
                 }
             }
         }
@@ -1545,9 +1545,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 {
                     LanguageModelUtilities.IPreCompileUtilities pcu = APEnvironment.LanguageModelUtilitiesOrNull.PreCompileUtils;
                     System.Diagnostics.Debug.Assert(pcu != null);
-                    LanguageModelUtilities.IPreCompileUtilities3 t = pcu as LanguageModelUtilities.IPreCompileUtilities3;
-                    System.Diagnostics.Debug.Assert(t != null, "pcu3 != null");
-                    var evaluationContext = GetArrayDimEvaluationContext(obj, t, stArrayVar);
+                    LanguageModelUtilities.IPreCompileUtilities3 pcu3 = pcu as LanguageModelUtilities.IPreCompileUtilities3;
+                    System.Diagnostics.Debug.Assert(pcu3 != null, "pcu3 != null");
+                    var evaluationContext = GetArrayDimEvaluationContext(obj, pcu3, stArrayVar);
                     LanguageModelUtilities.IArrayDimensionEvaluator arrayDimEvaluater = pcu.CreateArrayDimensionEvaluator(evaluationContext);
                     System.Diagnostics.Debug.Assert(arrayDimEvaluater != null);
                     int iLower;
