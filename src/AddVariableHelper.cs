@@ -231,7 +231,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             // The recipe utilities decide first. The local cache only covers types they reject, of
             // which XWORD, matched by its string form, is the one accepted here.
-            if (((IRecipeUtilities2)APEnvironment.RecipeUtilities).IsBaseDataType(type.Class))
+            if (APEnvironment.RecipeUtilities.IsBaseDataType(type.Class))
             {
                 return true;
             }
@@ -883,7 +883,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             {
                 if (!this._bGetUpdateStructuredVariablesInformation)
                 {
-                    string stType = ((IRecipeUtilities2)APEnvironment.RecipeUtilities).GetHashedQualifiedTypenameFromVariable(sVariable, _htVariableTypes, type, guidOwningObject, true);
+                    string stType = APEnvironment.RecipeUtilities.GetHashedQualifiedTypenameFromVariable(sVariable, _htVariableTypes, type, guidOwningObject, true);
                     AddVariable(obj, sVariable, stType);
                 }
                 else
