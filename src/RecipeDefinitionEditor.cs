@@ -379,7 +379,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                     }
                     // if the origin is a watchlist and the recipes are in the PLC, ask before taking over the variables
-                    var selectedMessageService = ((IEngine)APEnvironment.Engine).MessageService as IMessageService4;
+                    var selectedMessageService = APEnvironment.Engine.MessageService as IMessageService4;
                     var recipObj = GetRecipeManToRead();
                     if (selectedMessageService== null || recipObj == null)
                         return;
@@ -391,10 +391,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         }
 
                     // Current editor representing the recipe manger editor.
-                    Guid current = ((IEngine) APEnvironment.Engine).Frame.EditorViewInFront.Editor.ObjectGuid;
+                    Guid current = APEnvironment.Engine.Frame.EditorViewInFront.Editor.ObjectGuid;
 
                     // Current project handle
-                    int currenthandle = ((IEngine) APEnvironment.Engine).Frame.EditorViewInFront.Editor.ProjectHandle;
+                    int currenthandle = APEnvironment.Engine.Frame.EditorViewInFront.Editor.ProjectHandle;
                     var metaobjgui = APEnvironment.ObjectMgr.GetMetaObjectStub(currenthandle, current);
                     
                     SwitchToOffline(true);
@@ -1637,7 +1637,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
             catch (Exception e)
             {
-                ((IEngine)APEnvironment.Engine).MessageService.Error(e.Message);
+                APEnvironment.Engine.MessageService.Error(e.Message);
             }
             finally
             {
@@ -1835,7 +1835,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
             catch (Exception e)
             {
-                ((IEngine)APEnvironment.Engine).MessageService.Error(e.Message);
+                APEnvironment.Engine.MessageService.Error(e.Message);
             }
             finally
             {
@@ -1870,7 +1870,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
             catch (Exception e)
             {
-                ((IEngine)APEnvironment.Engine).MessageService.Error(e.Message);
+                APEnvironment.Engine.MessageService.Error(e.Message);
             }
             finally
             {
@@ -2399,7 +2399,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             var helper = new AddVariableHelper(this, index);
                             helper.AddRecipeVariables(obj, node.VariableName, _objectGuid);
                             if (_bFlatView && _ttv.Nodes.Count > index)
-                                ((IEngine)APEnvironment.Engine).InvokeInPrimaryThread(new VoidDelegate(SetFocus), new object[] { index, 0 }, true);
+                                APEnvironment.Engine.InvokeInPrimaryThread(new VoidDelegate(SetFocus), new object[] { index, 0 }, true);
                         }
                         finally
                         {
@@ -3150,7 +3150,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         internal void SelectNodesByNodeId(IEnumerable<long> nodeIdsToSelect)
         {
             List<long> listOfNodeIdsToSelect = new List<long>(nodeIdsToSelect);
-            ((IEngine)APEnvironment.Engine).InvokeInPrimaryThread(
+            APEnvironment.Engine.InvokeInPrimaryThread(
                 new DelayedSelectionDelegate(
                     DelayedSelectNodes), new object[] { listOfNodeIdsToSelect }, true);
         }
