@@ -324,8 +324,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 }
             }
             // the data of moved (or copied) recipe variables are treated here
-            object dataBuffer = e.Data.GetData(typeof(string));
-            string stText = dataBuffer as string;
+            string stText = e.Data.GetData(typeof(string)) as string;
             if (stText != null)
             {
                 if (_bIsLocalDragOperation)
@@ -438,8 +437,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 }
             }
             // the data of moved recipe variables is accepted
-            object dataBuffer = e.Data.GetData(typeof (string));
-            string stText = dataBuffer as string;
+            string stText = e.Data.GetData(typeof (string)) as string;
 
             if (stText != null)
             {
@@ -2381,7 +2379,6 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             if (sender.Equals(_model))
             {
                 TreeTableModelEventArgs args = e as TreeTableModelEventArgs;
-                int iChildIndex = args.ChildIndex;
                 HorizontalRecipeDefinitionNode node = args.Child as HorizontalRecipeDefinitionNode;
                 IRecipeDefinitionObject obj = GetImplementationObject(true);
                 if (obj != null)
