@@ -934,12 +934,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     IRecipeDefinitionObject obj = GetImplementationObject(false);
                     if (obj != null)
                     {
-                        int iRowIndex;
-                        int iFirstRecorByColumn = 0;
-                        _ttv.GetFocusedNode(out iRowIndex);
-                        iFirstRecorByColumn = obj.Recipes.Count;
-                        int recipeIndex = iRowIndex - (int)EditorColumns.CURVAL_COLUMN - 1;
-                        if (recipeIndex >= 0 && recipeIndex < iFirstRecorByColumn)
+                        int iColumnIndex;
+                        _ttv.GetFocusedNode(out iColumnIndex);
+                        int recipeIndex = iColumnIndex - (int)EditorColumns.CURVAL_COLUMN - 1;
+                        if (recipeIndex >= 0 && recipeIndex < obj.Recipes.Count)
                         {
                             IRecipe2 recipe2 = obj.Recipes[recipeIndex] as IRecipe2;
                             if (recipe2 != null)
