@@ -378,13 +378,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                     }
                     // if the origin is a watchlist and the recipes are in the PLC, ask before taking over the variables
-                    var selectedMessageService = APEnvironment.Engine.MessageService as IMessageService4;
-                    var recipObj = GetRecipeManToRead();
-                    if (selectedMessageService== null || recipObj == null)
+                    var messageService = APEnvironment.Engine.MessageService as IMessageService4;
+                    var recipeManObject = GetRecipeManToRead();
+                    if (messageService== null || recipeManObject == null)
                         return;
 
-                    if(recipObj.RecipesInPlc)
-                        if (selectedMessageService.Prompt(Strings.ModificationPreventingLoginWithoutChanges, PromptChoice.YesNo, PromptResult.Yes, "OnDragDrop") == PromptResult.No)
+                    if(recipeManObject.RecipesInPlc)
+                        if (messageService.Prompt(Strings.ModificationPreventingLoginWithoutChanges, PromptChoice.YesNo, PromptResult.Yes, "OnDragDrop") == PromptResult.No)
                         {
                             return;
                         }
@@ -394,13 +394,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                     // Current project handle
                     int currenthandle = APEnvironment.Engine.Frame.EditorViewInFront.Editor.ProjectHandle;
-                    var metaobjgui = APEnvironment.ObjectMgr.GetMetaObjectStub(currenthandle, current);
+                    var currentStub = APEnvironment.ObjectMgr.GetMetaObjectStub(currenthandle, current);
                     
                     SwitchToOffline(true);
 
                     foreach (string variable in expressions)
                     {
-                        AddVariableHelp(metaobjgui.Name + "." + variable, null);
+                        AddVariableHelp(currentStub.Name + "." + variable, null);
                     }
 
                     AdaptOnlineMode(false, false);
