@@ -97,7 +97,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         bool _bInRestoreExpandedNodes;
         string _tempExpandedNodes;
 
-        private delegate void VoidDelegate(int iIndex, int iFocusColumn);
+        private delegate void SetFocusDelegate(int iIndex, int iFocusColumn);
 
         public RecipeDefinitionEditor()
         {
@@ -1340,8 +1340,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 nPosition = sourcePosHelper.GetSourcePosition(spi);
 
                 nLength = 0;
-                var drag = recipeObject.GetContentString(ref nPosition, ref nLength, false);
-                nLength = drag.Length;
+                var content = recipeObject.GetContentString(ref nPosition, ref nLength, false);
+                nLength = content.Length;
             }
         }
 
@@ -1370,14 +1370,14 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 }
                 if (node != null)
                 {
-                    for (int nChild = 7; nChild < _model.ColumnCount; nChild++)
+                    for (int nColumn = 7; nColumn < _model.ColumnCount; nColumn++)
                     {
-                        if (recipe.Name == _model.GetColumnName(nChild))
+                        if (recipe.Name == _model.GetColumnName(nColumn))
                         {
                             TreeTableViewNode actNode = _ttv.GetViewNode(node);
                             if (actNode != null)
                             {
-                                actNode.Focus(nChild, true);
+                                actNode.Focus(nColumn, true);
                                 actNode.Selected = true;
                                 return;
                             }
@@ -2394,7 +2394,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             var helper = new AddVariableHelper(this, index);
                             helper.AddRecipeVariables(obj, node.VariableName, _objectGuid);
                             if (_bFlatView && _ttv.Nodes.Count > index)
-                                APEnvironment.Engine.InvokeInPrimaryThread(new VoidDelegate(SetFocus), new object[] { index, 0 }, true);
+                                APEnvironment.Engine.InvokeInPrimaryThread(new SetFocusDelegate(SetFocus), new object[] { index, 0 }, true);
                         }
                         finally
                         {
