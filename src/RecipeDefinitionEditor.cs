@@ -2176,11 +2176,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     idxVarCntr++;
                 }
             }
-            aiVariableCounters[0] = listNodesVarParent.Count;
-            aiVariableCounters[1] = 0;
-            aiVariableCounters[2] = 0;
-            aiVariableCounters[3] = 0;
-            aiVariableCounters[4] = 0;
+            aiVariableCounters[(int)UpdateStructuredVariablesType.Remove] = listNodesVarParent.Count;
+            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateStructsFBs] = 0;
+            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateArrays] = 0;
+            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateGVLs] = 0;
+            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdatePRGs] = 0;
 
             dictVarMatch.Clear();
             foreach (IRecipeVariable var in variables)
@@ -2198,7 +2198,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         #region Structs & FBs
                         if (!ContainsKeyWithPrefixCheck(dictVarMatch, uavTemp.VariableName))
                         {
-                            aiVariableCounters[1]++;
+                            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateStructsFBs]++;
                             listNodesFBs.Add(uavTemp.VariableName);
                         }
                         #endregion
@@ -2207,7 +2207,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         #region Arrays
                         if (!ContainsKeyWithPrefixCheck(dictVarMatch, uavTemp.VariableName))
                         {
-                            aiVariableCounters[2]++;
+                            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateArrays]++;
                             listNodesArrays.Add(uavTemp.VariableName);
                         }
                         #endregion
@@ -2216,7 +2216,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         #region GVLs
                         if (!ContainsKeyWithPrefixCheck(dictVarMatch, uavTemp.VariableName))
                         {
-                            aiVariableCounters[3]++;
+                            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateGVLs]++;
                             listNodesGVLs.Add(uavTemp.VariableName);
                         }
                         #endregion
@@ -2225,7 +2225,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         #region PRGS
                         if (!ContainsKeyWithPrefixCheck(dictVarMatch, uavTemp.VariableName))
                         {
-                            aiVariableCounters[4]++;
+                            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdatePRGs]++;
                             listNodesPRGs.Add(uavTemp.VariableName);
                         }
                         #endregion
@@ -2273,10 +2273,10 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                     List<UpdateStructuredVariablesInsertionInfo> listUvsiiInsertInformation = new List<UpdateStructuredVariablesInsertionInfo>();
                     long lUpdateMode = udlg.GetUpdateStructuredVariablesFlags;
-                    if (lUpdateMode > 1)
+                    if (lUpdateMode > (long)UpdateStructuredVariablesFlag.RemoveNotExistingVars)
                     {
-                        if (aiVariableCounters[1] > 0 || aiVariableCounters[2] > 0 ||
-                            aiVariableCounters[3] > 0 || aiVariableCounters[4] > 0)
+                        if (aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateStructsFBs] > 0 || aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateArrays] > 0 ||
+                            aiVariableCounters[(int)UpdateStructuredVariablesType.UpdateGVLs] > 0 || aiVariableCounters[(int)UpdateStructuredVariablesType.UpdatePRGs] > 0)
                         {
                             dictVarMatch.Clear();
                             int iInsertIndex = 0;
