@@ -2089,7 +2089,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         public void UpdateStructuredVariables()
         {
             bool bRecipesInPlc = false;
-            IRecipeDefinitionObject currentRecipe = GetImplementationObject(false);
+            IRecipeDefinitionObject recipeDefinition = GetImplementationObject(false);
             IRecipeManObject3 pRecipeMan = GetRecipeManToRead();
             if (pRecipeMan != null)
                 bRecipesInPlc = pRecipeMan.RecipesInPlc;
@@ -2113,7 +2113,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
             AddVariableHelper helper = new AddVariableHelper(this, null);
             Dictionary<string, object> dictVarMatch = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            List<UpdateStructuredVariablesInformation> rgSelectedUpdateVariables = helper.GetUpdateStructuredVariablesInformation(currentRecipe, dictVarMatch, astringSelectedNodes);
+            List<UpdateStructuredVariablesInformation> rgSelectedUpdateVariables = helper.GetUpdateStructuredVariablesInformation(recipeDefinition, dictVarMatch, astringSelectedNodes);
 
             int[] aiVariableCounters = new int[5];
             List<string> listNodesFBs = new List<string>();
@@ -2124,7 +2124,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             List<RecipeVariableIdentificationAndLocation> listVarsToRemove = new List<RecipeVariableIdentificationAndLocation>();
 
             var selectedVariablesNames = new HashSet<string>();
-            IRecipeVariableList variables = currentRecipe.Variables;
+            IRecipeVariableList variables = recipeDefinition.Variables;
             int idxVarCntr = 0;
             if (EditorShowsStructuredView && astringSelectedNodes != null)
             {
@@ -2257,8 +2257,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             if (dlgRes == DialogResult.Cancel)
                 return;
 
-            currentRecipe = GetImplementationObject(true);
-            if (currentRecipe != null)
+            recipeDefinition = GetImplementationObject(true);
+            if (recipeDefinition != null)
             {
                 IProgressCallback progressCallback = APEnvironment.Engine.StartLengthyOperation();
                 try
@@ -2281,7 +2281,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             dictVarMatch.Clear();
                             int iInsertIndex = 0;
                             idxVarCntr = 0;
-                            foreach (IRecipeVariable3 recipeVariable in currentRecipe.Variables)
+                            foreach (IRecipeVariable3 recipeVariable in recipeDefinition.Variables)
                             {
                                 string stVariableName = recipeVariable.VariableName;
                                 if (!selectedVariablesNames.Contains(stVariableName))
@@ -2308,9 +2308,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                         {
                                             IRecipeVariable3 recTemp = insertionInfo.RecipeVariable;
                                             listVarsToRemove.Add(new RecipeVariableIdentificationAndLocation(recTemp.VariableName, recTemp.Id, insertionInfo.Index));
-                                            RecipeNameAndValue[] recNameAndValues = new RecipeNameAndValue[currentRecipe.Recipes.Count];
+                                            RecipeNameAndValue[] recNameAndValues = new RecipeNameAndValue[recipeDefinition.Recipes.Count];
                                             idxVarCntr = 0;
-                                            foreach (IRecipe recTemp2 in currentRecipe.Recipes)
+                                            foreach (IRecipe recTemp2 in recipeDefinition.Recipes)
                                             {
                                                 recNameAndValues[idxVarCntr] = new RecipeNameAndValue(recTemp2.Name, recTemp2.RecipeValues[insertionInfo.Index].Value);
                                                 idxVarCntr++;
