@@ -2306,16 +2306,16 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                             bVarsInSameOrder = false;
                                         if (!bVarsInSameOrder)
                                         {
-                                            IRecipeVariable3 recTemp = insertionInfo.RecipeVariable;
-                                            listVarsToRemove.Add(new RecipeVariableIdentificationAndLocation(recTemp.VariableName, recTemp.Id, insertionInfo.Index));
+                                            IRecipeVariable3 movedVariable = insertionInfo.RecipeVariable;
+                                            listVarsToRemove.Add(new RecipeVariableIdentificationAndLocation(movedVariable.VariableName, movedVariable.Id, insertionInfo.Index));
                                             RecipeNameAndValue[] recNameAndValues = new RecipeNameAndValue[recipeDefinition.Recipes.Count];
                                             idxVarCntr = 0;
-                                            foreach (IRecipe recTemp2 in recipeDefinition.Recipes)
+                                            foreach (IRecipe recipe in recipeDefinition.Recipes)
                                             {
-                                                recNameAndValues[idxVarCntr] = new RecipeNameAndValue(recTemp2.Name, recTemp2.RecipeValues[insertionInfo.Index].Value);
+                                                recNameAndValues[idxVarCntr] = new RecipeNameAndValue(recipe.Name, recipe.RecipeValues[insertionInfo.Index].Value);
                                                 idxVarCntr++;
                                             }
-                                            listUvsiiInsertInformation.Add(new UpdateStructuredVariablesInsertionInfo(iInsertIndex, uavTemp, recTemp, recNameAndValues));
+                                            listUvsiiInsertInformation.Add(new UpdateStructuredVariablesInsertionInfo(iInsertIndex, uavTemp, movedVariable, recNameAndValues));
                                         }
                                         iInsertIndex++;
                                         continue;
