@@ -319,7 +319,7 @@ public abstract class CommandHelper
                     //the array is selected, and not an element in it
                     returnString = selectedNode.VariablePathToNode;//this is the array variable
 
-                    // Guilty and enabled, when a child is available
+                    // Valid and enabled, when a child is available
                     string indexOfArray = VarName.Substring(VarName.IndexOf("["));
                     returnString += indexOfArray;
                 }
@@ -464,14 +464,14 @@ public abstract class CommandHelper
         }
     }
     /// <summary>
-    /// Gets a flag indicating whether the recipe definition editor has guilty selection or not.
+    /// Gets a flag indicating whether the recipe definition editor has a valid selection or not.
     /// Used to enabled changing variable type and deleting variables in recipes.
     /// Disable these commands when we have an <see cref="EmptyStructuredNode"/> as the selected row.
     /// </summary>
     /// <value>
-    /// True, when the recipe definition editor has guilty selection, false else.
+    /// True, when the recipe definition editor has a valid selection, false else.
     /// </value>
-    public static bool RecipeEditorInStructuredViewHasGuiltySelection
+    public static bool RecipeEditorInStructuredViewHasValidSelection
     {
         get
         {

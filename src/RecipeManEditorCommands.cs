@@ -556,7 +556,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             if (CommandHelper.RecipeEditorShowsStructuredView)
             {
-                if (CommandHelper.RecipeEditorInStructuredViewHasGuiltySelection)
+                if (CommandHelper.RecipeEditorInStructuredViewHasValidSelection)
                 {
                     if (CommandHelper.RecipeEditorInStructuredAllNodesAreSelected)
                         return Strings.UpdateStructuredVariablesCommand_Name;
