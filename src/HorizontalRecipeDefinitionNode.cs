@@ -141,33 +141,33 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
             switch (nColumnIndex)
             {
-                case 0:
+                case COLUMNINDEX_VARIABLE:
                     return _stVarName;
 
-                case 1:
+                case COLUMNINDEX_TYPE:
                     // While online the type comes from the controller expression, which can be
                     // more exact than the stored type text.
                     if (Model.OnlineAccess != null && OnlineVar != null && OnlineVar.OnlineVarRef != null)
                         return OnlineVar.OnlineVarRef.Expression.Type.ToString();
                     return _stType;
 
-                case 2:
+                case COLUMNINDEX_NAME:
                     return _stName;
 
-                case 3:
+                case COLUMNINDEX_COMMENT:
                     return _stComment;
 
-                case 4:
+                case COLUMNINDEX_MINVAL:
                     if (_stMinVal == null)
                         return string.Empty;
                     return _stMinVal;
 
-                case 5:
+                case COLUMNINDEX_MAXVAL:
                     if (_stMaxVal == null)
                         return string.Empty;
                     return _stMaxVal;
 
-	            case 6:
+	            case COLUMNINDEX_CURVAL:
                     if (Model.OnlineAccess != null)
                     {
                         if (OnlineVar != null && OnlineVar.OnlineVarRef != null)
@@ -208,12 +208,12 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             // An empty node accepts only a variable name; writes to every other column are
             // silently ignored.
-            if (IsEmptyNode && nColumnIndex != 0)
+            if (IsEmptyNode && nColumnIndex != COLUMNINDEX_VARIABLE)
                 return;
 
             switch (nColumnIndex)
             {
-                case 0:
+                case COLUMNINDEX_VARIABLE:
 
                     // Set variable name
                     if (value == null)
@@ -269,11 +269,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
                     break;
 
-                case 1:
-                case 6:
+                case COLUMNINDEX_TYPE:
+                case COLUMNINDEX_CURVAL:
                     throw new InvalidOperationException("This node is read-only.");
 
-                case 2:
+                case COLUMNINDEX_NAME:
                     if (value == null)
                         throw new ArgumentNullException("value");
                     if (!(value is string))
@@ -283,7 +283,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     RaiseVariableChanged();
                     break;
 
-                case 3:
+                case COLUMNINDEX_COMMENT:
                     if (value == null)
                         throw new ArgumentNullException("value");
                     if (!(value is string))
@@ -291,7 +291,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     _stComment = (string)value;
                     RaiseVariableChanged();
                     break;
-                case 4:
+                case COLUMNINDEX_MINVAL:
                     if (value == null)
                         throw new ArgumentNullException("value");
                     if (!(value is string))
@@ -306,7 +306,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     _stMinVal = value.ToString();
                     RaiseVariableChanged();
                     break;
-                case 5:
+                case COLUMNINDEX_MAXVAL:
                     if (value == null)
                         throw new ArgumentNullException("value");
                     if (!(value is string))
@@ -324,7 +324,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     // Recipe values begin at column 7, after the six fixed columns and the online
                     // value column; column 7 is recipe 0 and column 7 + RecipeCount - 1 is the
                     // last recipe.
-                    int nRecipeIndex = nColumnIndex - 7;
+                    int nRecipeIndex = nColumnIndex - COLUMNINDEX_FIRSTRECIPE;
                     if (nRecipeIndex >= 0 && nRecipeIndex < RecipeCount)
                     {
                         SetRecipeValue(nRecipeIndex, GetLiteral(value));
@@ -360,28 +360,28 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             if (IsEmptyNode)
             {
-                if (nColumnIndex == 0)
+                if (nColumnIndex == COLUMNINDEX_VARIABLE)
                     return true;
                 return false;
             }
 
             switch (nColumnIndex)
             {
-                case 0:
+                case COLUMNINDEX_VARIABLE:
                     return Model.OnlineAccess == null ? true : false;
-                case 2:
-                case 3:
-                case 4:
-                case 5:
+                case COLUMNINDEX_NAME:
+                case COLUMNINDEX_COMMENT:
+                case COLUMNINDEX_MINVAL:
+                case COLUMNINDEX_MAXVAL:
                     return (Model.OnlineAccess == null) ? true : false;
-                case 1:
-                case 6:
+                case COLUMNINDEX_TYPE:
+                case COLUMNINDEX_CURVAL:
                     return false;
                 default:
                     // This check is never true here, because empty nodes already returned above.
                     if (IsEmptyNode)
                         return true;
-                    int nRecipeIndex = nColumnIndex - 7;
+                    int nRecipeIndex = nColumnIndex - COLUMNINDEX_FIRSTRECIPE;
                     if (nRecipeIndex >= 0 && nRecipeIndex < RecipeCount)
                         return true;
                     // Columns after the last recipe are an error here rather than read-only, just

@@ -180,7 +180,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             for (int i = 0; i < UnderlyingModel.Sentinel.ChildCount; i++)
             {
                 StructuredRecipeVariableNode node = UnderlyingModel.Sentinel.GetChild(i) as StructuredRecipeVariableNode;
-                if (node != null && node.GetValue(0).ToString() == stStructVariable )
+                if (node != null && node.GetValue(BaseRecipeDefinitionNode.COLUMNINDEX_VARIABLE).ToString() == stStructVariable )
                     return node;
             }
             return null;
@@ -199,7 +199,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 for (int i = 0; i < ParentNode.ChildCount; i++)
                 {
                     StructuredRecipeVariableNode node = ParentNode.GetChild(i) as StructuredRecipeVariableNode;
-                    if (node != null && node.GetValue(0).ToString() == stStructVariable)
+                    if (node != null && node.GetValue(BaseRecipeDefinitionNode.COLUMNINDEX_VARIABLE).ToString() == stStructVariable)
                         return node;
                 }
             }
