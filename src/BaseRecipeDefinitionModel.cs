@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			UnderlyingModel.AddColumn(Strings.Variable, HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, m_intellisenseEditorWithoutConstants, true);
 			// The seven fixed columns come first. ClearRecipeColumns treats every column from
 			// index 7 onward as a recipe column, so adding or removing a fixed column means
-			// changing that 7 as well.
+			// changing BaseRecipeDefinitionNode.COLUMNINDEX_FIRSTRECIPE as well.
 			UnderlyingModel.AddColumn(Strings.Type, HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, TextBoxTreeTableViewEditor.TextBox, false);
 			UnderlyingModel.AddColumn(Strings.Name, HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, TextBoxTreeTableViewEditor.TextBox, true);
 			UnderlyingModel.AddColumn(Strings.Comment, HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, TextBoxTreeTableViewEditor.TextBox, true);
@@ -202,8 +202,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			// value "DisplayMode" switch the converter.
 			if (!m_bDisposed &&
 				e.OptionKey != null &&
-				e.OptionKey.Name == "{EFD5A0D8-B437-41b2-87B6-1D745A74AD55}" &&
-				e.Value == "DisplayMode")
+				e.OptionKey.Name == GlobalOptionsHelper.DISPLAY_MODE_SUB_KEY &&
+				e.Value == GlobalOptionsHelper.DISPLAY_MODE)
 			{
 				AdaptGlobalDisplayMode();
 			}
@@ -653,9 +653,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		{
 			// Removing index 7 repeatedly strips every recipe column and keeps the seven fixed
 			// ones.
-			while (UnderlyingModel.ColumnCount > 7)
+			while (UnderlyingModel.ColumnCount > BaseRecipeDefinitionNode.COLUMNINDEX_FIRSTRECIPE)
 			{
-				UnderlyingModel.RemoveColumn(7);
+				UnderlyingModel.RemoveColumn(BaseRecipeDefinitionNode.COLUMNINDEX_FIRSTRECIPE);
 			}
 		}
 
@@ -797,11 +797,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 			// The mapping is 0 to binary and 2 to hexadecimal; every other value, including
 			// unknown ones, falls back to decimal.
 			int numberSys = GlobalOptionsHelper.DisplayMode;
-			if (numberSys == 0)
+			if (numberSys == GlobalOptionsHelper.DISPLAYMODE_BINARY)
 			{
 				m_currentConverter = s_binaryConverter;
 			}
-			else if (numberSys == 2)
+			else if (numberSys == GlobalOptionsHelper.DISPLAYMODE_HEXADECIMAL)
 			{
 				m_currentConverter = s_hexadecimalConverter;
 			}
