@@ -402,7 +402,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		/// </summary>
 		internal void SelectAndFocusNode(ITreeTableNode node)
 		{
-			((IEngine)APEnvironment.Engine).InvokeInPrimaryThread(
+			APEnvironment.Engine.InvokeInPrimaryThread(
 				new SelectNodeAndSetFocus(ParentEditor.SelectSingleNodeAndSetFocus),
 				new object[] { node },
 				true);
@@ -410,7 +410,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
 		internal void SelectAndFocusNodeAndKeepOtherSelection(ITreeTableNode node)
 		{
-			((IEngine)APEnvironment.Engine).InvokeInPrimaryThread(
+			APEnvironment.Engine.InvokeInPrimaryThread(
 				new SelectNodeAndSetFocus(ParentEditor.SelectSingleNodeAndSetFocusAndKeepOtherSelection),
 				new object[] { node },
 				true);
@@ -437,7 +437,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
 		internal void SelectNodesAndFocusFirst(ITreeTableNode[] nodes)
 		{
-			((IEngine)APEnvironment.Engine).InvokeInPrimaryThread(
+			APEnvironment.Engine.InvokeInPrimaryThread(
 				new SelectNodesAndFocusOne(ParentEditor.SelectNodesAndSetFocus),
 				new object[] { nodes },
 				true);
