@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		/// <summary>
 		/// Constructor, initializing all fields.
 		/// </summary>
-		public BaseRecipeDefinitionModel(int nProjectHandle, Guid objectGuid, RecipeDefinitionEditor ParentEditor)
+		public BaseRecipeDefinitionModel(int nProjectHandle, Guid objectGuid, RecipeDefinitionEditor parentEditor)
 		{
 			// The Variable column uses the editor without constants, while the MinVal and MaxVal
 			// columns use the one with constants.
@@ -98,7 +98,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 				new InputAssistantTextBoxTreeTableViewEditor(nProjectHandle, objectGuid, true);
 			m_intellisenseEditorWithoutConstants =
 				new InputAssistantTextBoxTreeTableViewEditor(nProjectHandle, objectGuid, false);
-			m_parentEditor = ParentEditor;
+			m_parentEditor = parentEditor;
 
 			// This subscription is removed only in Dispose(true), so the option storage keeps this
 			// model reachable until Dispose is called.

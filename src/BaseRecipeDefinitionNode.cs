@@ -16,16 +16,16 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 
     internal class StructuredRecipeVariableNode : BaseRecipeDefinitionNode
     {
-        public StructuredRecipeVariableNode(StructuredRecipeDefinitionModel model,int? index,string VariableName,StructuredRecipeVariableNode parentNode,string NodePath)
-            :base(parentNode,model,index,NodePath)
+        public StructuredRecipeVariableNode(StructuredRecipeDefinitionModel model,int? index,string stVariableName,StructuredRecipeVariableNode parentNode,string stNodePath)
+            :base(parentNode,model,index,stNodePath)
         {
-        _stStructDisplayName = VariableName;
+        _stStructDisplayName = stVariableName;
         }
 
-        public StructuredRecipeVariableNode(StructuredRecipeDefinitionModel model, int? index, string VariableName, StructuredRecipeVariableNode parentNode, string NodePath,StructuredNodeType nodeType)
-            :base(parentNode, model, index, NodePath,nodeType)
+        public StructuredRecipeVariableNode(StructuredRecipeDefinitionModel model, int? index, string stVariableName, StructuredRecipeVariableNode parentNode, string stNodePath,StructuredNodeType nodeType)
+            :base(parentNode, model, index, stNodePath,nodeType)
         {
-            _stStructDisplayName = VariableName;
+            _stStructDisplayName = stVariableName;
         }
 
         /// <summary>

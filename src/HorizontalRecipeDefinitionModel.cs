@@ -25,7 +25,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
 		public HorizontalRecipeDefinitionModel(
 			int nProjectHandle,
 			Guid objectGuid,
-			RecipeDefinitionEditor ParentEditor) : base(nProjectHandle, objectGuid, ParentEditor)
+			RecipeDefinitionEditor parentEditor) : base(nProjectHandle, objectGuid, parentEditor)
 		{
 		}
 

@@ -20,8 +20,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         private long _lUniqueIdCounter = 100000;
         #endregion
         #region constructors
-        public StructuredRecipeDefinitionModel(int nProjectHandle, Guid objectGuid, RecipeDefinitionEditor ParentEditor) 
-            : base(nProjectHandle, objectGuid, ParentEditor)
+        public StructuredRecipeDefinitionModel(int nProjectHandle, Guid objectGuid, RecipeDefinitionEditor parentEditor) 
+            : base(nProjectHandle, objectGuid, parentEditor)
         {}
         #endregion
         #region methods
