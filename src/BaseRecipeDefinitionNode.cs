@@ -188,11 +188,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             if (this.ChildCount <= 0)
                 return;
 
-            BaseRecipeDefinitionNode child = null;
-            foreach (BaseRecipeDefinitionNode node in _childNodes)
+            foreach (BaseRecipeDefinitionNode child in _childNodes)
             {
-                child = node as BaseRecipeDefinitionNode;
-
                 if (child is HorizontalRecipeDefinitionNode)
                 {
                     HorizontalRecipeDefinitionNode hNode = child as HorizontalRecipeDefinitionNode;
@@ -224,12 +221,8 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             if (this.ChildCount <= 0)
                 return;
 
-            BaseRecipeDefinitionNode child = null;
-
-            foreach (BaseRecipeDefinitionNode node in _childNodes)
+            foreach (BaseRecipeDefinitionNode child in _childNodes)
             {
-                child = node as BaseRecipeDefinitionNode;
-
                 if (child is HorizontalRecipeDefinitionNode)
                 {
                     HorizontalRecipeDefinitionNode hNode = child as HorizontalRecipeDefinitionNode;
@@ -377,7 +370,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         {
             _model = model;
             _parentNode = parent;
-            _bEmptyNode = true; ;
+            _bEmptyNode = true;
         }
 
         private void Initialize(ITreeTableNode parent, BaseRecipeDefinitionModel model, int? index, string stFullNodePath,StructuredNodeType nodeType)
