@@ -43,17 +43,16 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         internal void InsertNodeInStructNode(long parentNodeId, int index, BaseRecipeDefinitionNode node, string PathToParentNode)
         {
             Debug.Assert(node != null, "node != null");
-            BaseRecipeDefinitionNode newNode = node;
-            newNode.Model = this;
+            node.Model = this;
             if (parentNodeId == -1)
-                UnderlyingModel.InsertRootNode(index, newNode);
+                UnderlyingModel.InsertRootNode(index, node);
             else
             {
                 // parentNodeId only picks between root and nested placement; the parent is found
                 // by path, and if no node has that path the node is dropped silently.
                 StructuredRecipeVariableNode structNode = FindStructNodeByVariableName(PathToParentNode);
                 if (structNode != null)
-                    structNode.InsertChild(index, newNode);
+                    structNode.InsertChild(index, node);
             }
         }
         /// <summary>
@@ -90,7 +89,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
         }
         internal StructuredRecipeVariableNode FindStructNodeByStructNodeId(long lId)
         {
-            return (StructuredRecipeVariableNode)FindChildNodeByPredicate(Sentinel, node => (node is StructuredRecipeVariableNode && ((StructuredRecipeVariableNode)node).StructNodeId == lId));
+            return (StructuredRecipeVariableNode)FindChildNodeByPredicate(Sentinel, node => (node is StructuredRecipeVariableNode && node.StructNodeId == lId));
         }
 
         /// <summary>
@@ -550,7 +549,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                     this.UnderlyingModel.InsertRootNode(iNdx, retunNode);
                                 }
                             }
-                            StructuredRecipeVariableNode currentNode = (StructuredRecipeVariableNode)retunNode;
+                            StructuredRecipeVariableNode currentNode = retunNode;
 
                             StructuredRecipeVariableNode printnode1 = new StructuredRecipeVariableNode(
                                                                                 this, 
@@ -586,7 +585,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                 int iNdx = this.UnderlyingModel.Sentinel.ChildCount - 1;
                                 this.UnderlyingModel.InsertRootNode(iNdx, retunNode);
                             }
-                            tempChildStructNode = (StructuredRecipeVariableNode)retunNode;
+                            tempChildStructNode = retunNode;
                             if (bCalledFromInsertVariable)
                                 SelectSingleNode(retunNode);
                             else if (bFocusNewNode && tempChildStructNode.VariablePathToNode.Equals(stSelectionVariable))
@@ -626,7 +625,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                     this.UnderlyingModel.InsertRootNode(iNdx, retunNode);
                                 }
                             }
-                            StructuredRecipeVariableNode currentNode = (StructuredRecipeVariableNode)retunNode;
+                            StructuredRecipeVariableNode currentNode = retunNode;
 
                             horizontalNode = new HorizontalRecipeDefinitionNode(
                                                                                 currentNode,
