@@ -271,7 +271,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             string stComponentOfNode = string.Empty;
             // Only '.' splits the path; an array index stays inside its part, so "a.b[2].c" gives
             // "a", "b[2]", "c" and an index is peeled off separately by cutting at the first '['.
-            string[] vs = stPathOfVar.Split('.');
+            string[] pathParts = stPathOfVar.Split('.');
             StructuredRecipeVariableNode tempChildStructNode = null;
 
             bool bChildStructNodeExist = false;
@@ -282,14 +282,14 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             if (bFocusNewNode && string.IsNullOrEmpty(stSelectionVariable))
                 stSelectionVariable = stPathOfVar;
             // if Object has structure
-            if (vs != null && !string.IsNullOrEmpty(vs[0]))
+            if (pathParts != null && !string.IsNullOrEmpty(pathParts[0]))
             {
                 // A dotted name whose first part is already a root struct node skips that level,
                 // so the loop below only walks the remaining parts beneath the existing node.
-                if (!string.IsNullOrEmpty(vs[0]) && vs.Length > 1)
+                if (!string.IsNullOrEmpty(pathParts[0]) && pathParts.Length > 1)
                 {
                     bool bStructNodeAlreadyExists = true;
-                    string stStructPath = vs[0];
+                    string stStructPath = pathParts[0];
                     // For an indexed first part such as "p1[2]", the root node is named "p1" and
                     // holds one child per index, named "p1[2]"; both levels have to be looked up.
                     if (stStructPath.Contains("["))
@@ -298,7 +298,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         tempChildStructNode = this.StructureNodeAlreadyExists(stStructPath);
                         if (tempChildStructNode != null)
                         {
-                            StructuredRecipeVariableNode tempStructNode = this.ChildStructNodeAlreadyExists(vs[0], tempChildStructNode);
+                            StructuredRecipeVariableNode tempStructNode = this.ChildStructNodeAlreadyExists(pathParts[0], tempChildStructNode);
                             if (tempStructNode != null)
                                 tempChildStructNode = tempStructNode;
                             else
@@ -318,29 +318,29 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     {
                         if (bStructNodeAlreadyExists)
                         {
-                            stComponentOfNode += vs[0];
+                            stComponentOfNode += pathParts[0];
                             stComponentOfNode += ".";
                             // Cuts the consumed first part and its dot off the full name, e.g.
                             // "a.b.c" leaves "b.c", while stComponentOfNode keeps "a." so paths
                             // built below stay complete.
-                            stPathOfVar = var.VariableName.Substring(vs[0].Length + 1);
+                            stPathOfVar = var.VariableName.Substring(pathParts[0].Length + 1);
 
-                            vs = stPathOfVar.Split('.');
+                            pathParts = stPathOfVar.Split('.');
                             // A name ending in a dot after its first part leaves nothing to add.
-                            if (vs == null || string.IsNullOrEmpty(vs[0]))
+                            if (pathParts == null || string.IsNullOrEmpty(pathParts[0]))
                                 return;
                         }
                     }
                 }
 
                 // create the necessary structurenodes
-                for (int i = 0; i < vs.Length; i++)
+                for (int i = 0; i < pathParts.Length; i++)
                 {
 
                     // stComponentOfNode grows one part per pass and always holds the full path up
                     // to the current part, e.g. "a", then "a.b", then "a.b.c".
-                    stTempPathOfVar = vs[i];
-                    stComponentOfNode += vs[i];
+                    stTempPathOfVar = pathParts[i];
+                    stComponentOfNode += pathParts[i];
                     bool bCaseIsWithExistingStructNode = false;
                     // if selection should be handled and no empty selection
                     if (bCalledFromInsertVariable && !string.IsNullOrEmpty(stSelectionVariable) && stSelectionVariable.Equals(stComponentOfNode))
@@ -349,7 +349,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     if (tempChildStructNode != null)
                     {
                         // child node does not exist yet and the node is not the last (atomic) node
-                        if (!bChildStructNodeExist && vs.Length > 1 && i < (vs.Length - 1))
+                        if (!bChildStructNodeExist && pathParts.Length > 1 && i < (pathParts.Length - 1))
                         {
                             // falls Bezeichnung mit [] verwendet wird
                             StructuredRecipeVariableNode tempStructNode = null;
@@ -380,7 +380,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             }
                         }
                         // last node of the path
-                        if (i == vs.Length - 1)
+                        if (i == pathParts.Length - 1)
                         {
                             // if last node has structure create childstructnode and racipenode
                             if (stTempPathOfVar.Contains("["))
@@ -473,13 +473,13 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                 {
                                     // The array node's path is the current path minus its final
                                     // index, e.g. "a.p1[2]" gives "a.p1".
-                                    string currentid = stComponentOfNode.Substring(0, stComponentOfNode.LastIndexOf('['));
+                                    string stArrayNodePath = stComponentOfNode.Substring(0, stComponentOfNode.LastIndexOf('['));
                                     tempChildRealStructNode = new StructuredRecipeVariableNode(
                                                                                         this,
                                                                                         null,
                                                                                         stStructPath,
                                                                                         tempChildStructNode,
-                                                                                        currentid,
+                                                                                        stArrayNodePath,
                                                                                         StructuredNodeType.structNode);
                                     tempChildStructNode.AddChildNode(tempChildRealStructNode, bUpdateTtv);
                                 }
@@ -517,28 +517,28 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         }   
                     }
                     // if structnode doesnt exist but structure
-                    else if (vs != null && !string.IsNullOrEmpty(vs[0]) && vs.Length > 1)
+                    else if (pathParts != null && !string.IsNullOrEmpty(pathParts[0]) && pathParts.Length > 1)
                     {
                         if (stTempPathOfVar.Contains("["))
                         {
                             string stStructPath = stTempPathOfVar;
                             stStructPath = stStructPath.Substring(0, stStructPath.IndexOf('['));
-                            StructuredRecipeVariableNode retunNode = null;
-                            retunNode = this.StructureNodeAlreadyExists(stStructPath);
-                            if (retunNode == null)
+                            StructuredRecipeVariableNode rootStructNode = null;
+                            rootStructNode = this.StructureNodeAlreadyExists(stStructPath);
+                            if (rootStructNode == null)
                             {
-                                string currentid = stComponentOfNode.Substring(0, stComponentOfNode.LastIndexOf('['));
-                                retunNode = new StructuredRecipeVariableNode(
+                                string stArrayNodePath = stComponentOfNode.Substring(0, stComponentOfNode.LastIndexOf('['));
+                                rootStructNode = new StructuredRecipeVariableNode(
                                                                     this,
                                                                     null,
                                                                     stStructPath,
                                                                     null,
-                                                                    currentid,
+                                                                    stArrayNodePath,
                                                                     StructuredNodeType.structNode);
                                 // During a full load nodes are appended; for a live insert they go
                                 // before the trailing empty node so it stays last.
                                 if (!bUpdateTtv)
-                                    this.UnderlyingModel.AddRootNode(retunNode);
+                                    this.UnderlyingModel.AddRootNode(rootStructNode);
                                 else
                                 {
                                     // After EnsureEmptyNode the last root child is the empty node,
@@ -546,51 +546,51 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                     // new node right before it.
                                     EnsureEmptyNode();//Damit der Index richtig berechnet werden kann muss das emptyNode vorhanden sein
                                     int iNdx = this.UnderlyingModel.Sentinel.ChildCount - 1;
-                                    this.UnderlyingModel.InsertRootNode(iNdx, retunNode);
+                                    this.UnderlyingModel.InsertRootNode(iNdx, rootStructNode);
                                 }
                             }
-                            StructuredRecipeVariableNode currentNode = retunNode;
+                            StructuredRecipeVariableNode currentNode = rootStructNode;
 
-                            StructuredRecipeVariableNode printnode1 = new StructuredRecipeVariableNode(
+                            StructuredRecipeVariableNode indexNode = new StructuredRecipeVariableNode(
                                                                                 this, 
                                                                                 null,
                                                                                 stTempPathOfVar,
                                                                                 currentNode,
                                                                                 stComponentOfNode,
                                                                                 StructuredNodeType.recipeNode);
-                            currentNode.AddChildNode(printnode1, bUpdateTtv);
-                            tempChildStructNode = printnode1;
+                            currentNode.AddChildNode(indexNode, bUpdateTtv);
+                            tempChildStructNode = indexNode;
                             if (bCalledFromInsertVariable)
-                                SelectSingleNode(retunNode);
+                                SelectSingleNode(rootStructNode);
                             else if (bFocusNewNode && stStructPath.Equals(stSelectionVariable))
                             {
-                                SelectAndFocusNode(retunNode);
+                                SelectAndFocusNode(rootStructNode);
                                 bFocusContinue = true;
                             }
                         }
                         else
                         {
-                            StructuredRecipeVariableNode retunNode = null;
-                            retunNode = new StructuredRecipeVariableNode(
+                            StructuredRecipeVariableNode rootStructNode = null;
+                            rootStructNode = new StructuredRecipeVariableNode(
                                                 this,
                                                 null,
                                                 stTempPathOfVar,
                                                 null,
                                                 stComponentOfNode);
                             if (!bUpdateTtv)
-                                this.UnderlyingModel.AddRootNode(retunNode);
+                                this.UnderlyingModel.AddRootNode(rootStructNode);
                             else
                             {
                                 EnsureEmptyNode();//Damit der Index richtig berechnet werden kann muss das emptyNode vorhanden sein
                                 int iNdx = this.UnderlyingModel.Sentinel.ChildCount - 1;
-                                this.UnderlyingModel.InsertRootNode(iNdx, retunNode);
+                                this.UnderlyingModel.InsertRootNode(iNdx, rootStructNode);
                             }
-                            tempChildStructNode = retunNode;
+                            tempChildStructNode = rootStructNode;
                             if (bCalledFromInsertVariable)
-                                SelectSingleNode(retunNode);
+                                SelectSingleNode(rootStructNode);
                             else if (bFocusNewNode && tempChildStructNode.VariablePathToNode.Equals(stSelectionVariable))
                             {
-                                SelectAndFocusNode(retunNode);
+                                SelectAndFocusNode(rootStructNode);
                                 bFocusContinue = true;
                             }
                         }
@@ -604,28 +604,28 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                         {
                             string stStructPath = stTempPathOfVar;
                             stStructPath = stStructPath.Substring(0, stStructPath.IndexOf('['));
-                            StructuredRecipeVariableNode retunNode = null;
-                            retunNode = this.StructureNodeAlreadyExists(stStructPath);
-                            if (retunNode == null)
+                            StructuredRecipeVariableNode rootStructNode = null;
+                            rootStructNode = this.StructureNodeAlreadyExists(stStructPath);
+                            if (rootStructNode == null)
                             {
-                                string currentid = stComponentOfNode.Substring(0, stComponentOfNode.LastIndexOf('['));
-                                retunNode = new StructuredRecipeVariableNode(
+                                string stArrayNodePath = stComponentOfNode.Substring(0, stComponentOfNode.LastIndexOf('['));
+                                rootStructNode = new StructuredRecipeVariableNode(
                                                                     this,
                                                                     null,
                                                                     stStructPath,
                                                                     null,
-                                                                    currentid,
+                                                                    stArrayNodePath,
                                                                     StructuredNodeType.structNode);
                                 if (!bUpdateTtv)
-                                    this.UnderlyingModel.AddRootNode(retunNode);
+                                    this.UnderlyingModel.AddRootNode(rootStructNode);
                                 else
                                 {
                                     EnsureEmptyNode();//Damit der Index richtig berechnet werden kann muss das emptyNode vorhanden sein
                                     int iNdx = this.UnderlyingModel.Sentinel.ChildCount - 1;
-                                    this.UnderlyingModel.InsertRootNode(iNdx, retunNode);
+                                    this.UnderlyingModel.InsertRootNode(iNdx, rootStructNode);
                                 }
                             }
-                            StructuredRecipeVariableNode currentNode = retunNode;
+                            StructuredRecipeVariableNode currentNode = rootStructNode;
 
                             horizontalNode = new HorizontalRecipeDefinitionNode(
                                                                                 currentNode,
@@ -638,11 +638,11 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                             currentNode.AddChildNode(horizontalNode, bUpdateTtv);
                             UpdateNodeIdStructuredView(horizontalNode);
                             if (bCalledFromInsertVariable)
-                                SelectSingleNode(retunNode);
+                                SelectSingleNode(rootStructNode);
                             else if (bFocusNewNode)
                             {
                                 if (!bFocusContinue)
-                                    SelectAndFocusNode(retunNode);
+                                    SelectAndFocusNode(rootStructNode);
                             }
                         }
                         else
@@ -694,9 +694,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 ITreeTableNode node = Sentinel.GetChild(Sentinel.ChildCount - 1);
                 if (node is HorizontalRecipeDefinitionNode)
                 {
-                    HorizontalRecipeDefinitionNode no = node as HorizontalRecipeDefinitionNode;
-                    Debug.Assert(no != null);
-                    bNewEmptyNodeNeeded = !no.IsEmptyNode;
+                    HorizontalRecipeDefinitionNode lastNode = node as HorizontalRecipeDefinitionNode;
+                    Debug.Assert(lastNode != null);
+                    bNewEmptyNodeNeeded = !lastNode.IsEmptyNode;
                 }
             }
             if (bNewEmptyNodeNeeded)
