@@ -48,8 +48,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             }
             else if (Model is HorizontalRecipeDefinitionModel)
             {
-                ITreeTableNode[] ttFoundNodes = (Model as HorizontalRecipeDefinitionModel).FindHorizontalNodeByVariableName(stVariable);
-                ttResult = ttFoundNodes;
+                ttResult = (Model as HorizontalRecipeDefinitionModel).FindHorizontalNodeByVariableName(stVariable);
 
             }
 
@@ -368,12 +367,12 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             switch (nColumnIndex)
             {
                 case COLUMNINDEX_VARIABLE:
-                    return Model.OnlineAccess == null ? true : false;
+                    return Model.OnlineAccess == null;
                 case COLUMNINDEX_NAME:
                 case COLUMNINDEX_COMMENT:
                 case COLUMNINDEX_MINVAL:
                 case COLUMNINDEX_MAXVAL:
-                    return (Model.OnlineAccess == null) ? true : false;
+                    return Model.OnlineAccess == null;
                 case COLUMNINDEX_TYPE:
                 case COLUMNINDEX_CURVAL:
                     return false;
