@@ -69,9 +69,9 @@ namespace PELTELOR.ElreVia.RecipeManEditor
             AddRequiredNodes(var, varList, recipes, true, bFocusNewNode, stSelectionVariable, bCalledFromInsertVariable);
         }
 
-        internal BaseRecipeDefinitionNode FindBaseNodeByVariableId(long nodeId)
+        internal BaseRecipeDefinitionNode FindBaseNodeByVariableId(long variableId)
         {
-            return FindChildNodeByPredicate(Sentinel, node => (node.VariableId == nodeId));
+            return FindChildNodeByPredicate(Sentinel, node => (node.VariableId == variableId));
         }
         internal BaseRecipeDefinitionNode FindNodeByNodeId(long nodeId)
         {
