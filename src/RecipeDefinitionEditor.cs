@@ -1307,7 +1307,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                                 break;
                         }
                     }
-                    if (nCol >= 7 && nCol < _model.ColumnCount)
+                    if (nCol >= BaseRecipeDefinitionNode.COLUMNINDEX_FIRSTRECIPE && nCol < _model.ColumnCount)
                     {
                         foreach (IRecipe recipe in recipeObject.Recipes)
                         {
@@ -1370,7 +1370,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                 }
                 if (node != null)
                 {
-                    for (int nColumn = 7; nColumn < _model.ColumnCount; nColumn++)
+                    for (int nColumn = BaseRecipeDefinitionNode.COLUMNINDEX_FIRSTRECIPE; nColumn < _model.ColumnCount; nColumn++)
                     {
                         if (recipe.Name == _model.GetColumnName(nColumn))
                         {
@@ -2615,7 +2615,7 @@ namespace PELTELOR.ElreVia.RecipeManEditor
                     widths[4] = MINVAL_COLUMN_DEFAULT;
                     widths[5] = MAXVAL_COLUMN_DEFAULT;
                     widths[6] = CURVAL_COLUMN_DEFAULT;
-                    for (int i = 7; i < widths.Length; i++)
+                    for (int i = BaseRecipeDefinitionNode.COLUMNINDEX_FIRSTRECIPE; i < widths.Length; i++)
                         widths[i] = RECIPE_COLUMN_DEFAULT;
                     _ttv.TTVColumnWidths = widths;
                 }
