@@ -122,6 +122,28 @@ namespace Tests
 			Assert.Equal("GVL.N", Cells.Row(ttv.Nodes[0])[4]);
 		}
 
+		[Fact]
+		public void UpdateStructuredVariablesFromTheSelectedGroupReloadsTheTree()
+		{
+			HostSession session = Sample.Open();
+			RecipeDefinitionEditor editor = Sample.OpenEditor(session, "App.RecipeMan.Structs");
+			try
+			{
+				Sample.ShowStructuredView(editor, true);
+				Sample.Select(editor, 0);
+				Sample.AnswerDialog<UpdateStructuredVariablesDialog>(() => session.Command<UpdateStructuredVariablesCommand>().ExecuteBatch(new string[0]),
+					dialog => Sample.Find<Button>(dialog, "_btOK").PerformClick());
+
+				Assert.Contains("GVL.N", Sample.VariableNames(editor.GetImplementationObject(false)));
+				TreeTableView ttv = Sample.Find<TreeTableView>(editor, "_ttv");
+				Assert.Equal(new[] { "GVL", "" }, ttv.Nodes.Select(n => Cells.Row(n)[0]));
+			}
+			finally
+			{
+				Sample.ShowStructuredView(editor, false);
+			}
+		}
+
 		/// <summary>Opens the cell's editor, clicks its input assistant button, picks an item in the dialog and accepts the edit; returns the items listed.</summary>
 		static string[] Pick(TreeTableViewNode node, int nColumn, string stItem)
 		{

@@ -543,6 +543,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
 		{
 			if (bSelected && !MultiSelect)
 				DeselectAll();
+			// As in a framework tree view, a selected node is shown: its ancestors expand.
+			if (bSelected)
+				for (TreeTableViewNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
+					SetExpanded(parent, true);
 			node.IsSelected = bSelected;
 			Invalidate();
 		}
