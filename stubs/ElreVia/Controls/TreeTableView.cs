@@ -545,8 +545,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 				DeselectAll();
 			// As in a framework tree view, a selected node is shown: its ancestors expand.
 			if (bSelected)
-				for (TreeTableViewNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
-					SetExpanded(parent, true);
+				ExpandAncestors(node);
 			node.IsSelected = bSelected;
 			Invalidate();
 		}
@@ -585,11 +584,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
 				handler(this, new TreeTableViewEventArgs(node));
 		}
 
+		void ExpandAncestors(TreeTableViewNode node)
+		{
+			for (TreeTableViewNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
+				SetExpanded(parent, true);
+		}
+
 		internal void EnsureVisible(TreeTableViewNode node, int nColumnIndex)
 		{
 			EnsureBuilt();
-			for (TreeTableViewNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
-				SetExpanded(parent, true);
+			ExpandAncestors(node);
 			if (node.Row < 0)
 				return;
 			if (node.Row < _nTopRow)
